@@ -1,0 +1,11 @@
+/*
+ * Chooses between the Braravik and ADSK project standards.
+ */
+namespace Quavevia.Revit.DB
+{
+    public enum ProjectStandard
+    {
+        Braravik,
+        ADSK
+    }
+}
