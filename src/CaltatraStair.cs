@@ -2,13 +2,12 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
-using Quavevia.Quavevia;
 
 namespace Quavevia.Revit.DB
 {
     public static class CaltatraStair
     {
-        internal static Element GetHost(Railing railing)
+        internal static Element GetHost(this Railing railing)
         {
             var hostId = railing.HostId;
             if (hostId.IntegerValue == -1)

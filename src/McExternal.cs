@@ -2,7 +2,6 @@
  * Declares the static class McExternal, which holds no members.
  */
 using Autodesk.Revit.UI;
-using QuaveviaProc;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
