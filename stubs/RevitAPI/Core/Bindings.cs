@@ -47,11 +47,11 @@ public partial class SharedParameterElement : ParameterElement
     }
 }
 
-public partial class BindingMap : IEnumerable<Binding>
+public partial class DefinitionBindingMap : IEnumerable<Binding>
 {
     readonly Document doc;
     internal readonly List<(InternalDefinition Key, ElementBinding Binding, Guid? Guid)> entries = new List<(InternalDefinition, ElementBinding, Guid?)>();
-    internal BindingMap(Document d) { doc = d; }
+    internal DefinitionBindingMap(Document d) { doc = d; }
 
     public int Size => entries.Count;
     public bool IsEmpty => entries.Count == 0;
@@ -109,6 +109,11 @@ public partial class BindingMap : IEnumerable<Binding>
     internal IEnumerable<(InternalDefinition Key, Guid? Guid)> BoundTo(Element e) =>
         e.Category == null ? Enumerable.Empty<(InternalDefinition, Guid?)>() :
         entries.Where(x => (x.Binding is TypeBinding) == (e is ElementType) && x.Binding.Categories.Contains(e.Category)).Select(x => (x.Key, x.Guid));
+}
+
+public partial class BindingMap : DefinitionBindingMap
+{
+    internal BindingMap(Document d) : base(d) { }
 }
 
 public partial class DefinitionBindingMapIterator

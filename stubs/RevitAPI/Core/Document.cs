@@ -30,7 +30,6 @@ public partial class Document : IDisposable
     public Application Application { get; }
     public string Title { get; internal set; }
     public string PathName { get; internal set; } = "";
-    public Guid UniqueGuid { get; } = Guid.NewGuid();
     public bool IsFamilyDocument => false;
     public bool IsLinked { get; internal set; }
     public bool IsWorkshared => false;
@@ -41,6 +40,7 @@ public partial class Document : IDisposable
     public Creation.Document Create { get; }
     public ProjectInfo ProjectInformation { get; }
     public View ActiveView { get; set; }
+    public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
     public DisplayUnit DisplayUnitSystem { get; internal set; } = DisplayUnit.METRIC;
     internal Units Units { get; set; } = new Units(UnitSystem.Metric);
 
@@ -93,6 +93,11 @@ public partial class Document : IDisposable
     }
     internal void Undo(Action step) { if (openTransaction != null) undoLog.Add(step); }
     internal void MarkModified(Element e) { if (!added.Contains(e.Id)) modified.Add(e.Id); }
+}
+
+public partial class ProjectLocation
+{
+    public Transform GetTotalTransform() => Transform.Identity;
 }
 
 public partial class Settings
