@@ -1,0 +1,80 @@
+// Stand-in for Excel interop (Microsoft.Office.Interop.Excel): Application, Workbooks, Workbook. Written for this project; not the host's code.
+// Plain stand-in: no Excel process runs; a workbook is a ClosedXML workbook in memory, loaded from and saved to real files.
+// Files are always written as .xlsx (Open XML), whatever FileFormat says (xlWorkbookNormal too); binary .xls files can't be read.
+using System;
+using System.IO;
+using ClosedXML.Excel;
+
+namespace Microsoft.Office.Interop.Excel;
+
+public partial class Application
+{
+    internal int Books;
+    public Application() => Workbooks = new Workbooks(this);
+    public bool DisplayAlerts { get; set; } = true;
+    public Workbooks Workbooks { get; }
+    // Quit drops what was not saved (no prompt with DisplayAlerts off); there is no process to end.
+    public void Quit() { }
+}
+
+public partial class Workbooks
+{
+    readonly Application app;
+    internal Workbooks(Application app) => this.app = app;
+
+    // A new workbook has one sheet, "Sheet1", and a name ("Book1", ...) but no file until it is saved.
+    public Workbook Add(object Template)
+    {
+        var x = new XLWorkbook();
+        x.Worksheets.Add("Sheet1");
+        return new Workbook(x, null, "Book" + ++app.Books, false);
+    }
+
+    public Workbook Open(string Filename, object UpdateLinks = null, object ReadOnly = null, object Format = null, object Password = null,
+        object WriteResPassword = null, object IgnoreReadOnlyRecommended = null, object Origin = null, object Delimiter = null, object Editable = null,
+        object Notify = null, object Converter = null, object AddToMru = null, object Local = null, object CorruptLoad = null)
+    {
+        var path = Path.GetFullPath(Filename);
+        var x = new XLWorkbook(new MemoryStream(File.ReadAllBytes(path)));
+        return new Workbook(x, path, Path.GetFileName(path), ReadOnly is true || !Writable(path));
+    }
+
+    // As in Excel, a file that can't be opened for writing (held by another program, read-only) opens read-only.
+    static bool Writable(string path)
+    {
+        try { File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose(); return true; }
+        catch (IOException) { return false; }
+        catch (UnauthorizedAccessException) { return false; }
+    }
+}
+
+public partial class Workbook
+{
+    internal readonly XLWorkbook X;
+    string path;
+    readonly string name;
+    internal Workbook(XLWorkbook x, string path, string name, bool readOnly) => (X, this.path, this.name, ReadOnly) = (x, path, name, readOnly);
+
+    public Sheets Worksheets => new(this);
+    public bool ReadOnly { get; }
+    public string FullName => path ?? name;
+    public void Save() => Write(path ??= Path.GetFullPath(name));
+
+    public void SaveAs(object Filename, object FileFormat, object Password, object WriteResPassword, object ReadOnlyRecommended, object CreateBackup,
+        XlSaveAsAccessMode AccessMode, object ConflictResolution, object AddToMru, object TextCodepage, object TextVisualLayout, object Local)
+        => Write(path = Path.GetFullPath((string)Filename));
+
+    // Excel would ask for a file name to save a workbook that never had one; here such a workbook is dropped.
+    public void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null)
+    {
+        if (SaveChanges is not true || ReadOnly) return;
+        if (Filename is string f) path = Path.GetFullPath(f);
+        if (path != null) Write(path);
+    }
+
+    void Write(string file)
+    {
+        using var s = File.Create(file);
+        X.SaveAs(s);
+    }
+}
