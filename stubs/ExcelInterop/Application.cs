@@ -35,7 +35,10 @@ public partial class Workbooks
         object Notify = null, object Converter = null, object AddToMru = null, object Local = null, object CorruptLoad = null)
     {
         var path = Path.GetFullPath(Filename);
-        var x = new XLWorkbook(new MemoryStream(File.ReadAllBytes(path)));
+        var bytes = new MemoryStream();
+        using (var f = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) f.CopyTo(bytes);
+        bytes.Position = 0;
+        var x = new XLWorkbook(bytes);
         return new Workbook(x, path, Path.GetFileName(path), ReadOnly is true || !Writable(path));
     }
 
@@ -58,23 +61,28 @@ public partial class Workbook
     public Sheets Worksheets => new(this);
     public bool ReadOnly { get; }
     public string FullName => path ?? name;
-    public void Save() => Write(path ??= Path.GetFullPath(name));
+    public void Save() => Write(path ?? Path.GetFullPath(name));
 
     public void SaveAs(object Filename, object FileFormat, object Password, object WriteResPassword, object ReadOnlyRecommended, object CreateBackup,
         XlSaveAsAccessMode AccessMode, object ConflictResolution, object AddToMru, object TextCodepage, object TextVisualLayout, object Local)
-        => Write(path = Path.GetFullPath((string)Filename));
+        => Write(Path.GetFullPath((string)Filename));
 
     // Excel would ask for a file name to save a workbook that never had one; here such a workbook is dropped.
     public void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null)
     {
         if (SaveChanges is not true || ReadOnly) return;
-        if (Filename is string f) path = Path.GetFullPath(f);
-        if (path != null) Write(path);
+        if (Filename is string f) Write(Path.GetFullPath(f));
+        else if (path != null) Write(path);
     }
 
+    // ClosedXML keeps the stream it last saved to and reads it back on the next save, so that stream stays open.
+    // A workbook opened read-only can't be saved over its own file.
     void Write(string file)
     {
-        using var s = File.Create(file);
+        if (ReadOnly && file == path) throw new IOException("'" + file + "' is read-only.");
+        var s = new MemoryStream();
         X.SaveAs(s);
+        File.WriteAllBytes(file, s.ToArray());
+        path = file;
     }
 }
