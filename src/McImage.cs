@@ -1,6 +1,6 @@
 /*
  * Picks toolbar images by the Revit UI theme and converts GDI+ images and icons into WPF
- * BitmapImage objects for ribbon buttons. The SetTheme methods read McRevitApplication._UITHEME,
+ * BitmapImage objects for ribbon buttons. The SetTheme methods read LoadApplication._UITHEME,
  * take the B image when it is Dark, and pass it to NewBitmapImage. NewBitmapImage encodes the
  * image as PNG in memory and decodes it with OnLoad caching, so the stream can be closed right
  * away. Converting a bitmap runs through McData._STALHREAD, and the caller waits for it to finish.
@@ -10,7 +10,7 @@ using System.Windows;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Quavevia.Revit.DB;
-using Quavevia.Windows.Media;
+using Revitools;
 using NLog.LayoutRenderers;
 using System;
 using System.IO;
@@ -25,14 +25,14 @@ namespace Quavevia.Revit.DB
         {
             // Only the 32 pixel images are returned, and every theme other than Dark gets the
             // normal one.
-            return McRevitApplication._UITHEME == UITheme.Dark? mcicon.Bitmap32B: mcicon.Bitmap32;
+            return LoadApplication._UITHEME == UITheme.Dark? mcicon.Bitmap32B: mcicon.Bitmap32;
         }
         #endregion
         #region SetTheme(this McIconItem mcicon,PushButton pb)
         public static void SetTheme(this McIconItem mcicon,PushButton pb)
         {
             // Image and LargeImage both get the same 32 pixel image.
-            pb.LargeImage = pb.Image = McRevitApplication._UITHEME == UITheme.Dark? 
+            pb.LargeImage = pb.Image = LoadApplication._UITHEME == UITheme.Dark? 
                 McImage.NewBitmapImage(mcicon.Icon32B,32):
                 McImage.NewBitmapImage(mcicon.Icon32, 32);
         }
@@ -47,7 +47,7 @@ namespace Quavevia.Revit.DB
             try
             {
 
-                var b = McRevitApplication._UITHEME == UITheme.Dark ?
+                var b = LoadApplication._UITHEME == UITheme.Dark ?
                     mcicon.Bitmap32B :
                     mcicon.Bitmap32;
                 pb.LargeImage = pb.Image = McImage.NewBitmapImage(b, 32);
