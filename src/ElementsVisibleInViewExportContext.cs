@@ -9,7 +9,7 @@ namespace Quavevia.Revit.DB;
 
 public class ElementsVisibleInViewExportContext : IExportContext
 {
-    readonly HashSet<(string, int)> visible = new HashSet<(string, int)>();
+    readonly HashSet<(Document, int)> visible = new HashSet<(Document, int)>();
     readonly Stack<Document> documents = new Stack<Document>();
 
     public ElementsVisibleInViewExportContext(Document document)
@@ -17,7 +17,7 @@ public class ElementsVisibleInViewExportContext : IExportContext
         documents.Push(document);
     }
 
-    public bool ElementVisible(Document document, ElementId elementId) => visible.Contains((document.PathName + document.Title, elementId.IntegerValue));
+    public bool ElementVisible(Document document, ElementId elementId) => visible.Contains((document, elementId.IntegerValue));
 
     public bool Start() => true;
     public void Finish() { }
@@ -27,8 +27,7 @@ public class ElementsVisibleInViewExportContext : IExportContext
 
     public RenderNodeAction OnElementBegin(ElementId elementId)
     {
-        var doc = documents.Peek();
-        visible.Add((doc.PathName + doc.Title, elementId.IntegerValue));
+        visible.Add((documents.Peek(), elementId.IntegerValue));
         return RenderNodeAction.Skip;
     }
 
