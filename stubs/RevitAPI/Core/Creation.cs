@@ -10,6 +10,8 @@ public partial class Application
     internal Application(ApplicationServices.Application app) { }
     public CategorySet NewCategorySet() => new CategorySet();
     public Options NewGeometryOptions() => new Options();
+    public InstanceBinding NewInstanceBinding(CategorySet categories) => new InstanceBinding(categories);
+    public TypeBinding NewTypeBinding(CategorySet categories) => new TypeBinding(categories);
 }
 
 public partial class Document
