@@ -31,6 +31,7 @@ public partial class FilteredElementCollector : IEnumerable<Element>, IDisposabl
     public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
     public FilteredElementCollector OwnedByView(ElementId viewId) => WherePasses(new ElementOwnerViewFilter(viewId));
     public FilteredElementCollector WhereElementIsNotElementType() => Add(e => e is not ElementType);
+    public FilteredElementCollector WhereElementIsElementType() => Add(e => e is ElementType);
     public FilteredElementCollector WhereElementIsCurveDriven() => Add(e => e.Location is LocationCurve);
     public FilteredElementCollector Excluding(ICollection<ElementId> idsToExclude)
     {
