@@ -1,5 +1,5 @@
-// Stand-in for the Revit 2022 host API: FilteredElementCollector, a query over the document's elements that
-// applies its filters to every element in turn. Written for this project; not the host's code.
+// Stand-in for the Revit 2022 host API: FilteredElementCollector, a query over the document's elements (or the
+// elements a view reports it shows) that applies its filters to each. Written for this project; not the host's code.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,12 +11,12 @@ public partial class FilteredElementCollector : IEnumerable<Element>, IDisposabl
 {
     readonly Document doc;
     readonly List<Func<Element, bool>> tests = new List<Func<Element, bool>>();
+    readonly View view;
 
     public FilteredElementCollector(Document document) { doc = document ?? throw new ArgumentNullException(nameof(document)); }
     public FilteredElementCollector(Document document, ElementId viewId) : this(document)
     {
-        var view = document.GetElement(viewId) as View ?? throw new ArgumentException("viewId is not a view of the document.");
-        tests.Add(view.Shows);
+        view = document.GetElement(viewId) as View ?? throw new ArgumentException("viewId is not a view of the document.");
     }
     public FilteredElementCollector(Document document, ICollection<ElementId> elementIds) : this(document)
     {
@@ -43,8 +43,8 @@ public partial class FilteredElementCollector : IEnumerable<Element>, IDisposabl
     // The host refuses to extract elements from a collector that has no filter at all.
     IEnumerable<Element> Elements()
     {
-        if (tests.Count == 0) throw new InvalidOperationException("The collector does not have a filter applied. Extraction or iteration of elements is not permitted without a filter.");
-        return doc.AllElements.Where(e => tests.All(t => t(e))).OrderBy(e => e.Id.IntegerValue);
+        if (tests.Count == 0 && view == null) throw new InvalidOperationException("The collector does not have a filter applied. Extraction or iteration of elements is not permitted without a filter.");
+        return (view?.ElementsInView() ?? doc.AllElements).Where(e => tests.All(t => t(e))).OrderBy(e => e.Id.IntegerValue);
     }
     public IList<Element> ToElements() => Elements().ToList();
     public ICollection<ElementId> ToElementIds() => Elements().Select(e => e.Id).ToList();
@@ -52,13 +52,4 @@ public partial class FilteredElementCollector : IEnumerable<Element>, IDisposabl
     public IEnumerator<Element> GetEnumerator() => Elements().GetEnumerator();
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     public void Dispose() { }
-}
-
-public partial class View
-{
-    // Whether a view-bound collector keeps the element (plain: a graphical, non-type element that is not owned
-    // by another view; views may override for their own rules, e.g. the rows of a schedule).
-    internal virtual bool Shows(Element e) =>
-        e is not ElementType && e is not View && e.Category != null && e.Category.CategoryType != CategoryType.Internal
-        && (e.OwnerViewId == ElementId.InvalidElementId ? e.Location != null || e.get_BoundingBox(null) != null : e.OwnerViewId == Id);
 }
