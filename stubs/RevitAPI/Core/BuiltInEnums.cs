@@ -163,6 +163,7 @@ public enum BuiltInCategory
     OST_Wire = -3000155,
     OST_gbXMLSpaces = -3000156,
     OST_gbXMLSurfaces = -3000157,
+    OST_Viewports = -3000158,
 }
 
 public enum BuiltInParameter
