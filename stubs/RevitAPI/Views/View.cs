@@ -14,6 +14,8 @@ public enum ViewType
     Report = 8, DraftingView = 10, Legend = 11, SystemBrowser = 12, EngineeringPlan = 115, AreaPlan = 116, Section = 117, Detail = 118, Internal = 214,
 }
 
+public enum DisplayStyle { Undefined = 0, Wireframe = 1, HLR = 2, Shading = 3, ShadingWithEdges = 4, Rendering = 5, Realistic = 6, FlatColors = 7, RealisticWithEdges = 8 }
+
 public enum ViewFamily { Invalid = 0, ThreeDimensional, Walkthrough, ImageView, Drafting, Legend, StructuralPlan, FloorPlan, CeilingPlan, AreaPlan, Elevation, Section, Detail, Schedule, Sheet }
 
 public partial class ViewFamilyType : ElementType
@@ -31,10 +33,12 @@ public partial class View : Element
     int scale = 100;
     ViewDetailLevel detailLevel = ViewDetailLevel.Coarse;
     ElementId templateId = ElementId.InvalidElementId;
+    DisplayStyle displayStyle = DisplayStyle.HLR;
 
     public ViewType ViewType { get; internal set; }
     public int Scale { get => scale; set => Change(() => scale, v => scale = v, value); }
     public ViewDetailLevel DetailLevel { get => detailLevel; set => Change(() => detailLevel, v => detailLevel = v, value); }
+    public DisplayStyle DisplayStyle { get => displayStyle; set => Change(() => displayStyle, v => displayStyle = v, value); }
     public XYZ ViewDirection { get; internal set; } = XYZ.BasisZ;
     public XYZ RightDirection { get; internal set; } = XYZ.BasisX;
     public XYZ UpDirection { get; internal set; } = XYZ.BasisY;
