@@ -25,6 +25,7 @@ public partial class Document : IDisposable
         Create = new Creation.Document(this);
         ProjectInformation = AddElement(new ProjectInfo(), BuiltInCategory.OST_ProjectInformation);
         ProjectInformation.AddParameter(BuiltInParameter.PROJECT_NAME, StorageType.String, title);
+        AddViewDefaults();
     }
 
     public Application Application { get; }
