@@ -186,13 +186,14 @@ public partial class Wall : HostObject
     internal Curve BaseLine => ((LocationCurve)Location).Curve;
     internal double Height => get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM).AsDouble();
     internal double BaseZ => LevelElevation + get_Parameter(BuiltInParameter.WALL_BASE_OFFSET).AsDouble();
-    // Normal of the exterior face at the middle of the location line (to the right of the line's direction).
+    // Normal of the exterior face at the middle of the location line: to the left of the line's direction, so walls
+    // drawn clockwise face outwards.
     public XYZ Orientation
     {
         get
         {
             var d = BaseLine.ComputeDerivatives(0.5, true).BasisX.Normalize();
-            var n = new XYZ(d.Y, -d.X, 0).Normalize();
+            var n = new XYZ(-d.Y, d.X, 0).Normalize();
             return flipped ? n.Negate() : n;
         }
     }
