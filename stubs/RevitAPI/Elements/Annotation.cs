@@ -200,3 +200,22 @@ public partial class RevisionCloud : Element
     public ElementId RevisionId => get_Parameter(BuiltInParameter.REVISION_CLOUD_REVISION).AsElementId();
     internal override bool DependsOn(Element host) => host.Id == RevisionId;
 }
+
+public partial class SpotDimension : Dimension { }
+
+public partial class IndependentTag : Element
+{
+    public ElementId TaggedLocalElementId { get; internal set; } = ElementId.InvalidElementId;
+    public static IndependentTag Create(Document document, ElementId ownerDBViewId, Reference referenceToTag, bool addLeader, TagMode tagMode, TagOrientation tagOrientation, XYZ pnt)
+    {
+        var tagged = document.GetElement(referenceToTag.ElementId);
+        var t = document.AddElement(new IndependentTag { TaggedLocalElementId = tagged.Id }, BuiltInCategory.OST_MultiCategoryTags);
+        t.OwnerViewId = ownerDBViewId;
+        t.TagHeadPosition = pnt;
+        return t;
+    }
+    public XYZ TagHeadPosition { get; set; }
+    internal override bool DependsOn(Element host) => host.Id == TaggedLocalElementId;
+}
+public enum TagMode { TM_ADDBY_CATEGORY = 0, TM_ADDBY_MULTICATEGORY = 1, TM_ADDBY_MATERIAL = 2 }
+public enum TagOrientation { Horizontal = 0, Vertical = 1, AnyModelDirection = 2 }

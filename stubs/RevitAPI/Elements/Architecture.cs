@@ -52,3 +52,9 @@ public partial class ContinuousRail : Element
     internal List<Curve> path = new List<Curve>();
     public IList<Curve> GetPath() => path.ToList();
 }
+
+// Element kinds src only tells apart by type.
+public partial class Fascia : HostedSweep { }
+public partial class Gutter : HostedSweep { }
+public partial class TopographySurface : Element { }
+public partial class BuildingPad : HostObject { }

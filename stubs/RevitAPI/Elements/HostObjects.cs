@@ -15,9 +15,7 @@ public partial class Element
 {
     // Derived state (geometry, computed parameters) is rebuilt here; elements with derived state override it.
     internal virtual void RefreshComputed() { }
-    internal Parameter Param(BuiltInParameter bip, StorageType storage, object value, bool readOnly = false) =>
-        get_Parameter(bip) ?? AddParameter(bip, storage, value, readOnly);
-    internal void SetComputed(BuiltInParameter bip, double v) => Param(bip, StorageType.Double, v, true).value = v;
+    internal void SetComputed(BuiltInParameter bip, double v) => (get_Parameter(bip) ?? AddParameter(bip, StorageType.Double, v, true)).value = v;
 }
 
 public enum WallKind { Unknown = -1, Basic = 0, Curtain = 1, Stacked = 2 }
@@ -417,3 +415,31 @@ public partial class Panel : FamilyInstance { public ElementType PanelType => Do
 public partial class PanelType : FamilySymbol { }
 public partial class Mullion : FamilyInstance { }
 public partial class WallFoundation : HostObject { public ElementId WallId { get; internal set; } = ElementId.InvalidElementId; }
+
+public partial class LocationCurve
+{
+    // Walls whose location lines end where this one's end lies (the wall itself excluded).
+    public ElementArray get_ElementsAtJoin(int end)
+    {
+        var p = Curve.GetEndPoint(end);
+        var arr = new ElementArray();
+        foreach (var w in Owner.Document.AllElements.OfType<Wall>().Where(w => w != Owner && w.Location is LocationCurve))
+            if (w.BaseLine.GetEndPoint(0).IsAlmostEqualTo(p) || w.BaseLine.GetEndPoint(1).IsAlmostEqualTo(p)) arr.Append(w);
+        return arr;
+    }
+}
+
+public partial class ElementArray : IEnumerable<Element>
+{
+    readonly List<Element> items = new List<Element>();
+    public int Size => items.Count;
+    public bool IsEmpty => items.Count == 0;
+    public void Append(Element e) => items.Add(e);
+    public IEnumerator<Element> GetEnumerator() => items.GetEnumerator();
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+}
+
+// Element kinds src only tells apart by type.
+public partial class HostedSweep : HostObject { }
+public partial class SlabEdge : HostedSweep { }
+public partial class PropertyLine : Element { }
