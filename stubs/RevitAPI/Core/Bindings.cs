@@ -136,6 +136,7 @@ public partial class Element
     {
         get
         {
+            RefreshComputed();
             if (Document == null) return parameters;
             var keys = Document.ParameterBindings.BoundTo(this).ToList();
             foreach (var (key, guid) in keys)
