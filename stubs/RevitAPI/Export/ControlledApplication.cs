@@ -1,6 +1,6 @@
 // Stand-in for the Revit 2022 host API: ControlledApplication (the application as an add-in sees it at start-up),
-// the add-in id the application runs, ElementSet and the exceptions the UI raises. Written for this project;
-// not the host's code.
+// the add-in id the application runs, ElementSet, the exceptions the UI raises and the command attribute
+// TransactionAttribute. Written for this project; not the host's code.
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
@@ -50,5 +50,17 @@ namespace Autodesk.Revit.Exceptions
     public partial class OperationCanceledException : ApplicationException
     {
         public OperationCanceledException(string message) : base(message) { }
+    }
+}
+
+namespace Autodesk.Revit.Attributes
+{
+    public enum TransactionMode { Manual = 1, ReadOnly = 2 }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public partial class TransactionAttribute : Attribute
+    {
+        public TransactionAttribute(TransactionMode mode) { Mode = mode; }
+        public TransactionMode Mode { get; }
     }
 }
