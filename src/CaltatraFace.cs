@@ -4,8 +4,6 @@ using System.Linq;
 
 using Autodesk.Revit.DB;
 
-using Quavevia.Revit.Math;
-using Quavevia.Revit.Xyz;
 
 namespace Quavevia.Revit.DB
 {

@@ -1,5 +1,4 @@
 using System;
-using QuaveviaProcAPI;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;

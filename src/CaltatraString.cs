@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using Autodesk.Revit.DB;
-using Quavevia.Quavevia;
 
 namespace Quavevia.Revit.DB
 {

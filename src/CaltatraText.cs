@@ -1,6 +1,5 @@
 using System;
 using Autodesk.Revit.DB;
-using Quavevia.Quavevia;
 
 namespace Quavevia.Revit.DB
 {

@@ -1,10 +1,8 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Quavevia.Revit.Aux;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Quavevia.Revit.DB.McCheck;
 
 #region Classic functions
 namespace Quavevia.Revit.DB

@@ -4,8 +4,6 @@
  */
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Quavevia.ProcAPI;
-using Quavevia.UIAPI;
 using System.Collections.Generic;
 using System.Linq;
 

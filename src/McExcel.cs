@@ -7,8 +7,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using Excel = Microsoft.Office.Interop.Excel;
-using Quavevia.Revit.UI;
-using Quavevia.Revit.UI.Forms;
 
 namespace Quavevia.Revit.DB
 {

@@ -8,7 +8,6 @@ using System.Windows;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Quavevia.Revit.DB;
-using Quavevia.Windows.Media;
 using NLog.LayoutRenderers;
 
 namespace Quavevia.Revit.DB

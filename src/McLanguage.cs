@@ -1,6 +1,5 @@
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;
-using Quavevia.Revit.UI;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -9,7 +9,6 @@
  */
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Quavevia.UIAPI;
 using System;
 using System.Collections.Generic;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Quavevia.Revit.Proc;
 
 namespace Quavevia.Revit.DB
 {
