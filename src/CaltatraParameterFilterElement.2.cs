@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Quavevia.Revit.DB
 {
-    public static class CaltatraParameterFilterElement
+    public static partial class CaltatraParameterFilterElement
     {
         public static IEnumerable<McElement> GetElements(this ParameterFilterElement filter, RevitLinkInstance rlink)
         {

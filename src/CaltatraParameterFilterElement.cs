@@ -17,21 +17,11 @@ using Color = System.Drawing.Color;
 
 namespace Quavevia.Revit.DB
 {
-    public static class CaltatraParameterFilterElement{
+    public static partial class CaltatraParameterFilterElement{
         private const double _eps = 0.000001;
 
         #region Применение фильтра
         #region Получение элементов
-        /// <summary>
-        /// NoInlining, here and on every method below, stops the JIT from folding a method into its
-        /// callers, so each one stays a distinct frame in stack traces; this overload returns null,
-        /// so a foreach over its result throws NullReferenceException.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static IEnumerable<McElement> GetElements(this ParameterFilterElement filter, RevitLinkInstance rlink)
-        {
-            return default;
-        }
         
         /// <summary>
         /// Takes the same filter and linked instance as the GetElements overload above, but returns
@@ -67,97 +57,20 @@ namespace Quavevia.Revit.DB
         #endregion
 
         #region Получение элементов фильтра
-        /// <summary>
-        /// The four overloads narrow one lookup: no criteria, a single BuiltInCategory, a list of
-        /// them, or a name; each returns List&lt;ParameterFilterElement&gt;, which is null as
-        /// shown.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<ParameterFilterElement> GetParameterFilterElements(this Document doc)
-        {
-            return default;
-        }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<ParameterFilterElement> GetParameterFilterElements(this Document doc, BuiltInCategory bic)
-        {
-            return default;
-        }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<ParameterFilterElement> GetParameterFilterElements(this Document doc, List<BuiltInCategory> bics)
-        {
-            return default;
-        }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<ParameterFilterElement> GetParameterFilterElements( this Document doc, string name)
-        {
-            return default;
-        }
         #endregion
 
         #region Получение имен фильтров и создание нового имени
-        /// <summary>
-        /// These three name helpers are plain static methods, not extensions, so callers pass the
-        /// Document as an ordinary argument.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<string> GetListFilterNames(Document doc)
-        {
-            return default;
-        }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<string> GetListFilterNamesInView(Document doc)
-        {
-            return default;
-        }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<Element> GetFilters(this View curView, string name_template)
-        {
-            return default;
-        }
-        /// <summary>
-        /// Returns true for every view and every name_template, so callers never reach a branch
-        /// that handles false.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsFilter(this View curView, string name_template)
-        {
-            return true;
-        }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<string> GetListFilterNamesNotView(Document doc)
-        {
-            return default;
-        }
         #endregion
 
         #region Рисунки заливки и показ фильтров
-        /// <summary>
-        /// Static rather than an extension, like the other fill-pattern helpers; it takes the
-        /// Document and a pattern name and returns null as shown.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static FillPatternElement GetFillPatternElement(Document doc, string name)
-        {
-            return default;
-        }
         #endregion
         #endregion
 
         #region Создание  фильтра
-        /// <summary>
-        /// The first overload matches a BuiltInParameter against a string; the second adds a
-        /// StorageType and a MathOperation for the value string; the third takes a Parameter
-        /// instead, so no StorageType argument is passed.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static ParameterFilterElement CreateParameterFilter(this Document doc, string FilterName, List<BuiltInCategory> bics, BuiltInParameter bip, string valueStringEqual)
-        {
-            return default;
-        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ParameterFilterElement CreateParameterFilter(this Document doc, string FilterName, List<BuiltInCategory> bics, BuiltInParameter bip, StorageType stype, MathOperation mathOperation, string value)
@@ -172,44 +85,11 @@ namespace Quavevia.Revit.DB
         #endregion
 
         #region Получение графики фильтра
-        /// <summary>
-        /// Along with GetDoubleHatchPatternElement below, takes only the Document, so neither can
-        /// be called on a View or a filter.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static FillPatternElement GetFillPatternSolidElement(Document doc)
-        {
-            return default;
-        }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static FillPatternElement GetDoubleHatchPatternElement(Document doc) 
-        {
-            return default;
-        }
         #endregion
 
         #region Графика фильтра
-        /// <summary>
-        /// The overloads filter names step by step: first by none, then by name, then by name
-        /// together with isVisible.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<string> GetParameterFilterNames(Document doc)
-        {
-            return default;
-        }
         
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<string> GetParameterFilterNames(Document doc, string name)
-        {
-            return default;
-        }
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<string> GetParameterFilterNames(Document doc, string name, bool isVisible)
-        {
-            return default;
-        }
 
         /// <summary>
         /// Of the five Create overloads, only the first two take a View; the overload that takes

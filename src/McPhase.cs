@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Quavevia.Proc.Revit.Collector;
 
 namespace Quavevia.Revit.DB
 {
