@@ -18,6 +18,13 @@ namespace Autodesk.Revit.DB
         public ConnectorManager ConnectorManager => connectors.Count == 0 ? null : manager ??= new ConnectorManager(Owner, connectors);
     }
 
+    public partial class FabricationPart : Element
+    {
+        ConnectorManager manager;
+        internal readonly List<Connector> connectors = new List<Connector>();
+        public ConnectorManager ConnectorManager => connectors.Count == 0 ? null : manager ??= new ConnectorManager(this, connectors);
+    }
+
     public partial class FamilyInstance
     {
         MEPModel mepModel;
