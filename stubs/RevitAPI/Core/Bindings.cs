@@ -47,11 +47,11 @@ public partial class SharedParameterElement : ParameterElement
     }
 }
 
-public partial class BindingMap : IEnumerable<Binding>
+public partial class DefinitionBindingMap : IEnumerable<Binding>
 {
     readonly Document doc;
     internal readonly List<(InternalDefinition Key, ElementBinding Binding, Guid? Guid)> entries = new List<(InternalDefinition, ElementBinding, Guid?)>();
-    internal BindingMap(Document d) { doc = d; }
+    internal DefinitionBindingMap(Document d) { doc = d; }
 
     public int Size => entries.Count;
     public bool IsEmpty => entries.Count == 0;
@@ -111,6 +111,11 @@ public partial class BindingMap : IEnumerable<Binding>
         entries.Where(x => (x.Binding is TypeBinding) == (e is ElementType) && x.Binding.Categories.Contains(e.Category)).Select(x => (x.Key, x.Guid));
 }
 
+public partial class BindingMap : DefinitionBindingMap
+{
+    internal BindingMap(Document d) : base(d) { }
+}
+
 public partial class DefinitionBindingMapIterator
 {
     readonly List<(InternalDefinition Key, Binding Binding)> items;
@@ -131,6 +136,7 @@ public partial class Element
     {
         get
         {
+            RefreshComputed();
             if (Document == null) return parameters;
             var keys = Document.ParameterBindings.BoundTo(this).ToList();
             foreach (var (key, guid) in keys)

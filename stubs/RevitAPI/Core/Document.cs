@@ -25,12 +25,12 @@ public partial class Document : IDisposable
         Create = new Creation.Document(this);
         ProjectInformation = AddElement(new ProjectInfo(), BuiltInCategory.OST_ProjectInformation);
         ProjectInformation.AddParameter(BuiltInParameter.PROJECT_NAME, StorageType.String, title);
+        AddViewDefaults();
     }
 
     public Application Application { get; }
     public string Title { get; internal set; }
     public string PathName { get; internal set; } = "";
-    public Guid UniqueGuid { get; } = Guid.NewGuid();
     public bool IsFamilyDocument => false;
     public bool IsLinked { get; internal set; }
     public bool IsWorkshared => false;
@@ -41,6 +41,7 @@ public partial class Document : IDisposable
     public Creation.Document Create { get; }
     public ProjectInfo ProjectInformation { get; }
     public View ActiveView { get; set; }
+    public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
     public DisplayUnit DisplayUnitSystem { get; internal set; } = DisplayUnit.METRIC;
     internal Units Units { get; set; } = new Units(UnitSystem.Metric);
 
@@ -93,6 +94,11 @@ public partial class Document : IDisposable
     }
     internal void Undo(Action step) { if (openTransaction != null) undoLog.Add(step); }
     internal void MarkModified(Element e) { if (!added.Contains(e.Id)) modified.Add(e.Id); }
+}
+
+public partial class ProjectLocation
+{
+    public Transform GetTotalTransform() => Transform.Identity;
 }
 
 public partial class Settings
