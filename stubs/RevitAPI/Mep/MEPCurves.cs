@@ -1,6 +1,6 @@
 // Stand-in for the Revit 2022 host API: MEP curves (ducts, pipes, conduits, cable trays, flex curves, wires) and
 // their types. A curve is a straight line with a size held in its parameters, a connector at each end facing
-// outward, and a solid along the line (a box, or for round profiles a 24-sided prism).
+// outward, and a solid along the line (a box, or for round profiles a 24-sided prism), rebuilt when read.
 // Plain stand-in: round sections are polygons (the host's curved faces are not rebuilt); no fittings are added.
 // Written for this project; not the host's code.
 using System;
@@ -60,11 +60,20 @@ namespace Autodesk.Revit.DB
 
         Connector EndConnector(int end) => new Connector(this, end, Domain, () => EndFrame(end), () => Size());
 
-        // The section at the start, extruded along the line.
-        internal override IEnumerable<GeometryObject> GetGeometryObjects(Options options)
+        // The section at the start extruded along the line, and the length parameter.
+        bool refreshing;
+        internal override void RefreshComputed()
         {
-            if (!(Location is LocationCurve)) return geometry;
-            return new GeometryObject[] { Extrude(EndFrame(0), Line.Length, Size()) };
+            if (refreshing || !(Location is LocationCurve)) return;
+            refreshing = true;
+            try
+            {
+                solid = Extrude(EndFrame(0), Line.Length, Size());
+                geometry.Clear();
+                geometry.Add(solid);
+                SetComputed(BuiltInParameter.CURVE_ELEM_LENGTH, Line.Length);
+            }
+            finally { refreshing = false; }
         }
 
         internal static Solid Extrude(Transform start, double length, (ConnectorProfileType shape, double radius, double width, double height) s)

@@ -66,7 +66,8 @@ internal class BarSet
         Refresh();
     }
 
-    Parameter P(BuiltInParameter bip) => owner.get_Parameter(bip);
+    Parameter P(BuiltInParameter bip) => owner.parameters.First(p => p.Definition is InternalDefinition d && d.BuiltInParameter == bip);
+    Parameter Segment(char letter) => owner.parameters.FirstOrDefault(p => p.Definition.Name == letter.ToString() && p.Definition.GetDataType() == SpecTypeId.ReinforcementLength);
     double Spacing => P(BuiltInParameter.REBAR_ELEM_BAR_SPACING).AsDouble();
 
     internal int Positions => rule switch
@@ -93,7 +94,7 @@ internal class BarSet
         foreach (var c in curves)
         {
             var moved = c.CreateTransformed(Transform.CreateTranslation(shift));
-            if (c is Line && owner.LookupParameter((letter++).ToString()) is Parameter p && Math.Abs(p.AsDouble() - c.Length) > 1e-9 && p.AsDouble() > 0)
+            if (c is Line && Segment(letter++) is Parameter p && Math.Abs(p.AsDouble() - c.Length) > 1e-9 && p.AsDouble() > 0)
             {
                 var a = moved.GetEndPoint(0);
                 var end = a + (moved.GetEndPoint(1) - a).Normalize() * p.AsDouble();
@@ -207,6 +208,7 @@ public partial class Rebar : Element
     int Check(int i) => i >= 0 && i < bars.Positions ? i : throw new ArgumentOutOfRangeException(nameof(i), "The bar position index is out of range.");
     internal override bool DependsOn(Element host) => host.Id == hostId;
     internal override IEnumerable<GeometryObject> GetGeometryObjects(Options options) => bars.Geometry();
+    internal override void RefreshComputed() => bars?.Refresh();
 }
 
 public partial class RebarShapeDrivenAccessor

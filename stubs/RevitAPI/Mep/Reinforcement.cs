@@ -81,6 +81,7 @@ public partial class RebarInSystem : Element
     public IList<Curve> GetCenterlineCurves(bool adjustForSelfIntersection, bool suppressHooks, bool suppressBendRadius) { bars.Refresh(); return bars.Centerlines(0); }
     internal override bool DependsOn(Element host) => host.Id == SystemId || host.Id == hostId;
     internal override IEnumerable<GeometryObject> GetGeometryObjects(Options options) => bars.Geometry();
+    internal override void RefreshComputed() => bars?.Refresh();
 }
 
 public partial class PathReinforcement : Element

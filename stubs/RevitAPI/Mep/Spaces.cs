@@ -1,10 +1,9 @@
 // Stand-in for the Revit 2022 host API: MEP spaces and HVAC zones (the zone a space belongs to, the spaces of a
-// zone, the room of a space). The space's boundary, shell and point test come with the rooms' engine.
+// zone).
 // Written for this project; not the host's code.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Autodesk.Revit.DB.Architecture;
 
 namespace Autodesk.Revit.DB.Mechanical;
 
@@ -12,7 +11,6 @@ public partial class Space : SpatialElement
 {
     internal Zone zone;
     public Zone Zone => zone != null && zone.IsValidObject ? zone : null;
-    public Room Room { get; internal set; }
 }
 
 public partial class Zone : Element
