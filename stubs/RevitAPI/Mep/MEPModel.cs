@@ -56,6 +56,7 @@ namespace Autodesk.Revit.Creation
             var n = da.CrossProduct(db);
             var centre = n.GetLength() < 1e-9 ? (a + b) / 2 : a + da * ((b - a).CrossProduct(db).DotProduct(n) / n.DotProduct(n));
             var fi = NewFamilyInstance(centre, symbol, null, Doc.GetElement(ends[0].Owner.LevelId) as Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+            foreach (var x in ends) foreach (var y in ends) if (x != y && x.IsConnectedTo(y)) x.DisconnectFrom(y);
             int id = 0;
             foreach (var end in ends)
             {
