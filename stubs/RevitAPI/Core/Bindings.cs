@@ -130,13 +130,18 @@ public partial class DefinitionBindingMapIterator
 public partial class Element
 {
     readonly Dictionary<InternalDefinition, Parameter> bound = new Dictionary<InternalDefinition, Parameter>();
+    bool refreshing;
 
     // Own parameters followed by the project parameters bound to this element's category.
     internal IEnumerable<Parameter> AllParameters
     {
         get
         {
-            RefreshComputed();
+            if (!refreshing)
+            {
+                refreshing = true;
+                try { RefreshComputed(); } finally { refreshing = false; }
+            }
             if (Document == null) return parameters;
             var keys = Document.ParameterBindings.BoundTo(this).ToList();
             foreach (var (key, guid) in keys)

@@ -26,6 +26,7 @@ public partial class Document : IDisposable
         ProjectInformation = AddElement(new ProjectInfo(), BuiltInCategory.OST_ProjectInformation);
         ProjectInformation.AddParameter(BuiltInParameter.PROJECT_NAME, StorageType.String, title);
         AddViewDefaults();
+        MepTemplate.Add(this);
     }
 
     public Application Application { get; }
@@ -79,7 +80,7 @@ public partial class Document : IDisposable
         if (e.Category?.CategoryType == CategoryType.Model)
             foreach (var bip in e is ElementType ? new[] { BuiltInParameter.ALL_MODEL_TYPE_MARK, BuiltInParameter.ALL_MODEL_TYPE_COMMENTS, BuiltInParameter.ALL_MODEL_DESCRIPTION, BuiltInParameter.ALL_MODEL_MODEL }
                                                  : new[] { BuiltInParameter.ALL_MODEL_MARK, BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS })
-                if (e.get_Parameter(bip) == null) e.AddParameter(bip, StorageType.String);
+                if (!e.parameters.Any(p => p.Definition is InternalDefinition d && d.BuiltInParameter == bip)) e.AddParameter(bip, StorageType.String);
         elements[e.Id.IntegerValue] = e;
         added.Add(e.Id);
         Undo(() => { elements.Remove(e.Id.IntegerValue); e.deleted = true; added.Remove(e.Id); });
