@@ -1,0 +1,144 @@
+// Stand-in for the Revit 2022 host API: GeometryObject, GeometryElement, GeometryInstance, Options, Reference(Array). Written for this project; not the host's code.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB;
+
+public enum ViewDetailLevel { Undefined = 0, Coarse = 1, Medium = 2, Fine = 3 }
+public enum Visibility { Visible = 0, Invisible = 1, NotDisplayedByCategory = 2 }
+
+public abstract partial class GeometryObject
+{
+    // the element that handed this geometry out (null for free geometry) and its index inside that element's geometry
+    internal ElementId OwnerId;
+    internal int RefIndex;
+    public Visibility Visibility { get; internal set; } = Visibility.Visible;
+    public bool IsElementGeometry => OwnerId != null;
+    internal virtual GeometryObject TransformedObject(Transform t) => this;
+    internal virtual IEnumerable<GeometryObject> Parts() { yield break; }
+}
+
+public partial class Options
+{
+    public bool ComputeReferences { get; set; }
+    public bool IncludeNonVisibleObjects { get; set; }
+    public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Undefined;
+    public View View { get; set; }
+}
+
+public partial class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
+{
+    readonly List<GeometryObject> objects;
+    internal GeometryElement(IEnumerable<GeometryObject> items) { objects = items.ToList(); }
+    // used by elements to hand out their geometry; stamps owner id and reference indices on all parts
+    internal static GeometryElement Create(IEnumerable<GeometryObject> items, ElementId owner = null)
+    {
+        var g = new GeometryElement(items);
+        if (owner != null)
+        {
+            int i = 0;
+            foreach (var o in g.AllObjects()) { o.OwnerId = owner; o.RefIndex = i++; }
+        }
+        return g;
+    }
+    internal IEnumerable<GeometryObject> AllObjects()
+    {
+        foreach (var o in objects)
+        {
+            yield return o;
+            foreach (var p in Walk(o)) yield return p;
+        }
+        static IEnumerable<GeometryObject> Walk(GeometryObject o)
+        {
+            foreach (var p in o.Parts()) { yield return p; foreach (var q in Walk(p)) yield return q; }
+        }
+    }
+    // the geometry object a reference points at (for Element.GetGeometryObjectFromReference)
+    internal GeometryObject Find(Reference reference) =>
+        reference.Kind == ReferenceKind.Element ? null : AllObjects().FirstOrDefault(o => o.RefIndex == reference.Index && reference.Matches(o));
+    public GeometryElement GetTransformed(Transform inputTransform)
+    {
+        var g = new GeometryElement(objects.Select(o => o.TransformedObject(inputTransform)));
+        g.OwnerId = OwnerId;
+        return g;
+    }
+    internal override GeometryObject TransformedObject(Transform t) => GetTransformed(t);
+    internal override IEnumerable<GeometryObject> Parts() => objects;
+    public IEnumerator<GeometryObject> GetEnumerator() => objects.GetEnumerator();
+    IEnumerator IEnumerable.GetEnumerator() => objects.GetEnumerator();
+}
+
+public partial class GeometryInstance : GeometryObject
+{
+    readonly GeometryElement symbolGeometry;
+    internal GeometryInstance(GeometryElement symbolGeometry, Transform transform, Element symbol)
+    { this.symbolGeometry = symbolGeometry; Transform = transform; Symbol = symbol; }
+    public Transform Transform { get; }
+    public Element Symbol { get; }
+    public GeometryElement SymbolGeometry => symbolGeometry;
+    public GeometryElement GetSymbolGeometry() => symbolGeometry;
+    public GeometryElement GetSymbolGeometry(Transform transform) => symbolGeometry.GetTransformed(transform);
+    public GeometryElement GetInstanceGeometry() => symbolGeometry.GetTransformed(Transform);
+    public GeometryElement GetInstanceGeometry(Transform transform) => symbolGeometry.GetTransformed(transform.Multiply(Transform));
+    internal override GeometryObject TransformedObject(Transform t) => new GeometryInstance(symbolGeometry, t.Multiply(Transform), Symbol) { OwnerId = OwnerId, RefIndex = RefIndex };
+    internal override IEnumerable<GeometryObject> Parts() { yield return symbolGeometry; }
+}
+
+internal enum ReferenceKind { Element, Surface, Linear }
+
+public partial class Reference
+{
+    internal ReferenceKind Kind;
+    internal int Index;
+    internal int EndIndex = -1;
+    internal Type GeometryType;
+    public Reference(Element element) { ElementId = element.Id; Kind = ReferenceKind.Element; }
+    internal Reference(GeometryObject g, ReferenceKind kind) { ElementId = g.OwnerId; Index = g.RefIndex; Kind = kind; GeometryType = g.GetType(); }
+    internal Reference(ElementId id, ReferenceKind kind, int index) { ElementId = id; Kind = kind; Index = index; }
+    public ElementId ElementId { get; }
+    public ElementId LinkedElementId { get; private set; } = ElementId.InvalidElementId;
+    public XYZ GlobalPoint { get; internal set; }
+    internal bool Matches(GeometryObject o) =>
+        Kind == ReferenceKind.Surface ? o is Face : Kind == ReferenceKind.Linear ? (o is Edge || o is Curve) : false;
+    public Reference CreateLinkReference(RevitLinkInstance linkInstance) =>
+        new Reference(linkInstance.Id, Kind, Index) { LinkedElementId = ElementId, EndIndex = EndIndex, GeometryType = GeometryType, GlobalPoint = GlobalPoint };
+    string Tail => Kind == ReferenceKind.Element ? "" : $":{Index}:{(Kind == ReferenceKind.Surface ? "SURFACE" : "LINEAR")}" + (EndIndex >= 0 ? $"/{EndIndex}" : "");
+    public string ConvertToStableRepresentation(Document document)
+    {
+        var uid = document.GetElement(ElementId)?.UniqueId ?? ElementId.IntegerValue.ToString();
+        if (LinkedElementId != ElementId.InvalidElementId) return $"{uid}:0:RVTLINK:{LinkedElementId.IntegerValue}{Tail}";
+        return uid + Tail;
+    }
+    public static Reference ParseFromStableRepresentation(Document document, string representation)
+    {
+        var parts = representation.Split(':');
+        var element = document.GetElement(parts[0]);
+        if (element == null) throw new ArgumentException("The representation does not name an element of this document.");
+        int k = 1;
+        ElementId linked = ElementId.InvalidElementId;
+        if (parts.Length >= 4 && parts[2] == "RVTLINK") { linked = new ElementId(int.Parse(parts[3])); k = 4; }
+        var r = new Reference(element.Id, ReferenceKind.Element, 0) { LinkedElementId = linked };
+        if (parts.Length >= k + 2)
+        {
+            r.Index = int.Parse(parts[k]);
+            var kind = parts[k + 1].Split('/');
+            r.Kind = kind[0] == "SURFACE" ? ReferenceKind.Surface : ReferenceKind.Linear;
+            if (kind.Length > 1) r.EndIndex = int.Parse(kind[1]);
+        }
+        return r;
+    }
+}
+
+public partial class ReferenceArray : IEnumerable
+{
+    readonly List<Reference> items = new List<Reference>();
+    public ReferenceArray() { }
+    public int Size => items.Count;
+    public bool IsEmpty => items.Count == 0;
+    public Reference get_Item(int index) => items[index];
+    public void Append(Reference reference) => items.Add(reference);
+    public void Clear() => items.Clear();
+    public IEnumerator GetEnumerator() => items.GetEnumerator();
+}
