@@ -33,13 +33,14 @@ public partial class GeometryElement : GeometryObject, IEnumerable<GeometryObjec
     readonly List<GeometryObject> objects;
     internal GeometryElement(IEnumerable<GeometryObject> items) { objects = items.ToList(); }
     // used by elements to hand out their geometry; stamps owner id and reference indices on all parts
-    internal static GeometryElement Create(IEnumerable<GeometryObject> items, ElementId owner = null)
+    internal static GeometryElement Create(IEnumerable<GeometryObject> items, Element owner = null)
     {
         var g = new GeometryElement(items);
         if (owner != null)
         {
             int i = 0;
-            foreach (var o in g.AllObjects()) { o.OwnerId = owner; o.RefIndex = i++; }
+            g.OwnerId = owner.Id;
+            foreach (var o in g.AllObjects()) { o.OwnerId = owner.Id; o.RefIndex = i++; }
         }
         return g;
     }
@@ -93,9 +94,13 @@ public partial class Reference
     internal ReferenceKind Kind;
     internal int Index;
     internal int EndIndex = -1;
-    internal Type GeometryType;
     public Reference(Element element) { ElementId = element.Id; Kind = ReferenceKind.Element; }
-    internal Reference(GeometryObject g, ReferenceKind kind) { ElementId = g.OwnerId; Index = g.RefIndex; Kind = kind; GeometryType = g.GetType(); }
+    internal Reference(GeometryObject g, ReferenceKind kind) { ElementId = g.OwnerId; Index = g.RefIndex; Kind = kind; geometry = g; }
+    GeometryObject geometry;
+    Document document;
+    // the face, edge or curve referred to (a parsed reference looks it up in its element's geometry)
+    internal GeometryObject GeometryObject => geometry ??= Kind == ReferenceKind.Element ? null
+        : (document?.GetElement(ElementId)?.get_Geometry(new Options { ComputeReferences = true }))?.Find(this);
     internal Reference(ElementId id, ReferenceKind kind, int index) { ElementId = id; Kind = kind; Index = index; }
     public ElementId ElementId { get; }
     public ElementId LinkedElementId { get; private set; } = ElementId.InvalidElementId;
@@ -103,7 +108,7 @@ public partial class Reference
     internal bool Matches(GeometryObject o) =>
         Kind == ReferenceKind.Surface ? o is Face : Kind == ReferenceKind.Linear ? (o is Edge || o is Curve) : false;
     public Reference CreateLinkReference(RevitLinkInstance linkInstance) =>
-        new Reference(linkInstance.Id, Kind, Index) { LinkedElementId = ElementId, EndIndex = EndIndex, GeometryType = GeometryType, GlobalPoint = GlobalPoint };
+        new Reference(linkInstance.Id, Kind, Index) { LinkedElementId = ElementId, EndIndex = EndIndex, geometry = geometry, GlobalPoint = GlobalPoint };
     string Tail => Kind == ReferenceKind.Element ? "" : $":{Index}:{(Kind == ReferenceKind.Surface ? "SURFACE" : "LINEAR")}" + (EndIndex >= 0 ? $"/{EndIndex}" : "");
     public string ConvertToStableRepresentation(Document document)
     {
@@ -119,7 +124,7 @@ public partial class Reference
         int k = 1;
         ElementId linked = ElementId.InvalidElementId;
         if (parts.Length >= 4 && parts[2] == "RVTLINK") { linked = new ElementId(int.Parse(parts[3])); k = 4; }
-        var r = new Reference(element.Id, ReferenceKind.Element, 0) { LinkedElementId = linked };
+        var r = new Reference(element.Id, ReferenceKind.Element, 0) { LinkedElementId = linked, document = document };
         if (parts.Length >= k + 2)
         {
             r.Index = int.Parse(parts[k]);
@@ -141,4 +146,12 @@ public partial class ReferenceArray : IEnumerable
     public void Append(Reference reference) => items.Add(reference);
     public void Clear() => items.Clear();
     public IEnumerator GetEnumerator() => items.GetEnumerator();
+}
+
+public partial class Point : GeometryObject
+{
+    Point(XYZ coord) { Coord = coord; }
+    public XYZ Coord { get; }
+    public static Point Create(XYZ coord) => new Point(coord);
+    internal override GeometryObject TransformedObject(Transform t) => new Point(t.OfPoint(Coord)) { OwnerId = OwnerId, RefIndex = RefIndex };
 }
