@@ -8,12 +8,6 @@ public partial class Outline
     public Outline(XYZ minimumPoint, XYZ maximumPoint) { MinimumPoint = minimumPoint; MaximumPoint = maximumPoint; }
     public XYZ MinimumPoint { get; set; }
     public XYZ MaximumPoint { get; set; }
-    public bool IsEmpty => MinimumPoint.X > MaximumPoint.X || MinimumPoint.Y > MaximumPoint.Y || MinimumPoint.Z > MaximumPoint.Z;
-    public void AddPoint(XYZ point)
-    {
-        MinimumPoint = new XYZ(Math.Min(MinimumPoint.X, point.X), Math.Min(MinimumPoint.Y, point.Y), Math.Min(MinimumPoint.Z, point.Z));
-        MaximumPoint = new XYZ(Math.Max(MaximumPoint.X, point.X), Math.Max(MaximumPoint.Y, point.Y), Math.Max(MaximumPoint.Z, point.Z));
-    }
     public bool Contains(XYZ point, double tolerance)
     {
         for (int i = 0; i < 3; i++)
@@ -34,7 +28,6 @@ public partial class BoundingBoxXYZ
     public XYZ Min { get; set; } = XYZ.Zero;
     public XYZ Max { get; set; } = XYZ.Zero;
     public Transform Transform { get; set; } = Transform.Identity;
-    public bool Enabled { get; set; } = true;
 }
 
 public partial class BoundingBoxUV

@@ -184,7 +184,6 @@ public partial class BRepBuilder : IDisposable
         result = Solid.FromFaces(list);
         return BRepBuilderOutcome.Success;
     }
-    public bool IsResultAvailable() => result != null;
     public Solid GetResult() => result ?? throw new InvalidOperationException("Finish has not been called.");
     public void Dispose() { }
 }

@@ -77,11 +77,6 @@ public partial class CurveLoop : IEnumerable<Curve>
     {
         for (int i = 0; i < curves.Count; i++) curves[i] = curves[i].CreateTransformed(transform);
     }
-    public void Flip()
-    {
-        var r = curves.Select(c => c.CreateReversed()).Reverse().ToList();
-        curves.Clear(); curves.AddRange(r);
-    }
     public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform)
     {
         var r = new CurveLoop();
@@ -164,7 +159,6 @@ public partial class CurveArray : IEnumerable
     public bool IsEmpty => items.Count == 0;
     public Curve get_Item(int index) => items[index];
     public void Append(Curve curve) => items.Add(curve);
-    public void Clear() => items.Clear();
     public IEnumerator GetEnumerator() => items.GetEnumerator();
 }
 

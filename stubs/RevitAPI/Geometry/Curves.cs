@@ -28,12 +28,9 @@ public abstract partial class Curve : GeometryObject
         return s * h / 3;
     }
     public bool IsBound => Bound;
-    public virtual bool IsCyclic => false;
-    public virtual double Period => throw new InvalidOperationException("The curve is not cyclic.");
     public double Length => Bound ? Span(P0, P1) : double.PositiveInfinity;
-    public double ApproximateLength => Length;
     public Reference Reference => OwnerId == null ? null : new Reference(this, ReferenceKind.Linear);
-    public Reference GetEndPointReference(int index) => OwnerId == null ? null : new Reference(this, ReferenceKind.Linear) { EndIndex = index, GlobalPoint = GetEndPoint(index) };
+    public Reference GetEndPointReference(int index) => OwnerId == null ? null : new Reference(this, ReferenceKind.Linear) { EndIndex = index };
     public double GetEndParameter(int index) { CheckBound(); return index == 0 ? P0 : P1; }
     public XYZ GetEndPoint(int index)
     {
@@ -50,8 +47,6 @@ public abstract partial class Curve : GeometryObject
         XYZ d1 = D1(t), d2 = D2(t);
         return new Transform(At(t), d1, d2, d1.CrossProduct(d2));
     }
-    public double ComputeNormalizedParameter(double rawParameter) => (rawParameter - P0) / (P1 - P0);
-    public double ComputeRawParameter(double normalizedParameter) => Raw(normalizedParameter, true);
     public virtual IList<XYZ> Tessellate()
     {
         int n = 48;
@@ -107,7 +102,7 @@ public abstract partial class Curve : GeometryObject
     IntersectionResult Result(Curve other, XYZ p)
     {
         double t = Closest(p), s = other.Closest(p);
-        return new IntersectionResult { XYZPoint = p, Parameter = t, UVPoint = new UV(t, s), EdgeParameter = s };
+        return new IntersectionResult { XYZPoint = p, Parameter = t, UVPoint = new UV(t, s) };
     }
     IEnumerable<XYZ> Ends() => Bound ? new[] { At(P0), At(P1) } : new XYZ[0];
     static List<XYZ> Distinct(List<XYZ> pts)
@@ -136,7 +131,7 @@ public partial class Line : Curve
         if (len < ShortTol) throw new ArgumentException("Curve length is too small for Revit's tolerance (as identified by Application.ShortCurveTolerance).");
         return new Line(endpoint1, (endpoint2 - endpoint1) / len, 0, len, true);
     }
-    public static Line CreateUnbound(XYZ origin, XYZ direction) => new Line(origin, direction.Normalize(), double.NegativeInfinity, double.PositiveInfinity, false);
+    internal static Line CreateUnbound(XYZ origin, XYZ direction) => new Line(origin, direction.Normalize(), double.NegativeInfinity, double.PositiveInfinity, false);
     internal override XYZ At(double t) => Origin + Direction * t;
     internal override XYZ D1(double t) => Direction;
     internal override XYZ D2(double t) => XYZ.Zero;
@@ -189,8 +184,6 @@ public partial class Arc : Curve
     public XYZ XDirection { get; private set; }
     public XYZ YDirection { get; private set; }
     public XYZ Normal => XDirection.CrossProduct(YDirection).Normalize();
-    public override bool IsCyclic => true;
-    public override double Period => 2 * Math.PI;
     public static Arc Create(XYZ end0, XYZ end1, XYZ pointOnArc)
     {
         var n = (pointOnArc - end0).CrossProduct(end1 - pointOnArc);
@@ -306,8 +299,6 @@ public partial class Ellipse : Curve
     public XYZ XDirection { get; private set; }
     public XYZ YDirection { get; private set; }
     public XYZ Normal => XDirection.CrossProduct(YDirection).Normalize();
-    public override bool IsCyclic => true;
-    public override double Period => 2 * Math.PI;
     internal override XYZ At(double t) => Center + XDirection * (RadiusX * Math.Cos(t)) + YDirection * (RadiusY * Math.Sin(t));
     internal override XYZ D1(double t) => XDirection * (-RadiusX * Math.Sin(t)) + YDirection * (RadiusY * Math.Cos(t));
     internal override XYZ D2(double t) => XDirection * (-RadiusX * Math.Cos(t)) - YDirection * (RadiusY * Math.Sin(t));
@@ -339,8 +330,6 @@ public partial class IntersectionResult
     public UV UVPoint { get; internal set; }
     public double Parameter { get; internal set; }
     public double Distance { get; internal set; }
-    public double EdgeParameter { get; internal set; }
-    public Edge EdgeObject { get; internal set; }
 }
 
 public partial class IntersectionResultArray : IEnumerable
@@ -351,7 +340,6 @@ public partial class IntersectionResultArray : IEnumerable
     public bool IsEmpty => items.Count == 0;
     public IntersectionResult get_Item(int index) => items[index];
     public void Append(IntersectionResult item) => items.Add(item);
-    public void Clear() => items.Clear();
     public IEnumerator GetEnumerator() => items.GetEnumerator();
 }
 

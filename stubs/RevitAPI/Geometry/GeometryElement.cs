@@ -15,7 +15,6 @@ public abstract partial class GeometryObject
     internal ElementId OwnerId;
     internal int RefIndex;
     public Visibility Visibility { get; internal set; } = Visibility.Visible;
-    public bool IsElementGeometry => OwnerId != null;
     internal virtual GeometryObject TransformedObject(Transform t) => this;
     internal virtual IEnumerable<GeometryObject> Parts() { yield break; }
 }
@@ -80,9 +79,7 @@ public partial class GeometryInstance : GeometryObject
     public Element Symbol { get; }
     public GeometryElement SymbolGeometry => symbolGeometry;
     public GeometryElement GetSymbolGeometry() => symbolGeometry;
-    public GeometryElement GetSymbolGeometry(Transform transform) => symbolGeometry.GetTransformed(transform);
     public GeometryElement GetInstanceGeometry() => symbolGeometry.GetTransformed(Transform);
-    public GeometryElement GetInstanceGeometry(Transform transform) => symbolGeometry.GetTransformed(transform.Multiply(Transform));
     internal override GeometryObject TransformedObject(Transform t) => new GeometryInstance(symbolGeometry, t.Multiply(Transform), Symbol) { OwnerId = OwnerId, RefIndex = RefIndex };
     internal override IEnumerable<GeometryObject> Parts() { yield return symbolGeometry; }
 }
@@ -104,11 +101,8 @@ public partial class Reference
     internal Reference(ElementId id, ReferenceKind kind, int index) { ElementId = id; Kind = kind; Index = index; }
     public ElementId ElementId { get; }
     public ElementId LinkedElementId { get; private set; } = ElementId.InvalidElementId;
-    public XYZ GlobalPoint { get; internal set; }
     internal bool Matches(GeometryObject o) =>
         Kind == ReferenceKind.Surface ? o is Face : Kind == ReferenceKind.Linear ? (o is Edge || o is Curve) : false;
-    public Reference CreateLinkReference(RevitLinkInstance linkInstance) =>
-        new Reference(linkInstance.Id, Kind, Index) { LinkedElementId = ElementId, EndIndex = EndIndex, geometry = geometry, GlobalPoint = GlobalPoint };
     string Tail => Kind == ReferenceKind.Element ? "" : $":{Index}:{(Kind == ReferenceKind.Surface ? "SURFACE" : "LINEAR")}" + (EndIndex >= 0 ? $"/{EndIndex}" : "");
     public string ConvertToStableRepresentation(Document document)
     {
@@ -144,7 +138,6 @@ public partial class ReferenceArray : IEnumerable
     public bool IsEmpty => items.Count == 0;
     public Reference get_Item(int index) => items[index];
     public void Append(Reference reference) => items.Add(reference);
-    public void Clear() => items.Clear();
     public IEnumerator GetEnumerator() => items.GetEnumerator();
 }
 

@@ -111,8 +111,6 @@ public abstract partial class Face : GeometryObject
     internal abstract Face Transformed(Transform t);
     internal abstract XYZ Surface(double u, double v);
     public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
-    public bool IsTwoSided => false;
-    public bool OrientationMatchesSurfaceNormal => true;
     public Reference Reference => OwnerId == null ? null : new Reference(this, ReferenceKind.Surface);
     public virtual double Area => Triangles().Sum(t => (t[1] - t[0]).CrossProduct(t[2] - t[0]).GetLength() / 2);
     public EdgeArrayArray EdgeLoops
@@ -284,7 +282,6 @@ public partial class CylindricalFace : Face
     }
     public XYZ Axis => Sweep.Normalize();
     public XYZ Origin => Profile.Center;
-    public XYZ get_Radius(int index) => (index == 0 ? Profile.XDirection : Profile.YDirection) * Profile.Radius;
     public override double Area => Profile.Length * Sweep.GetLength();
     internal override XYZ Surface(double u, double v) => Profile.Evaluate(u, false) + Axis * v;
     internal override Face Transformed(Transform t) =>
@@ -374,7 +371,7 @@ public partial class EdgeArrayArray : IEnumerable
     public EdgeArrayArray() { }
     public int Size => items.Count;
     public bool IsEmpty => items.Count == 0;
-    public EdgeArray get_Item(int index) => items[index];
+    public EdgeArray this[int index] => items[index];
     public void Append(EdgeArray array) => items.Add(array);
     public IEnumerator GetEnumerator() => items.GetEnumerator();
 }

@@ -112,7 +112,6 @@ public static partial class SolidUtils
 
 public partial class SolidOrShellTessellationControls
 {
-    public double LevelOfDetail { get; set; } = -1;
 }
 
 public partial class TriangulatedSolidOrShell
@@ -128,7 +127,6 @@ public partial class TriangulatedShellComponent
     readonly Mesh mesh;
     internal TriangulatedShellComponent(Mesh mesh) { this.mesh = mesh; }
     public int TriangleCount => mesh.NumTriangles;
-    public int VertexCount => mesh.Vertices.Count;
     public XYZ GetVertex(int vertexIndex) => mesh.Vertex(vertexIndex);
     public TriangleInShellComponent GetTriangle(int triangleIndex)
     {

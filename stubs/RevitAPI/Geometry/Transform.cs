@@ -13,10 +13,8 @@ public partial class Transform
     public XYZ BasisZ { get; set; }
     public static Transform Identity => new Transform(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
     public bool IsIdentity => Origin.IsZeroLength() && BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
-    public bool IsTranslation => BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
-    public double Scale => BasisX.GetLength();
-    public double Determinant => BasisX.TripleProduct(BasisY, BasisZ);
-    public bool HasReflection => Determinant < 0;
+    internal double Determinant => BasisX.TripleProduct(BasisY, BasisZ);
+    internal bool HasReflection => Determinant < 0;
     public static Transform CreateTranslation(XYZ v) => new Transform(v, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
     public static Transform CreateRotation(XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, XYZ.Zero);
     public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
@@ -39,7 +37,6 @@ public partial class Transform
     public XYZ OfPoint(XYZ p) => Origin + OfVector(p);
     public XYZ OfVector(XYZ v) => BasisX * v.X + BasisY * v.Y + BasisZ * v.Z;
     public Transform Multiply(Transform right) => new Transform(OfPoint(right.Origin), OfVector(right.BasisX), OfVector(right.BasisY), OfVector(right.BasisZ));
-    public static Transform operator *(Transform left, Transform right) => left.Multiply(right);
     public Transform ScaleBasis(double scale) => new Transform(Origin, BasisX * scale, BasisY * scale, BasisZ * scale);
     public Transform Inverse
     {
@@ -56,7 +53,6 @@ public partial class Transform
             return t;
         }
     }
-    public bool AlmostEqual(Transform other) => Origin.IsAlmostEqualTo(other.Origin) && BasisX.IsAlmostEqualTo(other.BasisX) && BasisY.IsAlmostEqualTo(other.BasisY) && BasisZ.IsAlmostEqualTo(other.BasisZ);
 }
 
 public partial class Surface : IDisposable
@@ -84,14 +80,6 @@ public partial class Plane : Surface
         var n = normal.Normalize();
         var x = ArbitraryXVec(n);
         return new Plane(origin, x, n.CrossProduct(x));
-    }
-    public static Plane CreateByOriginAndBasis(XYZ origin, XYZ basisX, XYZ basisY) => new Plane(origin, basisX, basisY);
-    public static Plane CreateByThreePoints(XYZ p1, XYZ p2, XYZ p3)
-    {
-        var n = (p2 - p1).CrossProduct(p3 - p1);
-        if (n.IsZeroLength()) throw new ArgumentException("The points are collinear.");
-        var x = (p2 - p1).Normalize();
-        return new Plane(p1, x, n.Normalize().CrossProduct(x));
     }
     public void Project(XYZ point, out UV uv, out double distance)
     {

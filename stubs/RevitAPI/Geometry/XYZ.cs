@@ -20,7 +20,6 @@ public partial class XYZ
     public bool IsValidObject => true;
     public double GetLength() => Math.Sqrt(X * X + Y * Y + Z * Z);
     public bool IsZeroLength() => GetLength() < Eps;
-    public bool IsUnitLength() => Math.Abs(GetLength() - 1) < Eps;
     public XYZ Normalize() { var l = GetLength(); return l < 1e-15 ? new XYZ(X, Y, Z) : new XYZ(X / l, Y / l, Z / l); }
     public double DotProduct(XYZ v) => X * v.X + Y * v.Y + Z * v.Z;
     public XYZ CrossProduct(XYZ v) => new XYZ(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
@@ -29,10 +28,8 @@ public partial class XYZ
     public bool IsAlmostEqualTo(XYZ p) => IsAlmostEqualTo(p, Eps);
     public bool IsAlmostEqualTo(XYZ p, double tolerance) => Math.Abs(X - p.X) <= tolerance && Math.Abs(Y - p.Y) <= tolerance && Math.Abs(Z - p.Z) <= tolerance;
     public XYZ Add(XYZ v) => this + v;
-    public XYZ Subtract(XYZ v) => this - v;
     public XYZ Negate() => -this;
     public XYZ Multiply(double d) => this * d;
-    public XYZ Divide(double d) => this / d;
     public double AngleTo(XYZ v)
     {
         var d = GetLength() * v.GetLength();
@@ -61,16 +58,10 @@ public partial class UV
     public UV(double u, double v) { U = u; V = v; }
     public double U { get; }
     public double V { get; }
-    public double this[int idx] => idx == 0 ? U : idx == 1 ? V : throw new ArgumentOutOfRangeException(nameof(idx));
-    public static UV Zero => new UV(0, 0);
-    public static UV BasisU => new UV(1, 0);
-    public static UV BasisV => new UV(0, 1);
     public double GetLength() => Math.Sqrt(U * U + V * V);
     public double DistanceTo(UV p) => (this - p).GetLength();
     public bool IsAlmostEqualTo(UV p) => IsAlmostEqualTo(p, XYZ.Eps);
     public bool IsAlmostEqualTo(UV p, double tolerance) => Math.Abs(U - p.U) <= tolerance && Math.Abs(V - p.V) <= tolerance;
-    public UV Normalize() { var l = GetLength(); return l < 1e-15 ? new UV(U, V) : new UV(U / l, V / l); }
-    public double DotProduct(UV p) => U * p.U + V * p.V;
     public double CrossProduct(UV p) => U * p.V - V * p.U;
     public static UV operator +(UV a, UV b) => new UV(a.U + b.U, a.V + b.V);
     public static UV operator -(UV a, UV b) => new UV(a.U - b.U, a.V - b.V);
