@@ -1,5 +1,4 @@
-// Stand-in for the Revit 2022 host API: TessellatedShapeBuilder (+Result, Target, Fallback, TessellatedFace), BRepBuilder
-// (+EdgeGeometry, SurfaceGeometry, GeometryId, BRepType), SubfaceType. Written for this project; not the host's code.
+// Stand-in for the Revit 2022 host API: TessellatedShapeBuilder*, TessellatedFace, BRepBuilder*, BRepType, SubfaceType. Written for this project; not the host's code.
 // Plain stand-in: BRepBuilder makes planar faces from planes and cylindrical faces from a cylinder and its boundary arcs only.
 using System;
 using System.Collections.Generic;
