@@ -1,4 +1,4 @@
-// Stand-in for the Revit 2022 host API: TessellatedShapeBuilder*, TessellatedFace, BRepBuilder*, BRepType, SubfaceType. Written for this project; not the host's code.
+// Stand-in for the Revit 2022 host API: TessellatedShapeBuilder*, TessellatedFace, BRepBuilder*, BRepType. Written for this project; not the host's code.
 // Plain stand-in: BRepBuilder makes planar faces from planes and cylindrical faces from a cylinder and its boundary arcs only.
 using System;
 using System.Collections.Generic;
@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB;
 
-public enum SubfaceType { Top = 0, Bottom = 1, Side = 2 }
 public enum TessellatedShapeBuilderTarget { AnyGeometry = 0, Solid = 1, Mesh = 2 }
 public enum TessellatedShapeBuilderFallback { Mesh = 0, Abort = 1, Salvage = 2 }
 public enum BRepType { OpenShell = 0, Solid = 1, Void = 2 }
