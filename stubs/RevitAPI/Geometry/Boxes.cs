@@ -28,6 +28,7 @@ public partial class BoundingBoxXYZ
     public XYZ Min { get; set; } = XYZ.Zero;
     public XYZ Max { get; set; } = XYZ.Zero;
     public Transform Transform { get; set; } = Transform.Identity;
+    public bool Enabled { get; set; } = true;
 }
 
 public partial class BoundingBoxUV

@@ -30,7 +30,7 @@ public abstract partial class Curve : GeometryObject
     public bool IsBound => Bound;
     public double Length => Bound ? Span(P0, P1) : double.PositiveInfinity;
     public Reference Reference => OwnerId == null ? null : new Reference(this, ReferenceKind.Linear);
-    public Reference GetEndPointReference(int index) => OwnerId == null ? null : new Reference(this, ReferenceKind.Linear) { EndIndex = index };
+    public Reference GetEndPointReference(int index) => OwnerId == null ? null : new Reference(this, ReferenceKind.Linear) { EndIndex = index, GlobalPoint = GetEndPoint(index) };
     public double GetEndParameter(int index) { CheckBound(); return index == 0 ? P0 : P1; }
     public XYZ GetEndPoint(int index)
     {

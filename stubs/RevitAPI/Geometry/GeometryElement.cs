@@ -101,6 +101,7 @@ public partial class Reference
     internal Reference(ElementId id, ReferenceKind kind, int index) { ElementId = id; Kind = kind; Index = index; }
     public ElementId ElementId { get; }
     public ElementId LinkedElementId { get; private set; } = ElementId.InvalidElementId;
+    public XYZ GlobalPoint { get; internal set; }
     internal bool Matches(GeometryObject o) =>
         Kind == ReferenceKind.Surface ? o is Face : Kind == ReferenceKind.Linear ? (o is Edge || o is Curve) : false;
     string Tail => Kind == ReferenceKind.Element ? "" : $":{Index}:{(Kind == ReferenceKind.Surface ? "SURFACE" : "LINEAR")}" + (EndIndex >= 0 ? $"/{EndIndex}" : "");
