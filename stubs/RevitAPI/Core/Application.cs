@@ -18,7 +18,7 @@ public partial class Application
     public string VersionBuild => "22.0.0.0";
     public LanguageType Language { get; set; } = LanguageType.English_USA;
     public string Username { get; set; } = Environment.UserName;
-    public double ShortCurveTolerance => 1.0 / 256;
+    public double ShortCurveTolerance => 0.00256026;
     public double VertexTolerance => 0.0005233832795;
     public double AngleTolerance => Math.PI / 1800;
     public string SharedParametersFilename { get; set; } = "";

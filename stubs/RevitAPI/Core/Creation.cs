@@ -10,6 +10,7 @@ public partial class Application
     internal Application(ApplicationServices.Application app) { }
     public CategorySet NewCategorySet() => new CategorySet();
     public Options NewGeometryOptions() => new Options();
+    public CurveArray NewCurveArray() => new CurveArray();
     public InstanceBinding NewInstanceBinding(CategorySet categories) => new InstanceBinding(categories);
     public TypeBinding NewTypeBinding(CategorySet categories) => new TypeBinding(categories);
 }
