@@ -32,6 +32,29 @@ namespace Quavevia.Revit.DB
             return curveloop.Tessellate().ToBoundingBox();
         }
 
+        /// <summary>
+        /// The element's box in model coordinates (moved by the link's transform); a family instance in
+        /// a curtain wall is boxed by its visible lines, viewers have none.
+        /// </summary>
+        public static BoundingBoxXYZ GetBoundingBoxXYZ(this Element elem, RevitLinkInstance rlink = null)
+        {
+            if (elem == null || OfClass_Viewer(elem)) return null;
+            if (elem is FamilyInstance fi && IsHostCurtain(fi))
+            {
+                var pnts = elem.GetBoundingBoxXYZCurves(rlink, null);
+                if (pnts.Count == 2) return GetBox(pnts);
+            }
+            var bb = elem.get_BoundingBox(null);
+            if (bb == null || rlink == null) return bb;
+            var t = rlink.GetTotalTransform();
+            return (from x in new[] { bb.Min.X, bb.Max.X } from y in new[] { bb.Min.Y, bb.Max.Y } from z in new[] { bb.Min.Z, bb.Max.Z }
+                    select t.OfPoint(new XYZ(x, y, z))).ToList().ToBoundingBox();
+        }
+        public static XYZ BBMax(this Element elem)
+        {
+            return elem.GetBoundingBoxXYZ().Max;
+        }
+
         private static bool OfClass_Viewer(Element e)
         {
             if (e == null) return false;
@@ -66,7 +89,7 @@ namespace Quavevia.Revit.DB
         #region Transform   (Меняется BoundingBox после трансформации, как будто это AABB)
         public static CurveLoop CurveLoop(this BoundingBoxXYZ b, FaceType type)
         {
-            if (type == FaceType.All || type == FaceType.Top)
+            if (type == FaceType.Bottom || type == FaceType.Top)
             {
                 double Z = b.Min.Z;
                 if (type == FaceType.Top) Z = b.Max.Z;

@@ -8,6 +8,34 @@ namespace Quavevia.Revit.DB
 {
     public static class CaltatraCurve
     {
+        /// <summary>
+        /// The vector from the curve's start point to its end point.
+        /// </summary>
+        public static XYZ GetVector(this Curve curve)
+        {
+            return curve.GetEndPoint(1) - curve.GetEndPoint(0);
+        }
+        /// <summary>
+        /// The points where two curves cross (none when they miss or overlap).
+        /// </summary>
+        public static List<XYZ> IntersectWith(this Curve curve, Curve other)
+        {
+            var result = new List<XYZ>();
+            if (curve.Intersect(other, out IntersectionResultArray points) == SetComparisonResult.Overlap)
+                foreach (IntersectionResult point in points) result.Add(point.XYZPoint);
+            return result;
+        }
+        /// <summary>
+        /// The closed band between the chain of curves and the same chain offset back by width in the
+        /// XY plane, joined at both ends.
+        /// </summary>
+        public static CurveLoop CreateCurveLoop(this List<Curve> curves, double width)
+        {
+            var back = curves.Select(x => x.CreateOffset(-width, XYZ.BasisZ).CreateReversed()).Reverse().ToList();
+            var points = curves.Select(x => x.GetEndPoint(0)).Concat(new[] { curves.Last().GetEndPoint(1) })
+                .Concat(back.Select(x => x.GetEndPoint(0))).Concat(new[] { back.Last().GetEndPoint(1) }).ToList();
+            return points.Distinct(McDocument.ActiveDocument.Application.ShortCurveTolerance).ToCurveloop();
+        }
         private const double _eps = 1.0e-9;
         public static IEnumerable<XYZ> Divide(this Curve curve, double step)
         {

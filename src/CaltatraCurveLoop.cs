@@ -363,7 +363,7 @@ namespace Quavevia.Revit.DB
         {
             // Flat: a rectangle is built around the chord from the curve's start point to its end
             // point; arcs keep only their endpoints.
-            if (type == CurveLoopOrientation.Flat)
+            if (type == CurveLoopOrientation.XY)
             {
                 // Each corner is an endpoint moved width/2 along the directions ang + 90° and ang
                 // − 90°, so the rectangle's total width is width. Example: width 2 puts every

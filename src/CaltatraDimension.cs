@@ -168,7 +168,7 @@ namespace Quavevia.Revit.DB
             try
             {
 
-                if (newDimension != null && newDimension.IsValid)
+                if (newDimension != null && newDimension.IsValid())
                 {
                     McDocument.ActiveDocument.Delete(subDimensions.Select(x => x.Id).ToList());
                     try { McDocument.ActiveDocument.Delete(mainDimension.Id); } catch { }

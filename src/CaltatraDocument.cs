@@ -88,32 +88,32 @@ public static class CaltatraDocument
 
 	public static IEnumerable<McElement> GetLinkElementsBy(this Document doc, BuiltInCategory bic)
 	{
-		return new McFilteredElementCollector(useactive: false, uselinks: true, bic).GetElements();
+		return new McFilteredElementCollector(UseActiveModel: false, UseLinks: true, bic).GetElements();
 	}
 
 	public static IEnumerable<McElement> GetLinkElementsBy(this Document doc, List<BuiltInCategory> bics)
 	{
-		return new McFilteredElementCollector(useactive: false, uselinks: true, bics).GetElements();
+		return new McFilteredElementCollector(UseActiveModel: false, UseLinks: true, bics).GetElements();
 	}
 
 	public static IEnumerable<McElement> GetLinkElementsBy(this Document doc, List<BuiltInCategory> bics, Outline outline)
 	{
-		return new McFilteredElementCollector(useactive: false, uselinks: true, bics, outline).GetElements();
+		return new McFilteredElementCollector(UseActiveModel: false, UseLinks: true, bics, outline).GetElements();
 	}
 
 	public static IEnumerable<McElement> GetLinkElementsBy(this Document doc, BuiltInCategory bic, Outline outline)
 	{
-		return new McFilteredElementCollector(useactive: false, uselinks: true, bic, outline).GetElements();
+		return new McFilteredElementCollector(UseActiveModel: false, UseLinks: true, bic, outline).GetElements();
 	}
 
 	public static IEnumerable<McElement> GetLinkElementsBy(this Document doc, List<BuiltInCategory> bics, Outline outline, List<McParameterValueProvider> pars)
 	{
-		return new McFilteredElementCollector(useactive: false, uselinks: true, bics, outline, pars).GetElements();
+		return new McFilteredElementCollector(UseActiveModel: false, UseLinks: true, bics, outline, pars).GetElements();
 	}
 
 	public static IEnumerable<McElement> GetLinkElementsBy(this Document doc, BuiltInCategory bic, Outline outline, List<McParameterValueProvider> pars)
 	{
-		return new McFilteredElementCollector(useactive: false, uselinks: true, bic, outline, pars).GetElements();
+		return new McFilteredElementCollector(UseActiveModel: false, UseLinks: true, bic, outline, pars).GetElements();
 	}
 
 	public static Element GetLastElementBy(this Document doc, BuiltInCategory bic)

@@ -180,7 +180,7 @@ namespace Quavevia.Revit.DB
             var lstout = new List<McElement>();
             if ((lst_mcelem != "") & (lst_mcelem != string.Empty))
             {
-                string[] arr = McString.Split(lst_mcelem, separator);
+                string[] arr = McString.Split(lst_mcelem, separator).ToArray();
                 foreach (string str in arr)
                 {
                     McElement el = str.ToMc();
@@ -291,7 +291,7 @@ namespace Quavevia.Revit.DB
                 }
                 else
                 {
-                    return floor.BaseAreaApprox();
+                    return BaseAreaApprox(floor);
                 }
 
             }
@@ -702,7 +702,7 @@ namespace Quavevia.Revit.DB
         /// <summary>
         /// Возвращает массив Curve, не видимых на виде
         /// </summary>
-        internal static List<Autodesk.Revit.DB.Curve> GetCurvesNonVisible(Autodesk.Revit.DB.Element e, Autodesk.Revit.DB.RevitLinkInstance rlink, Autodesk.Revit.DB.View view, out List<Autodesk.Revit.DB.Curve> curvesVisible)
+        internal static List<Autodesk.Revit.DB.Curve> GetCurvesNonVisible(this Autodesk.Revit.DB.Element e, Autodesk.Revit.DB.RevitLinkInstance rlink, Autodesk.Revit.DB.View view, out List<Autodesk.Revit.DB.Curve> curvesVisible)
         {
             var curvesIncludeNonVisible = GetCurvesIncludeNonVisible(e, rlink, view);
             curvesVisible = GetCurvesIncludeEdges(e, rlink, view).ToList();
@@ -980,6 +980,35 @@ namespace Quavevia.Revit.DB
         public static Autodesk.Revit.DB.Curve BaseCurve(this Autodesk.Revit.DB.Element elem)
         {
             return elem.BaseCurve(null);
+        }
+        /// <summary>
+        /// The element's base line in model coordinates: the opening line of a window, door or cut, else its
+        /// location curve, grid line or model line, moved by the link's transform.
+        /// </summary>
+        public static Autodesk.Revit.DB.Curve BaseCurve(this Autodesk.Revit.DB.Element elem, Autodesk.Revit.DB.RevitLinkInstance rlink)
+        {
+            if (elem.OfClass_WindowDoor() | elem.OfClass_FamilyInstanceHostWall() | elem.IsCuttingHost())
+            {
+                var opening = BaseCurveOpening(elem, rlink);
+                if (opening != null) return opening;
+            }
+            Autodesk.Revit.DB.Curve curve = null;
+            if (elem.Location is Autodesk.Revit.DB.LocationCurve lc) curve = lc.Curve;
+            else if (elem is Autodesk.Revit.DB.Grid grid) curve = grid.Curve;
+            else if (elem is Autodesk.Revit.DB.CurveElement ce) curve = ce.GeometryCurve;
+            if (curve == null || rlink == null) return curve;
+            return curve.CreateTransformed(rlink.GetTotalTransform());
+        }
+        public static IEnumerable<Autodesk.Revit.DB.Element> GetFamilySymbols(this Autodesk.Revit.DB.Family family)
+        {
+            return family.GetFamilySymbolIds().Select(x => family.Document.GetElement(x));
+        }
+        /// <summary>
+        /// The element that carries the group's origin point (its location).
+        /// </summary>
+        public static Autodesk.Revit.DB.Element GroupBase(this Autodesk.Revit.DB.Group group)
+        {
+            return group;
         }
         public static Autodesk.Revit.DB.Curve BaseCurve(this McElement mcelem)
         {

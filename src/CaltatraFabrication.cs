@@ -41,7 +41,7 @@ namespace Quavevia.Revit.DB
         }
 
 
-        internal static  Solid GetSolid(FabricationPart fpart, RevitLinkInstance rlink)
+        internal static  Solid GetSolid(this FabricationPart fpart, RevitLinkInstance rlink)
         {
             var connectors = fpart.GetConnectors();
             Solid s = null;

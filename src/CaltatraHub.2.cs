@@ -537,7 +537,7 @@ namespace Quavevia.Revit.DB
                 ds.get_Parameter(list.First(x => x.Name == "OffsetLoop")._Guid).Set(0.0);
                 NLogU.Set("SHUB07");
             }
-            else if (type == McHubType.Linear)
+            else if (type == McHubType.Curve)
             {
                 NLogU.Set("SHUB08");
                 ds.get_Parameter(list.First(x => x.Name == "OffsetStart")._Guid).Set(0.0);

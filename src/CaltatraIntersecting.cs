@@ -22,6 +22,6 @@ public static class CaltatraIntersecting
 
     public static bool IsIntersecting(this Face face, Line line) => face.Intersect(line) == SetComparisonResult.Overlap;
 
-    public static bool IsIntersecting(this Solid solid, Line line) =>
-        solid != null && solid.IntersectWithCurve(line, new SolidCurveIntersectionOptions()).SegmentCount > 0;
+    public static bool IsIntersecting(this Solid solid, Curve curve) =>
+        solid != null && solid.IntersectWithCurve(curve, new SolidCurveIntersectionOptions()).SegmentCount > 0;
 }

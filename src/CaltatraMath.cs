@@ -18,6 +18,7 @@ public static class CaltatraMath
     const string ListSeparator = "•";
 
     public static double DegreesToRadians(double degrees) => degrees * Math.PI / 180;
+    public static int Sign(this double value) => Math.Sign(value);
 
     public static bool IsEquals(this double a, double b) => IsEquals(a, b, Tolerance);
     public static bool IsEquals(this double a, double b, double tolerance) => Math.Abs(a - b) <= tolerance;

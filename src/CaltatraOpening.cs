@@ -58,6 +58,14 @@ namespace Quavevia.Revit.DB
             return list.Where(x => x.IsPrimary());
         }          
 
+        public static IEnumerable<McElement> GetSpatialElements(this FamilyInstance opening)
+        {
+            return opening.GetSpatialElements(null);
+        }
+        public static IEnumerable<McElement> GetSpatialElements(this Autodesk.Revit.DB.Opening opening)
+        {
+            return GetSpatialElementsOP(opening, null);
+        }
         static List<McElement> GetSpatialElementsFI(FamilyInstance elem_this, RevitLinkInstance rlink)
         {
             double zO = elem_this.BBMax().Z;

@@ -7,6 +7,23 @@ namespace Quavevia.Revit.DB {
 	//▒ <summary>パラメータ静的クラス</summary>
 	public static class CaltatraParameter
 	{
+		/// <summary>
+		/// The value of the element's parameter of that name (instance, else type) as it is stored:
+		/// text, integer, number or element id; null when there is no such parameter.
+		/// </summary>
+		public static object GetParameterValue(this McElement mcelem, string name)
+		{
+			var par = mcelem.Element.LookupParameterTypeOrInst(name);
+			if (par == null) return null;
+			switch (par.StorageType)
+			{
+				case StorageType.String: return par.AsString();
+				case StorageType.Integer: return par.AsInteger();
+				case StorageType.Double: return par.AsDouble();
+				case StorageType.ElementId: return par.AsElementId();
+			}
+			return null;
+		}
 		/// <summary>キー領域パラメータであるか</summary>
 		/// <returns></returns>
 		public static bool IsKeySchedule(this Parameter par)
@@ -592,7 +609,7 @@ namespace Quavevia.Revit.DB {
 			return 0.0;
 		}
 
-		internal static ForgeTypeId ConvertParameterTypeToUnitType(ForgeTypeId parameterType)
+		internal static ForgeTypeId ConvertParameterTypeToUnitType(this ForgeTypeId parameterType)
 		{
 			// https://www.revitapidocs.com/2022/9f8de201-9a20-c962-9b2f-5b7c74ac8f3b.htm
 			return parameterType;

@@ -53,7 +53,7 @@ namespace Quavevia.Revit.DB
 
             if (param != null && !param.IsReadOnly)
             {
-                if (type == XYZType.X)
+                if (type == XYZType.StartPoint)
                 {
                     var direct = rebar_line.BaseCurve().ToLine().Direction;
                     ElementTransformUtils.MoveElement(McDocument.ActiveDocument, rebar_line.Id, direct.Negate() * length);
@@ -80,7 +80,7 @@ namespace Quavevia.Revit.DB
             return 0.0;
         }
 
-        internal static IList<Curve> CenterlineCurves(RebarInSystem rebar, RevitLinkInstance rlink)
+        internal static IList<Curve> CenterlineCurves(this RebarInSystem rebar, RevitLinkInstance rlink)
         {
             var originCurves = rebar.GetCenterlineCurves(true, true, true).ToList();
             if (rlink != null)
@@ -96,7 +96,7 @@ namespace Quavevia.Revit.DB
             return CenterlineCurves(rebar, null);
         }
 
-        internal static IList<Curve> CenterlineCurves(Rebar rebar, RevitLinkInstance rlink)
+        internal static IList<Curve> CenterlineCurves(this Rebar rebar, RevitLinkInstance rlink)
         {
             var originCurves = rebar.GetCenterlineCurves(true, true, true, MultiplanarOption.IncludeOnlyPlanarCurves, 0).ToList();
             if (rlink != null)

@@ -31,4 +31,9 @@ public static class CaltatraReference
     public static string UniqueId(this Reference reference) => reference.ConvertToStableRepresentation(McDocument.ActiveDocument);
 
     public static XYZ Point(this ReferencePoint point) => point.Position;
+
+    /// <summary>
+    /// The element whose edge the point is placed on.
+    /// </summary>
+    public static McElement GetHost(this ReferencePoint point) => (point.GetPointElementReference() as PointOnEdge)?.GetEdgeReference()?.ToMc();
 }

@@ -141,6 +141,34 @@ namespace Quavevia.Revit.DB
             return "";
         }
 
+        public static string GetText(string tab_title, string panel_title, int button_title, int sub_title)
+        {
+            try
+            {
+                return get_ButtonText(GetSubItem(tab_title, panel_title, button_title, sub_title).Text);
+            }
+            catch { }
+            return "";
+        }
+
+        public static List<ImageSource> GetImage(string tab_title, string panel_title, int button_title, int sub_title)
+        {
+            try
+            {
+                var item = GetSubItem(tab_title, panel_title, button_title, sub_title);
+                return new List<ImageSource>() { item.LargeImage, item.Image };
+            }
+            catch { }
+            return null;
+        }
+
+        // The sub-item of a split or pull-down button.
+        private static RibbonItem GetSubItem(string tab_title, string panel_title, int button_title, int sub_title)
+        {
+            var panel = ComponentManager.Ribbon.Tabs.First(x => x.Id.Equals(TabGetName(tab_title))).Panels.First(y => y.Source.Id.Equals(panel_title));
+            return ((RibbonListButton)panel.GetRibbonItems()[button_title]).Items[sub_title];
+        }
+
         public static List<RibbonPanel> GetPanels(string tab_title)
         {
             var ribbon = ComponentManager.Ribbon;

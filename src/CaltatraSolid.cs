@@ -543,7 +543,7 @@ namespace Quavevia.Revit.DB
 
         public static Solid ScaleBy(this Solid solid, ScaleType scaletype, double scale)
         {
-            if (scaletype == ScaleType.Redius)
+            if (scaletype == ScaleType.Centroid)
             {
                 return Scale(solid, scale);
             }

@@ -715,7 +715,7 @@ namespace Quavevia.Revit.DB
                 transaction.Commit();
             }
         }
-        internal static List<Element> ScheduleKeyElements(ViewSchedule schedule)
+        internal static List<Element> ScheduleKeyElements(this ViewSchedule schedule)
         {
             List<Element> result = new List<Element>();
             if (schedule == null)

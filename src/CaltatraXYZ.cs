@@ -57,7 +57,7 @@ namespace Quavevia.Revit.DB
 	        return pts[1].Z - pts[0].Z;
 	    }
 
-	    internal static List<XYZ> ToPnts(List<XYZ> pts)
+	    internal static List<XYZ> ToPnts(this List<XYZ> pts)
 	    {
 	        return new List<XYZ>()
 	        {

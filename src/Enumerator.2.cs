@@ -24,6 +24,7 @@ namespace Quavevia.Revit.DB
         Annotate = 7,
         Architecture_Structure = 1,
         Analyze = 9,
+        Undefined = -1,
     }
     public enum McFileExt
     {

@@ -31,6 +31,14 @@ namespace Quavevia.Revit.DB
         public Bitmap Bitmap32 {get{ return this.b32; } } 
         public Bitmap Bitmap16B {get{ return this.b16b; } } 
         public Bitmap Bitmap32B {get{ return this.b32b; } } 
+        public Bitmap Bitmap {get{ return this.b32; } }
+        /// <summary>
+        /// The 16 pixel image as an item of its own, squared to 16 by 16.
+        /// </summary>
+        public McBitmapItem GetSmallSquareMcBitmap()
+        {
+            return new McBitmapItem(new Bitmap(this.b16, 16, 16));
+        }
         #endregion
         #region Combine
         #region McBitmapItem(Bitmap bitmap32, Bitmap bitmap16, Bitmap bitmap32b, Bitmap bitmap16b)

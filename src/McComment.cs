@@ -309,4 +309,12 @@ namespace Quavevia.Revit.DB
         }
         #endregion
     }
+
+    /// <summary>
+    /// States of a comment; a new comment is active.
+    /// </summary>
+    public enum McStatusEnum
+    {
+        Actived,
+    }
 }

@@ -141,6 +141,7 @@ namespace Quavevia.Revit.DB {
       return collector.Cast<ElementType>();
     }
     public static IEnumerable<ElementType> GetElementTypesBy(Document doc, BuiltInCategory bic) => GetElementTypesBy(doc, null, bic);
+    public static IEnumerable<ElementType> GetElementTypesBy(Document doc, Type class_element) => GetElementTypesBy(doc, class_element, null);
 
     public static class Standard {
       public static class Braravik {

@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using Excel = Microsoft.Office.Interop.Excel;
+using Quavevia.Revit.UI.Forms;
 
 namespace Quavevia.Revit.DB
 {

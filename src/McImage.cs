@@ -154,7 +154,7 @@ namespace Quavevia.Revit.DB
         }
         #endregion
         #region ConvertBitmapToBitmapSource(System.Drawing.Bitmap bmp)
-        public static System.Windows.Media.Imaging.BitmapSource ConvertBitmapToBitmapSource(System.Drawing.Bitmap bmp)
+        public static System.Windows.Media.Imaging.BitmapSource ConvertBitmapToBitmapSource(this System.Drawing.Bitmap bmp)
         {
             //https://stackoverflow.com/questions/22499407/how-to-display-a-bitmap-in-a-wpf-image
             return (System.Windows.Media.Imaging.BitmapSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));

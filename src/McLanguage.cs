@@ -287,7 +287,7 @@ namespace Quavevia.Revit.DB
             if (resl == "App.Ваше_следующее_решение") { return Get(ResLApp.Ваше_следующее_решение); }
             if (resl == "App.Все_продукты_you_Company") { return Get(ResLApp.Все_продукты_you_Company); }
             if (resl == "App.Все_продукты_Quavevia") { return Get(ResLApp.Все_продукты_Quavevia); }
-            if (resl == "App.Все_продукты_Daltatia") { return Get(ResLApp.Все_продукты_Daltatia); }
+            if (resl == "App.Все_продукты_Daltatia") { return Get(ResLApp.Все_продукты_Revitools); }
             if (resl == "App.вопросы_и_ответы") { return Get(ResLApp.вопросы_и_ответы); }
             if (resl == "App.Ознакомьтесь_с_вопросами_и_ответами") { return Get(ResLApp.Ознакомьтесь_с_вопросами_и_ответами); }
             if (resl == "Buttons.Help") {  return Get(ResLApp.Справка); }
@@ -299,7 +299,7 @@ namespace Quavevia.Revit.DB
             if (resl == "App.Добро_пожаловать_в_службу_поддержки_Company0") { return Get(ResLApp.Добро_пожаловать_в_службу_поддержки_Company0); }
             if (resl == "App.Company1_XX0_documentation") { return Get(ResLApp.Company1_XX0_documentation); }
             if (resl == "App.Quavevia_XX_documentation") { return Get(ResLApp.Quavevia_XX_documentation); }
-            if (resl == "App.Daltatia_XX_documentation") { return Get(ResLApp.Daltatia_XX_documentation); }
+            if (resl == "App.Daltatia_XX_documentation") { return Get(ResLApp.Revitools_XX_documentation); }
             if (resl == "App.Company_Plugins_Add_ons_and_Extensions") { return Get(ResLApp.Company_Plugins_Add_ons_and_Extensions); }
             if (resl == "App.contact_your_Company") { return Get(ResLApp.contact_your_Company); }
             if (resl == "App.Submit_License_File") { return Get(ResLApp.Submit_License_File); }

@@ -123,7 +123,7 @@ this.CurveLoop = stampV.CreateCurveLoop(this.Width);
 else
 this.CurveLoop = stampV.CreateCurveLoop(this.Width * -1);
 // Triangles are recomputed from the new loop so the two stay consistent.
-this.Triangles = this.CurveLoop.Triangulate();
+this.Triangles = this.CurveLoop.Triangulate().ToList();
         }
     }
 }

@@ -226,6 +226,10 @@ namespace Quavevia.Revit.DB
         /// The instance flag is stored and also passed to GetGuid, so a type parameter (false) gets
         /// its GUID from GetGuid(name, partype, false) rather than with true.
         /// </summary>
+        public McParameter(String name, BuiltInCategory bic, ParameterType partype, Boolean _isInstance, BuiltInParameterGroup group, Boolean userModifiable)
+            : this(name, bic, partype, _isInstance, group, userModifiable, "")
+        {
+        }
         public McParameter(String name, BuiltInCategory bic, ParameterType partype, Boolean _isInstance, BuiltInParameterGroup group, Boolean userModifiable, String toolTip)
         {
             VariesAcrossGroups = true;

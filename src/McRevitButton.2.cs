@@ -160,8 +160,8 @@ namespace Quavevia.Revit.DB
                 BuiltInCategoryString = _Bic;
 
                 // The same icon is converted at sizes 32 and 16 for the large and small images.
-                LargeImage = Quavevia.UIAPI.McImage.NewBitmapImage(_icon, 32);
-                Image = Quavevia.UIAPI.McImage.NewBitmapImage(_icon, 16);
+                LargeImage = McImage.NewBitmapImage(_icon, 32);
+                Image = McImage.NewBitmapImage(_icon, 16);
             }
             catch
             {

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Color = System.Drawing.Color;
 
 namespace Quavevia.Revit.DB
 {

@@ -473,7 +473,7 @@ namespace Quavevia.Revit.DB
         /// 도큐멘트 전처리기2 - BoundingBox OnlyUse
         /// </summary>
         internal static void CollectBoundingBox1(ref List<FilteredElementCollectorUtil> collects, Autodesk.Revit.DB.Outline outline,
-                double tolerance)
+                double tolerance = 0)
         {
             XYZ minPoint = outline.MinimumPoint;
             XYZ maxPoint = outline.MaximumPoint;
@@ -509,7 +509,7 @@ namespace Quavevia.Revit.DB
             }
         }
 
-        public static List<FilteredElementCollectorUtil> OfBoundingBox(this List<FilteredElementCollectorUtil> collects, Outline outline, double tolerance)
+        public static List<FilteredElementCollectorUtil> OfBoundingBox(this List<FilteredElementCollectorUtil> collects, Outline outline, double tolerance = 0)
         {
             XYZ minPoint = outline.MinimumPoint;
             XYZ maxPoint = outline.MaximumPoint;

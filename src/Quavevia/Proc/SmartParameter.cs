@@ -28,7 +28,7 @@ namespace Quavevia.Proc
         public SmartParameter(McElement element, string value) : this(element, value, "") { }
         public SmartParameter(McElement element, Parameter parameter)
             : this(element, parameter.StorageType == StorageType.String ? parameter.AsString() : parameter.AsValueString(), parameter.Definition.Name) { }
-        SmartParameter(McElement element, string value, string parameterName)
+        internal SmartParameter(McElement element, string value, string parameterName)
         {
             Element = element;
             Value = value ?? "";
