@@ -2284,7 +2284,7 @@ namespace Quavevia.Revit.DB
             else if (elem_this is Autodesk.Revit.DB.Dimension)
             {
                 var lst = new List<McElement>();
-                foreach (var f in (elem_this as Autodesk.Revit.DB.Dimension).References)
+                foreach (Reference f in (elem_this as Autodesk.Revit.DB.Dimension).References)
                 {
                     lst.Add(f.ToMc());
                 }
