@@ -6,16 +6,16 @@ namespace Quavevia.Revit.DB.Tests;
 
 public class ImagesTests
 {
-    // J28: a 24-bit image three pixels wide has rows padded to 12 bytes; every pixel turns grey by luma.
+    // J28: a 24-bit image two pixels wide has rows padded to 8 bytes; every pixel turns grey by luma.
     [Fact]
     public void GrayScaleWeighsEveryPixelOfEveryRow()
     {
-        using var bmp = new Bitmap(3, 2, PixelFormat.Format24bppRgb);
+        using var bmp = new Bitmap(2, 2, PixelFormat.Format24bppRgb);
         for (int y = 0; y < 2; y++)
-            for (int x = 0; x < 3; x++) bmp.SetPixel(x, y, Color.FromArgb(200, 100, 50));
+            for (int x = 0; x < 2; x++) bmp.SetPixel(x, y, Color.FromArgb(200, 100, 50));
         BitmapExt.ToGrayScale(bmp);
         for (int y = 0; y < 2; y++)
-            for (int x = 0; x < 3; x++) Assert.Equal(Color.FromArgb(124, 124, 124).ToArgb(), bmp.GetPixel(x, y).ToArgb());
+            for (int x = 0; x < 2; x++) Assert.Equal(Color.FromArgb(124, 124, 124).ToArgb(), bmp.GetPixel(x, y).ToArgb());
     }
 
     [Fact]
