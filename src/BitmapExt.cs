@@ -31,9 +31,10 @@ namespace Quavevia.Revit.DB
             if (ps == 32 || ps == 24)
             {
                 int step = ps / 8;
-                Parallel.For(0, rbv.Length / step, (p) =>
+                // Rows are walked by the stride, so the padding at the end of a row is never read as a pixel.
+                Parallel.For(0, bd.Height * bd.Width, (p) =>
                 {
-                    int i = p * step;
+                    int i = (p / bd.Width) * bd.Stride + (p % bd.Width) * step;
                     // Bytes run blue, green, red, weighted 0.299 R + 0.587 G + 0.114 B. Example: R
                     // 200, G 100, B 50 gives 59.8 + 58.7 + 5.7 = 124.2, cast down to 124. Alpha in
                     // 32 bit data is left as it is.
