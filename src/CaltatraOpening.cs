@@ -3,11 +3,6 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Quavevia.Proc;
-using Quavevia.Proc.Manipulate;
-using Quavevia.Proc.Math;
-using Quavevia.Proc.Revit;
-using Quavevia.Proc.Revit.Args;
-using Quavevia.Proc.Revit.Math;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -63,6 +58,14 @@ namespace Quavevia.Revit.DB
             return list.Where(x => x.IsPrimary());
         }          
 
+        public static IEnumerable<McElement> GetSpatialElements(this FamilyInstance opening)
+        {
+            return opening.GetSpatialElements(null);
+        }
+        public static IEnumerable<McElement> GetSpatialElements(this Autodesk.Revit.DB.Opening opening)
+        {
+            return GetSpatialElementsOP(opening, null);
+        }
         static List<McElement> GetSpatialElementsFI(FamilyInstance elem_this, RevitLinkInstance rlink)
         {
             double zO = elem_this.BBMax().Z;

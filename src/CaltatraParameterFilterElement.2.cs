@@ -1,12 +1,11 @@
 using Autodesk.Revit.DB;
-using Quavevia.Revit.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Quavevia.Revit.DB
 {
-    public static class CaltatraParameterFilterElement
+    public static partial class CaltatraParameterFilterElement
     {
         public static IEnumerable<McElement> GetElements(this ParameterFilterElement filter, RevitLinkInstance rlink)
         {

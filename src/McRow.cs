@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Quavevia.Revit.Proc;
+using Color = System.Drawing.Color;
 
 namespace Quavevia.Revit.DB
 {
