@@ -18,11 +18,6 @@ public static partial class ComponentManager
 public partial class RibbonControl
 {
     public ObservableCollection<RibbonTab> Tabs { get; } = new ObservableCollection<RibbonTab>();
-    public RibbonTab FindTab(string id)
-    {
-        foreach (var t in Tabs) if (t.Id == id) return t;
-        return null;
-    }
 }
 
 public partial class RibbonTab
@@ -30,15 +25,12 @@ public partial class RibbonTab
     public string Id { get; set; }
     public string Title { get; set; }
     public string Name { get; set; }
-    public bool IsVisible { get; set; } = true;
     public ObservableCollection<RibbonPanel> Panels { get; } = new ObservableCollection<RibbonPanel>();
 }
 
 public partial class RibbonPanel
 {
     public RibbonPanelSource Source { get; set; }
-    public bool IsVisible { get; set; } = true;
-    public bool IsEnabled { get; set; } = true;
 }
 
 public partial class RibbonPanelSource

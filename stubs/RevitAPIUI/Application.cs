@@ -29,7 +29,6 @@ public partial class ExternalCommandData
     public ExternalCommandData(UIApplication application) { Application = application; }
     public UIApplication Application { get; set; }
     public View View => Application.ActiveUIDocument?.ActiveView;
-    public IDictionary<string, string> JournalData { get; set; } = new Dictionary<string, string>();
 }
 
 public partial class UIApplication

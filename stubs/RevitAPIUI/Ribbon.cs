@@ -59,8 +59,6 @@ public partial class RibbonPanel
     }
 }
 
-public enum RibbonItemType { PushButton = 0, PulldownButton = 1, SplitButton = 2, ToggleButton = 3, RadioButtonGroup = 4, ComboBoxMember = 5, ComboBox = 6, TextBox = 7 }
-
 public enum ContextualHelpType { None = 0, Url = 1, ContextId = 2, ChmFile = 3 }
 
 public partial class ContextualHelp
@@ -114,7 +112,6 @@ public partial class RibbonItem
     ContextualHelp help;
     internal Adw.RibbonItem Item { get; set; }
     public string Name { get; internal set; }
-    public RibbonItemType ItemType { get; internal set; }
     public string ItemText { get => Item.Text; set => Item.Text = value; }
     public string ToolTip { get => Item.ToolTip as string; set => Item.ToolTip = value; }
     public string LongDescription { get => Item.Description; set => Item.Description = value; }
@@ -127,9 +124,9 @@ public partial class RibbonItem
     {
         RibbonItem item = data switch
         {
-            PushButtonData p => new PushButton { AssemblyName = p.AssemblyName, ClassName = p.ClassName, AvailabilityClassName = p.AvailabilityClassName, ItemType = RibbonItemType.PushButton },
-            SplitButtonData => new SplitButton { ItemType = RibbonItemType.SplitButton },
-            PulldownButtonData => new PulldownButton { ItemType = RibbonItemType.PulldownButton },
+            PushButtonData p => new PushButton { AssemblyName = p.AssemblyName, ClassName = p.ClassName, AvailabilityClassName = p.AvailabilityClassName },
+            SplitButtonData => new SplitButton(),
+            PulldownButtonData => new PulldownButton(),
             _ => throw new ArgumentException("This kind of ribbon item is not supported by the stand-in."),
         };
         item.Item = item is SplitButton ? new Adw.RibbonSplitButton() : item is PulldownButton ? new Adw.RibbonListButton() : new Adw.RibbonButton();

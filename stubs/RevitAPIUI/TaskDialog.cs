@@ -30,11 +30,9 @@ namespace Autodesk.Revit.UI
         public string MainContent { get; set; } = "";
         public string ExpandedContent { get; set; } = "";
         public string FooterText { get; set; } = "";
-        public string VerificationText { get; set; } = "";
         public TaskDialogIcon MainIcon { get; set; }
         public TaskDialogCommonButtons CommonButtons { get; set; }
         public TaskDialogResult DefaultButton { get; set; }
-        public bool AllowCancellation { get; set; } = true;
 
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => AddCommandLink(id, mainContent, "");
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent, string supportingContent)

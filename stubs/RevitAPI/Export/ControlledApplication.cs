@@ -13,8 +13,6 @@ namespace Autodesk.Revit.ApplicationServices
         internal ControlledApplication(Application application) { Application = application; }
         internal Application Application { get; }
         public LanguageType Language => Application.Language;
-        public string VersionNumber => Application.VersionNumber;
-        public string VersionName => Application.VersionName;
         public event EventHandler<DocumentOpenedEventArgs> DocumentOpened { add => Application.DocumentOpened += value; remove => Application.DocumentOpened -= value; }
         public event EventHandler<DocumentClosingEventArgs> DocumentClosing { add => Application.DocumentClosing += value; remove => Application.DocumentClosing -= value; }
     }

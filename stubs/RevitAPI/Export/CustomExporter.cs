@@ -55,7 +55,7 @@ public partial interface IExportContext2D : IExportContextBase
 }
 
 public partial class RenderNode { }
-public partial class ViewNode : RenderNode { internal ViewNode(ElementId viewId) { ViewId = viewId; } public ElementId ViewId { get; } }
+public partial class ViewNode : RenderNode { }
 public partial class FaceNode : RenderNode { }
 public partial class RPCNode : RenderNode { }
 public partial class LightNode : RenderNode { }
@@ -116,7 +116,6 @@ public partial class CustomExporter : IDisposable
     public bool Export2DIncludingAnnotationObjects { get; set; }
     public bool Export2DGeometricObjectsIncludingPatternLines { get; set; }
     public bool ShouldStopOnError { get; set; } = true;
-    public bool IsValidObject => true;
     public void Dispose() { }
 
     public void Export(View view)
@@ -124,7 +123,7 @@ public partial class CustomExporter : IDisposable
         if (view == null || view.Document != doc) throw new ArgumentException("The view does not belong to the exporter's document.");
         this.view = view;
         if (!context.Start()) return;
-        if (context.OnViewBegin(new ViewNode(view.Id)) == RenderNodeAction.Proceed)
+        if (context.OnViewBegin(new ViewNode()) == RenderNodeAction.Proceed)
         {
             foreach (var e in view.ElementsInView())
             {
