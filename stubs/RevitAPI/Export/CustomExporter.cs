@@ -1,13 +1,13 @@
 // Stand-in for the Revit 2022 host API: CustomExporter, the export context interfaces and the nodes they receive.
 // Written for this project; not the host's code.
 // Plain stand-in for the host's view export: Export(view) calls Start, OnViewBegin, then for each element the view
-// shows (View.ElementsInView: not hidden, owned by no other view; with geometry) OnElementBegin(id) ... OnElementEnd(id) for a 3D
-// context, or OnElementBegin2D(node) ... OnElementEnd2D(node) for a 2D context (any view but a 3D one). Inside a 2D
-// element that proceeds (and IncludeGeometricObjects), the element's geometry goes out in model coordinates: curves as
-// OnCurve then OnLineSegment (lines) or OnPolylineSegments (tessellated curves), solids' edges as OnFaceEdge2D then
-// segments, geometry instances between OnInstanceBegin/OnInstanceEnd. A 3D context gets no faces or meshes. Links
-// shown in the view go between OnLinkBegin/OnLinkEnd with the link's transform and the linked document's model
-// elements. Then OnViewEnd and Finish. No hidden-line removal, no pattern lines, no text.
+// shows (View.ElementsInView: not hidden, owned by no other view) that has geometry: OnElementBegin(id) ...
+// OnElementEnd(id) for a 3D context, or OnElementBegin2D(node) ... OnElementEnd2D(node) for a 2D context (any view but
+// a 3D one). Inside a 2D element that proceeds (and IncludeGeometricObjects), its geometry goes out in model
+// coordinates: curves as OnCurve then OnLineSegment (lines) or OnPolylineSegments (tessellated curves), solids' edges
+// as OnFaceEdge2D then segments, geometry instances between OnInstanceBegin/OnInstanceEnd. A 3D context gets no faces
+// or meshes. Links shown in the view go between OnLinkBegin/OnLinkEnd, with the link's transform and the linked
+// document's model elements. Then OnViewEnd and Finish. No hidden-line removal, pattern lines or text.
 using System;
 using System.Collections.Generic;
 using System.Linq;
