@@ -112,7 +112,7 @@ public partial class RevitLinkType : ElementType
     internal Document LinkDocument { get; set; }
     public static LinkLoadResult Create(Document doc, ModelPath path, RevitLinkOptions options)
     {
-        var linked = doc.Application.Documents.FirstOrDefault(d => string.Equals(Path.GetFullPath(d.PathName), Path.GetFullPath(path.Path), StringComparison.OrdinalIgnoreCase))
+        var linked = doc.Application.Documents.FirstOrDefault(d => d.PathName != "" && string.Equals(d.PathName, Path.GetFullPath(path.Path), StringComparison.OrdinalIgnoreCase))
             ?? throw new ArgumentException("The file to link is not open in the application: " + path.Path);
         linked.IsLinked = true;
         var type = doc.AddElement(new RevitLinkType { LinkDocument = linked }, BuiltInCategory.OST_RvtLinks);

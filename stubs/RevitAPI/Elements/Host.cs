@@ -1,5 +1,5 @@
 // Stand-in for the Revit 2022 host API: painting faces, worksets of a document that is not shared,
-// wall cut-outs of inserts, structural type-tests, and the host's engines that are not rebuilt here
+// wall cut-outs of inserts, image types, structural type-tests, and the host's engines that are not rebuilt here
 // (SAT import and type previews). Written for this project; not the host's code.
 // Plain stand-in: ShapeImporter reads no SAT file (it returns no geometry) and GetPreviewImage renders no
 // preview (null), as a type without a preview.
@@ -40,6 +40,8 @@ namespace Autodesk.Revit.DB
     {
         public Bitmap GetPreviewImage(Size size) => null;
     }
+
+    public partial class ImageType : ElementType { }
 
     public enum ShapeImporterSourceFormat { Auto = 0, SAT = 1, DGN = 2, DXF = 3, DWG = 4 }
 
