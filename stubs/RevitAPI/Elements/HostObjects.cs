@@ -171,7 +171,7 @@ public partial class Wall : HostObject
         w.AddParameter(BuiltInParameter.WALL_IS_STACK_EMBEDDED, StorageType.ElementId, null, true);
         w.AddParameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM, StorageType.Double, 0.0, true);
         w.AddParameter(BuiltInParameter.CURVE_ELEM_LENGTH, StorageType.Double, curve.Length, true);
-        if (w.WallType.Kind == WallKind.Curtain) w.CurtainGrid = new CurtainGrid();
+        if (w.WallType.Kind == WallKind.Curtain) { w.CurtainGrid = new CurtainGrid { wall = w }; w.CurtainGrid.Layout(); }
         w.RefreshComputed();
         return w;
     }
@@ -395,13 +395,45 @@ public partial class Opening : Element
     internal override bool DependsOn(Element host) => host == Host;
 }
 
+// A curtain wall's grid: U lines at heights above the wall's base, V lines at distances along its (straight) line;
+// one panel fills each cell and is rebuilt when a line is added.
 public partial class CurtainGrid
 {
-    internal readonly List<ElementId> panels = new List<ElementId>(), mullions = new List<ElementId>();
+    internal Wall wall;
+    List<double> us = new List<double>(), vs = new List<double>();
+    internal List<ElementId> panels = new List<ElementId>(), mullions = new List<ElementId>();
+    public CurtainGridLine AddGridLine(bool isUGridLine, XYZ position, bool oneSegmentOnly)
+    {
+        var c = wall.BaseLine;
+        double t = isUGridLine ? position.Z - wall.BaseZ : (position - c.GetEndPoint(0)).DotProduct((c.GetEndPoint(1) - c.GetEndPoint(0)).Normalize());
+        if (t <= 1e-6 || t >= (isUGridLine ? wall.Height : c.Length) - 1e-6) throw new ArgumentException("The position is not inside the curtain grid.");
+        var doc = wall.Document;
+        var old = (us, vs);
+        doc.Undo(() => (us, vs) = old);
+        (us, vs) = isUGridLine ? (us.Append(t).OrderBy(x => x).ToList(), vs) : (us, vs.Append(t).OrderBy(x => x).ToList());
+        var line = doc.AddElement(new CurtainGridLine { IsUGridLine = isUGridLine, grid = this }, BuiltInCategory.OST_CurtainGrids);
+        Layout();
+        return line;
+    }
+    internal void Layout()
+    {
+        var doc = wall.Document;
+        doc.Delete(panels);
+        var old = panels;
+        doc.Undo(() => panels = old);
+        int n = (us.Count + 1) * (vs.Count + 1);
+        panels = Enumerable.Range(0, n).Select(i => { var p = doc.AddElement(new Panel { Host = wall }, BuiltInCategory.OST_CurtainWallPanels); p.Name = "System Panel"; p.LevelId = wall.LevelId; return p.Id; }).ToList();
+    }
     public ICollection<ElementId> GetPanelIds() => panels.ToList();
     public ICollection<ElementId> GetUnlockedPanelIds() => new List<ElementId>();
     public ICollection<ElementId> GetMullionIds() => mullions.ToList();
     public ICollection<ElementId> GetUnlockedMullionIds() => new List<ElementId>();
+}
+public partial class CurtainGridLine : Element
+{
+    internal CurtainGrid grid;
+    public bool IsUGridLine { get; internal set; }
+    internal override bool DependsOn(Element host) => host == grid.wall;
 }
 public partial class CurtainGridSet : IEnumerable<CurtainGrid>
 {
