@@ -50,4 +50,177 @@ public class BuildingTests
         Assert.True(b.IsInside(new List<XYZ> { new XYZ(5, 5, 1), new XYZ(5, 15, 1) }));
         Assert.False(a.IsInside(new XYZ(5, 15, 1)));
     }
+
+    // J24 rules: a curtain wall's panels follow its grid and it has no mullions until some are added; wall kinds,
+    // length and arc centre.
+    [Fact]
+    public void CurtainWallPanelsAndWallShapes()
+    {
+        var doc = Host.NewDocument();
+        var (wall, arc, basic) = Host.Run(doc, () =>
+        {
+            var level = Level.Create(doc, 0);
+            var w = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(12, 0, 0)), doc.GetDefaultElementTypeId(ElementTypeGroup.CurtainSystemType), level.Id, 10, 0, false, false);
+            w.CurtainGrid.AddGridLine(false, new XYZ(4, 0, 0), false);
+            w.CurtainGrid.AddGridLine(false, new XYZ(8, 0, 0), false);
+            w.CurtainGrid.AddGridLine(true, new XYZ(0, 0, 5), false);
+            var a = Wall.Create(doc, Arc.Create(new XYZ(25, 0, 0), new XYZ(15, 0, 0), new XYZ(20, 5, 0)), level.Id, false);
+            return (w, a, Wall.Create(doc, Line.CreateBound(new XYZ(0, 30, 0), new XYZ(6, 30, 0)), level.Id, false));
+        });
+        Assert.Equal(6, wall.CurtainPanels().Count(x => x is Panel));
+        Assert.Equal(6, wall.CurtainGrid.CurtainPanels(doc).Count);
+        Assert.Empty(wall.CurtainMullions());
+        Assert.Empty(basic.CurtainPanels());
+        Assert.True(wall.IsCurtain() && !wall.IsBasic() && !wall.IsStacked() && basic.IsBasic() && !basic.IsEmbedded());
+        Assert.Equal(12, wall.Length(), 9);
+        Assert.True(arc.IsArc() && !basic.IsArc());
+        Assert.True(arc.ArcCenter(null).IsAlmostEqualTo(new XYZ(20, 0, 0)));
+        Assert.True(basic.ArcCenter(null).IsAlmostEqualTo(new XYZ(3, 30, 0)));
+    }
+
+    // J24 rules: a floor's sketch gives its profile and model curves; thickness and layers come from its type,
+    // the area from the host; elements that have no compound structure give none.
+    [Fact]
+    public void FloorSketchThicknessAndLayers()
+    {
+        var doc = Host.NewDocument();
+        var (level, floor) = Host.Run(doc, () =>
+        {
+            var l = Level.Create(doc, 0);
+            return (l, Floor.Create(doc, new List<CurveLoop> { Rect(0, 0, 4, 5) }, doc.GetDefaultElementTypeId(ElementTypeGroup.FloorType), l.Id));
+        });
+        Assert.Equal(floor.SketchId, floor.GetSketch().Id);
+        var profile = floor.GetProfile();
+        Assert.Equal(4, profile.Single().Size);
+        var curves = floor.GetBaseModelCurves();
+        Assert.Equal(profile[0].Cast<Curve>().Select(c => c.Length), curves.Select(c => c.GeometryCurve.Length));
+        Assert.Equal(curves.Select(c => c.Id), floor.GetSketchModelCurves().Select(c => c.Id));
+        Assert.Equal(300 / 304.8, floor.GetThickness(), 9);
+        Assert.Equal(300 / 304.8, floor.FloorType.GetThickness(), 9);
+        Assert.Equal(20, floor.GetArea(), 9);
+        Assert.Equal(300 / 304.8, floor.GetCompoundStructureLayers().Single().Width, 9);
+        Assert.Same(floor.FloorType.GetCompoundStructure(), floor.GetCompoundStructure());
+        Assert.Empty(level.GetCompoundStructureLayers());
+        Assert.Null(level.GetCompoundStructure());
+    }
+
+    // J24 rules: the normal of a door and a wall's points on a location line lie across the wall; a rectangular
+    // wall opening's width and area.
+    [Fact]
+    public void OpeningNormalWidthAndWallOffsetPoints()
+    {
+        var doc = Host.NewDocument();
+        var (_, middle, _, _, door) = TwoRooms(doc);
+        var normal = door.GetLineNormal(null, 2);
+        Assert.True(normal.Direction.IsAlmostEqualTo(XYZ.BasisY) || normal.Direction.IsAlmostEqualTo(-XYZ.BasisY));
+        Assert.True(normal.Evaluate(0.5, true).IsAlmostEqualTo(new XYZ(5, 10, 3.5)));
+        var pts = middle.GetPointsOffset(null, WallLocationLine.FinishFaceExterior);
+        var side = middle.Orientation * 100 / 304.8;
+        Assert.True(pts[0].IsAlmostEqualTo(new XYZ(0, 10, 0) + side) && pts[1].IsAlmostEqualTo(new XYZ(10, 10, 0) + side));
+        var opening = Host.Run(doc, () => doc.Create.NewOpening(middle, new XYZ(1, 10, 1), new XYZ(3, 10, 4)));
+        Assert.Equal(2, opening.Width(), 9);
+        Assert.Equal(6, opening.Area(), 9);
+    }
+
+    // J24 rules: a part's host is the element it was made from; a revision's clouds.
+    [Fact]
+    public void PartHostAndRevisionClouds()
+    {
+        var doc = Host.NewDocument();
+        var (wall, part, rev) = Host.Run(doc, () =>
+        {
+            var level = Level.Create(doc, 0);
+            var w = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), level.Id, false);
+            PartUtils.CreateParts(doc, new List<ElementId> { w.Id });
+            var r = Revision.Create(doc);
+            var view = ViewPlan.Create(doc, new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(t => t.ViewFamily == ViewFamily.FloorPlan).Id, level.Id);
+            RevisionCloud.Create(doc, view, r.Id, new List<Curve> { Line.CreateBound(XYZ.Zero, XYZ.BasisX) });
+            RevisionCloud.Create(doc, view, Revision.Create(doc).Id, new List<Curve> { Line.CreateBound(XYZ.Zero, XYZ.BasisY) });
+            return (w, (Part)doc.GetElement(PartUtils.GetAssociatedParts(doc, w.Id, true, true).Single()), r);
+        });
+        Assert.Equal(wall.Id, part.PartHost().Element.Id);
+        Assert.Equal(rev.Id, rev.Clouds().Single().RevisionId);
+    }
+
+    // J25: a duct joined to another, with insulation; its connectors, the element across the joint, the
+    // insulation thickness; a conduit's sizes come from its standard.
+    [Fact]
+    public void DuctWithInsulation()
+    {
+        var doc = Host.NewDocument();
+        var (d1, d2, ins, conduit) = Host.Run(doc, () =>
+        {
+            var level = Level.Create(doc, 0);
+            var sys = First<MechanicalSystemType>(doc).Id;
+            var type = First<DuctType>(doc).Id;
+            var a = Duct.Create(doc, sys, type, level.Id, new XYZ(0, 0, 10), new XYZ(10, 0, 10));
+            var b = Duct.Create(doc, sys, type, level.Id, new XYZ(10, 0, 10), new XYZ(10, 8, 10));
+            a.GetConnectors().First(c => c.Origin.X > 5).ConnectTo(b.GetConnectors().First(c => c.Origin.Y < 1));
+            var i = DuctInsulation.Create(doc, a.Id, First<DuctInsulationType>(doc).Id, 0.1);
+            var c = Autodesk.Revit.DB.Electrical.Conduit.Create(doc, First<Autodesk.Revit.DB.Electrical.ConduitType>(doc).Id, XYZ.Zero, new XYZ(5, 0, 0), level.Id);
+            return (a, b, i, c);
+        });
+        Assert.Equal(ins.Id, d1.Insulation().Id);
+        Assert.Null(d1.Lining());
+        Assert.Equal(0.1, d1.InsulationThickness());
+        Assert.Equal(0, d2.InsulationThickness());
+        Assert.Equal(ConnectorProfileType.Rectangular, d1.GetShape());
+        var joint = ((Element)d1).GetConnectors();
+        Assert.Equal(2, joint.Count);
+        Assert.Equal(d2.Id, joint.Single(c => c.Origin.X > 5).GetElements().Single().Id);
+        Assert.Empty(joint.Single(c => c.Origin.X < 5).GetElements());
+        Assert.Equal(new[] { 0.5, 0.75, 1, 1.25, 1.5, 2 }, CaltatraConduit.GetSizes(conduit).Select(s => s.NominalDiameter * 12));
+    }
+
+    // J25: a rebar set of five bars two feet apart: count, spacing, one loop per bar position, lengthening.
+    [Fact]
+    public void RebarSet()
+    {
+        var doc = Host.NewDocument();
+        var rebar = Host.Run(doc, () =>
+        {
+            var level = Level.Create(doc, 0);
+            var wall = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), level.Id, true);
+            var curves = new List<Curve> { Line.CreateBound(new XYZ(1, 0, 1), new XYZ(1, 0, 8)), Line.CreateBound(new XYZ(1, 0, 8), new XYZ(1, 0.2, 8)) };
+            var r = Rebar.CreateFromCurves(doc, RebarStyle.Standard, RebarBarType.Create(doc), null, null, wall, XYZ.BasisX, curves, RebarHookOrientation.Right, RebarHookOrientation.Right, true, true);
+            r.GetShapeDrivenAccessor().SetLayoutAsNumberWithSpacing(5, 2, true, true, true);
+            return r;
+        });
+        Assert.Equal(5, rebar.Count());
+        Assert.Equal(2, rebar.Spacing(), 9);
+        Assert.False(rebar.IsSingleLine());
+        var loops = rebar.CurveLoops();
+        Assert.Equal(5, loops.Count);
+        Assert.True(loops[4].First().GetEndPoint(0).IsAlmostEqualTo(new XYZ(9, 0, 1)));
+        Host.Run(doc, () => rebar.Offset(XYZType.EndPoint, 1));
+        Assert.Equal(8, rebar.GetCenterlineCurves(true, true, true)[0].Length, 9);
+    }
+
+    static (Document doc, View view, Wall[] walls) ParallelWalls(params double[] ys)
+    {
+        var doc = Host.NewDocument();
+        var (view, walls) = Host.Run(doc, () =>
+        {
+            var level = Level.Create(doc, 0);
+            var v = ViewPlan.Create(doc, new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(t => t.ViewFamily == ViewFamily.FloorPlan).Id, level.Id);
+            doc.ActiveView = v;
+            return (v, ys.Select(y => Wall.Create(doc, Line.CreateBound(new XYZ(0, y, 0), new XYZ(10, y, 0)), level.Id, false)).ToArray());
+        });
+        return (doc, view, walls);
+    }
+
+    static Face Side(Wall w, ShellLayerType side) { var r = HostObjectUtils.GetSideFaces(w, side)[0]; return (Face)w.GetGeometryObjectFromReference(r); }
+
+    // J26: a dimension between the facing sides of two walls measures the gap between them.
+    [Fact]
+    public void DimensionBetweenTwoWalls()
+    {
+        var (doc, view, w) = ParallelWalls(0, 6);
+        var line = Line.CreateBound(new XYZ(5, -2, 0), new XYZ(5, 8, 0));
+        var dim = Host.Run(doc, () => CaltatraDimension.Create(line, new List<Face> { Side(w[0], ShellLayerType.Exterior), Side(w[1], ShellLayerType.Interior) }, view, null));
+        Assert.Equal(6 - 200 / 304.8, dim.Value.Value, 9);
+        Assert.Equal(2, dim.GetReferences().Count);
+        Assert.True(dim.IsHorizontal() && !dim.IsVertical() && dim.IsHorizontalY() && !dim.IsHorizontalX());
+        Assert.True(dim.GetCurve().Evaluate(0.5, true).IsAlmostEqualTo(dim.Origin));
+    }
 }
