@@ -21,7 +21,7 @@ namespace Quavevia.Revit.DB
             var bold = bold_p.AsInteger();
             var italic = italic_p.AsInteger();
             var underline = underline_p.AsInteger();
-            var width = width_p.AsDouble();
+            var width = width_p?.AsDouble();
             System.Drawing.FontStyle myfs = System.Drawing.FontStyle.Regular;
             if (bold == 1)
             {
@@ -52,7 +52,7 @@ namespace Quavevia.Revit.DB
             var bold = bold_p.AsInteger();
             var italic = italic_p.AsInteger();
             var underline = underline_p.AsInteger();
-            var width = width_p.AsDouble();
+            var width = width_p?.AsDouble();
             System.Drawing.FontStyle myfs = System.Drawing.FontStyle.Regular;
             if (bold == 1)
             {
@@ -83,7 +83,7 @@ namespace Quavevia.Revit.DB
             var bold = bold_p.AsInteger();
             var italic = italic_p.AsInteger();
             var underline = underline_p.AsInteger();
-            var width = width_p.AsDouble();
+            var width = width_p?.AsDouble();
             System.Drawing.FontStyle myfs = System.Drawing.FontStyle.Regular;
             if (bold == 1)
             {
@@ -114,7 +114,7 @@ namespace Quavevia.Revit.DB
             var bold = bold_p.AsInteger();
             var italic = italic_p.AsInteger();
             var underline = underline_p.AsInteger();
-            var width = width_p.AsDouble();
+            var width = width_p?.AsDouble();
             System.Drawing.FontStyle myfs = System.Drawing.FontStyle.Regular;
             if (bold == 1)
             {
