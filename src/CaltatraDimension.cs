@@ -310,6 +310,7 @@ namespace Quavevia.Revit.DB
                         if (dimension.IsVertical())
                         {
                             heightOffset = Transform.CreateTranslation(dimension.View.RightDirection * segTextHeight);
+                            newSegment.TextPosition = CaltatraTransform.Transform(newSegment.TextPosition, heightOffset);
                         }
                         else
                         {
