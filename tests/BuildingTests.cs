@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -15,6 +16,17 @@ public class BuildingTests
     static CurveLoop Rect(double x0, double y0, double x1, double y1) => CurveLoop.Create(new List<Curve> {
         Line.CreateBound(new XYZ(x0, y0, 0), new XYZ(x1, y0, 0)), Line.CreateBound(new XYZ(x1, y0, 0), new XYZ(x1, y1, 0)),
         Line.CreateBound(new XYZ(x1, y1, 0), new XYZ(x0, y1, 0)), Line.CreateBound(new XYZ(x0, y1, 0), new XYZ(x0, y0, 0)) });
+
+    // WinForms measures text only with an X display under Mono: start a virtual one when there is none.
+    static void Display()
+    {
+        if (Environment.GetEnvironmentVariable("DISPLAY") != null || !File.Exists("/usr/bin/Xvfb")) return;
+        var x = Process.Start(new ProcessStartInfo("/usr/bin/Xvfb", "-displayfd 1 -nolisten tcp") { RedirectStandardOutput = true, UseShellExecute = false });
+        Environment.SetEnvironmentVariable("DISPLAY", ":" + x.StandardOutput.ReadLine());
+        EventHandler stop = (_, _) => { if (!x.HasExited) x.Kill(); };
+        AppDomain.CurrentDomain.DomainUnload += stop;
+        AppDomain.CurrentDomain.ProcessExit += stop;
+    }
 
     static T First<T>(Document doc) where T : Element => new FilteredElementCollector(doc).OfClass(typeof(T)).Cast<T>().First();
 
@@ -222,5 +234,64 @@ public class BuildingTests
         Assert.Equal(2, dim.GetReferences().Count);
         Assert.True(dim.IsHorizontal() && !dim.IsVertical() && dim.IsHorizontalY() && !dim.IsHorizontalX());
         Assert.True(dim.GetCurve().Evaluate(0.5, true).IsAlmostEqualTo(dim.Origin));
+    }
+
+    // J26 rules: joining two dimensions that share a wall side gives one chain keeping each segment's texts and
+    // deletes the two; a text wider than its end segment moves out past the chain's end, one that fits stays.
+    [Fact]
+    public void JoinedDimensionKeepsTextsAndMovesLeaders()
+    {
+        Display();
+        var (doc, view, w) = ParallelWalls(0, 6, 12);
+        var line = Line.CreateBound(new XYZ(5, -2, 0), new XYZ(5, 14, 0));
+        var shared = Side(w[1], ShellLayerType.Interior);
+        var (d1, d2) = Host.Run(doc, () => (CaltatraDimension.Create(line, new List<Face> { Side(w[0], ShellLayerType.Exterior), shared }, view, null),
+            CaltatraDimension.Create(line, new List<Face> { shared, Side(w[2], ShellLayerType.Interior) }, view, null)));
+        Host.Run(doc, () => d2.Prefix = "P");
+        var joined = Host.Run(doc, () => { var j = new List<Dimension> { d1, d2 }.JoinDimension(); j.EditLeaders(); return j; });
+        Assert.Null(doc.GetElement(d1.Id));
+        Assert.Null(doc.GetElement(d2.Id));
+        var segs = joined.GetSegments();
+        DimensionSegment p = segs.Single(s => s.Prefix == "P"), o = segs.Single(s => s.Prefix == "");
+        Assert.Equal(6, p.Value.Value, 9);
+        Assert.Equal(6 - 200 / 304.8, o.Value.Value, 9);
+        Assert.True(o.TextPosition.Y < o.Origin.Y - 1 && p.TextPosition.IsAlmostEqualTo(p.Origin));
+    }
+
+    // J26 rules: a middle segment of a vertical chain whose text is too wide moves its text aside, across the chain.
+    [Fact]
+    public void VerticalDimensionMovesNarrowSegmentText()
+    {
+        Display();
+        var doc = Host.NewDocument();
+        var (view, dim) = Host.Run(doc, () =>
+        {
+            var refs = new ReferenceArray();
+            foreach (var z in new[] { 0.0, 1, 2, 3 }) refs.Append(new Reference(Level.Create(doc, z)));
+            var box = new BoundingBoxXYZ { Min = new XYZ(-20, -5, 0), Max = new XYZ(20, 20, 10) };
+            var vft = new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(t => t.ViewFamily == ViewFamily.Section);
+            var v = ViewSection.CreateSection(doc, vft.Id, box);
+            doc.ActiveView = v;
+            return (v, doc.Create.NewDimension(v, Line.CreateBound(new XYZ(0, 0, -1), new XYZ(0, 0, 5)), refs));
+        });
+        Host.Run(doc, () => dim.EditLeaders());
+        var seg = dim.GetSegments()[1];
+        var moved = seg.TextPosition - seg.Origin;
+        Assert.True(dim.IsVertical() && moved.GetLength() > 0 && moved.Normalize().IsAlmostEqualTo(view.RightDirection));
+    }
+
+    // J26 rules: text measured in a type's font grows with the text and with bold.
+    [Fact]
+    public void TextSizeFollowsTextAndFont()
+    {
+        Display();
+        var doc = Host.NewDocument();
+        var type = (TextNoteType)doc.GetElement(doc.GetDefaultElementTypeId(ElementTypeGroup.TextNoteType));
+        double one = "1".GetWidth(type), four = "1000".GetWidth(type), h = "1000".GetHeight(type);
+        Assert.True(four > one && h > 0);
+        Host.Run(doc, () => type.get_Parameter(BuiltInParameter.TEXT_SIZE).Set(10 / 304.8));
+        four = "1000".GetWidth(type);
+        Host.Run(doc, () => type.get_Parameter(BuiltInParameter.TEXT_STYLE_BOLD).Set(1));
+        Assert.True("1000".GetWidth(type) > four);
     }
 }
