@@ -43,12 +43,13 @@ namespace Quavevia.Revit.DB
                 {
                     retSolid = ((Space)room).ClosedShell.GetSolids(rlink).Union();
                 }
+                retSolid = SolidUtils.Clone(retSolid);
             }
             catch 
             {
                 retSolid = ((Element)room).GetSolids(rlink, false, GeometryVisibility.Visible).Union();
             }
-            return SolidUtils.Clone(retSolid);
+            return retSolid;
             
             
         }
