@@ -9,6 +9,8 @@ namespace Autodesk.Revit.Creation;
 public partial class Document
 {
     public DB.Architecture.Room NewRoom(Level level, UV point) => SpatialElement.Make(Doc, new DB.Architecture.Room(), BuiltInCategory.OST_Rooms, level, point, "Room");
+    // Plain stand-in: an area is bounded as a room is (by wall centre lines), not by area boundary lines.
+    public Area NewArea(ViewPlan areaView, UV point) => SpatialElement.Make(Doc, new Area(), BuiltInCategory.OST_Areas, areaView.GenLevel, point, "Area");
     public DB.Mechanical.Space NewSpace(Level level, UV point) => SpatialElement.Make(Doc, new DB.Mechanical.Space(), BuiltInCategory.OST_MEPSpaces, level, point, "Space");
     public ModelCurve NewModelCurve(Curve geometryCurve, SketchPlane sketchPlane) =>
         CurveElement.Make(Doc, geometryCurve, sketchPlane, geometryCurve is Line ? new ModelLine() : new ModelCurve());
