@@ -308,4 +308,29 @@ public class BuildingTests
         Assert.Equal(6, a.GetFaces(new SpatialElementGeometryCalculator(doc), out _).Count);
         Assert.Equal(4, a.FacesGeometryCalculator(null, SubfaceType.Side).Count());
     }
+
+    // J24/J25 rules: a wall's joined elements are the walls at its ends and the elements joined to it; a pipe's are
+    // those across its connectors; a structural connection gives the elements it connects.
+    [Fact]
+    public void JoinedAndConnectedElements()
+    {
+        var doc = Host.NewDocument();
+        var (walls, floor, a, b) = Host.Run(doc, () =>
+        {
+            var level = Level.Create(doc, 0);
+            var w = Rect(0, 0, 10, 10).Select(c => Wall.Create(doc, c, level.Id, false)).ToList();
+            var f = Floor.Create(doc, new List<CurveLoop> { Rect(0, 0, 10, 10) }, doc.GetDefaultElementTypeId(ElementTypeGroup.FloorType), level.Id);
+            JoinGeometryUtils.JoinGeometry(doc, w[0], f);
+            StructuralConnectionHandler.Create(doc, new List<ElementId> { w[0].Id, f.Id });
+            ElementId sys = First<Autodesk.Revit.DB.Plumbing.PipingSystemType>(doc).Id, type = First<Autodesk.Revit.DB.Plumbing.PipeType>(doc).Id;
+            var p1 = Autodesk.Revit.DB.Plumbing.Pipe.Create(doc, sys, type, level.Id, new XYZ(0, 0, 5), new XYZ(5, 0, 5));
+            var p2 = Autodesk.Revit.DB.Plumbing.Pipe.Create(doc, sys, type, level.Id, new XYZ(5, 0, 5), new XYZ(5, 5, 5));
+            p1.GetConnectors().First(c => c.Origin.X > 1).ConnectTo(p2.GetConnectors().First(c => c.Origin.Y < 1));
+            return (w, f, p1, p2);
+        });
+        Assert.Equal(new[] { walls[1].Id, walls[3].Id, floor.Id }.Select(x => x.IntegerValue).OrderBy(x => x), walls[0].GetJoinedElements().Select(e => e.Id.IntegerValue).OrderBy(x => x));
+        Assert.Equal(b.Id, a.GetJoinedElements().Single().Id);
+        Assert.Contains(walls[0].GetStructuralConnections(), e => e.Id == floor.Id);
+        Assert.Empty(walls[2].GetStructuralConnections());
+    }
 }

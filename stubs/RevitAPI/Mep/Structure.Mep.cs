@@ -43,6 +43,13 @@ namespace Autodesk.Revit.DB.Structure
     public partial class StructuralConnectionHandler : Element
     {
         internal readonly List<ElementId> connected = new List<ElementId>();
+        public static StructuralConnectionHandler Create(Document doc, IList<ElementId> elementIds)
+        {
+            var h = doc.AddElement(new StructuralConnectionHandler(), BuiltInCategory.OST_StructConnections);
+            h.connected.AddRange(elementIds);
+            h.Name = "Connection";
+            return h;
+        }
         public IList<ElementId> GetConnectedElementIds() => connected.ToList();
         internal override bool DependsOn(Element host) => connected.Contains(host.Id);
     }
