@@ -295,14 +295,17 @@ public class BuildingTests
         Assert.True("1000".GetWidth(type) > four);
     }
 
-    // J24 rules: the shell of a room, and of an area (neither room nor space) from its own geometry; a room's side
-    // faces are bounded by its walls.
+    // J24 rules: a room and the space at its point find each other; the shell of a room, and of an area (neither
+    // room nor space) from its own geometry; a room's side faces are bounded by its walls.
     [Fact]
     public void RoomAndAreaShells()
     {
         var doc = Host.NewDocument();
         var (level, _, a, _, _) = TwoRooms(doc);
         var area = Host.Run(doc, () => doc.Create.NewArea(ViewPlan.Create(doc, new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(t => t.ViewFamily == ViewFamily.FloorPlan).Id, level.Id), new UV(5, 15)));
+        var space = Host.Run(doc, () => doc.Create.NewSpace(level, new UV(5, 5)));
+        Assert.Equal(space.Id.IntegerValue.ToString(), a.GetSpace().Id);
+        Assert.Equal(a.Id, space.GetRoom().Element.Id);
         Assert.Equal(800, a.GetSolidShell(null).Volume, 6);
         Assert.Equal(800, area.GetSolidShell(null).Volume, 6);
         Assert.Equal(6, a.GetFaces(new SpatialElementGeometryCalculator(doc), out _).Count);

@@ -5,4 +5,12 @@ public partial class Space : SpatialElement
 {
     public bool IsPointInSpace(XYZ point) => Contains(point);
     public Architecture.Room Room => point == null ? null : Document.GetRoomAtPoint(point + new XYZ(0, 0, 1e-6));
+    // The name and number of the room at the space's point.
+    internal override void RefreshComputed()
+    {
+        base.RefreshComputed();
+        var r = Room;
+        foreach (var (bip, v) in new[] { (BuiltInParameter.SPACE_ASSOC_ROOM_NAME, r?.get_Parameter(BuiltInParameter.ROOM_NAME).AsString()), (BuiltInParameter.SPACE_ASSOC_ROOM_NUMBER, r?.Number) })
+            (get_Parameter(bip) ?? AddParameter(bip, StorageType.String, v, true)).value = v;
+    }
 }
