@@ -104,7 +104,7 @@ namespace Quavevia.Revit.DB
                 for (int j = 0; j < tsd.NumberOfColumns; j++)
                 {
                     var value = tsd.GetCellText(i, j);
-                    var mccl = new McCell(value);
+                    var mccl = new McCell(value) { RowId = i, ColumnId = j };
                     lst_mccl.Add(mccl);
                 }
                 var mcra = new McRow(lst_mccl);
@@ -392,7 +392,7 @@ namespace Quavevia.Revit.DB
             if (parId.IntegerValue < -1)
             {
                 var bipar = (BuiltInParameter)parId.IntegerValue;
-                var par = el.get_Parameter(bipar);
+                var par = el.get_Parameter(bipar) ?? el.GetTypeElement()?.get_Parameter(bipar);
                 return par.StorageType;
             }
             else if (parId.IntegerValue > 0)

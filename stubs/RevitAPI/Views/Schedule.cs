@@ -252,7 +252,7 @@ public partial class ViewSchedule : View
     {
         var cat = Definition.CategoryId;
         if (Definition.IsKeySchedule && !forFields) return Document.AllElements.Where(e => e.OwnerViewId == Id).OrderBy(e => e.Id);
-        return Document.AllElements.Where(e => !(e is ElementType) && !(e is View) && e.OwnerViewId == ElementId.InvalidElementId && e.Category != null
+        return Document.AllElements.Where(e => !(e is ElementType) && !(e is View) && !(e is Family) && !(e is ProjectInfo) && e.OwnerViewId == ElementId.InvalidElementId && e.Category != null
             && (cat == ElementId.InvalidElementId ? e.Category.CategoryType == CategoryType.Model && e.Category.AllowsBoundParameters : e.Category.Id == cat)).OrderBy(e => e.Id);
     }
     internal override IEnumerable<Element> ElementsInView() => ScheduledElements();
