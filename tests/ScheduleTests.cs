@@ -61,7 +61,7 @@ public class ScheduleTests
         Assert.Equal(1.0 / 48, rows[3].Cells[1].Height);
     }
 
-    // J16 rule: a descending sort on a parameter of the elements' type orders the rows' elements by the type's value.
+    // J16 rule: a descending sort on a parameter of the elements' type (read through the type) orders the rows.
     [Fact]
     public void DescendingSortOnTypeParameter()
     {
@@ -82,6 +82,17 @@ public class ScheduleTests
             return s;
         });
         Assert.Equal(new[] { "W2", "W1", "W3" }, vs.GetRowsElements().Select(Marks));
+    }
+
+    // J16 rule: in a schedule that is not itemized, a row holds all elements of its group, by sorting and by probing.
+    [Fact]
+    public void RowsOfScheduleNotItemizedHoldTheirGroup()
+    {
+        var doc = Host.NewDocument();
+        var vs = WallSchedule(doc, ScheduleSortOrder.Ascending);
+        Host.Run(doc, () => vs.Definition.IsItemized = false);
+        Assert.Equal(new[] { "W10", "W2,W1" }, vs.GetRowsElements().Select(Marks));
+        Assert.Equal(new[] { "", "", "W10", "", "W2,W1" }, CaltatraViewSchedule.GetRowsElements2(vs).Select(Marks));
     }
 
     // J16 rule: merged header cells that span rows are listed once; merges within one row are not.
