@@ -226,6 +226,7 @@ namespace Quavevia.Revit.DB
         /// Only the text is set here. ColumnId, RowId, Width and Height stay 0, and Font,
         /// TableCellStyle, NumberFormat and Comment stay null until assigned.
         /// </summary>
+        [Newtonsoft.Json.JsonConstructor]
         public McCell(string value)
         {
             _cell_value = value;

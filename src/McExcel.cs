@@ -289,7 +289,7 @@ namespace Quavevia.Revit.DB
             catch
             {
             }
-            McExcel.Close(excel);
+            xlWorkBook?.Close(false);
             return SheetNames;
         }
         /// <summary>
@@ -414,7 +414,7 @@ namespace Quavevia.Revit.DB
                     var range = ws.Range[c.ToString() + i];
                     if (range != null)
                     {
-                        lst_range1.Add(range.Value2.ToString());
+                        lst_range1.Add(Convert.ToString((object)range.Value2));
                     }
                 }
                 lst_range.Add(lst_range1);
@@ -447,22 +447,17 @@ namespace Quavevia.Revit.DB
         }
 
         /// <summary>
-        /// Получить имя листа по имени оборудования, если имя листа до 30 знаков, то имя, если больше то имя порезано и добавлен табельный номер
+        /// Получить имя листа по имени оборудования, если имя листа до 30 знаков, то имя, если больше, то имя порезано до 30 знаков
         /// </summary>
         /// <param name="table_name"></param>
         /// <returns></returns>
         public static string GetSheetNameBy(string table_name)
         {
             string name = McString.RevitSymbolsValid(table_name, '_');
-            string id_string = table_name;
 
-            if ((name + " " + id_string).Count() <= 30)
+            if (name.Count() > 30)
             {
-                name += " " + id_string;
-            }
-            else
-            {
-                name = name.Substring(0, 30 - id_string.Count()) + " " + id_string;
+                name = name.Substring(0, 30);
             }
 
             return name;

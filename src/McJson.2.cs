@@ -29,6 +29,7 @@ namespace Quavevia.Revit.DB {
       // drops it from elements, types and materials alike.
       jsSettings.ContractResolver = new IgnorePropertiesResolver(exclude_properties);
       List<object> list = new List<object>();
+      JsUtils.lst_JsElementType.Clear(); JsUtils.lst_JsLevel.Clear(); JsUtils.lst_JsMaterial.Clear();
       // AddRange enumerates the lazy Select here, so every element is converted and the JsUtils
       // lists are filled before the next lines read them.
       list.AddRange(lst_object.Select( x => new JsElement(x.ToMc()) ));
@@ -49,6 +50,7 @@ namespace Quavevia.Revit.DB {
       settings.ContractResolver = new CamelCasePropertyNamesContractResolver();
       settings.Converters.Add(new JsExtensions.IgnoreUnexpectedArraysConverter(contractResolver));
       var json = JsonConvert.SerializeObject(lst_rows);
+      File.WriteAllText(path_file, json);
     }
 
     public static List<McRow> ImportToRows(string path_file) {

@@ -30,6 +30,7 @@ namespace Quavevia.Revit.DB
             Height = CaltatraConverter.ToFt(8);
             Cells = lst_string.Select((x, i) => new McCell(0, i, x, Height, Color.White,new TableCellStyle())).ToList();
         }
+        [Newtonsoft.Json.JsonConstructor]
         public McRow(List<McCell> lst_string)
         {
             Separator = ";";
@@ -56,7 +57,7 @@ namespace Quavevia.Revit.DB
 
         public static bool ExportToExcel(this List<McRow> rows, string path_file, string name_table)
         {
-            var lst = rows.Select(x => x.Cells.Select(y => y.Value).ToList()).ToList();
+            var lst = rows.Take(1).SelectMany(r => r.Cells).Select((c, i) => rows.Select(x => x.Cells[i].Value).ToList()).ToList();
             McExcel.ToSchedule(path_file, McExcel.GetSheetNameBy(name_table), lst);
             return true;
         }

@@ -10,11 +10,14 @@ namespace Microsoft.Office.Interop.Excel;
 public partial class Application
 {
     internal int Books;
-    public Application() => Workbooks = new Workbooks(this);
-    public bool DisplayAlerts { get; set; } = true;
-    public Workbooks Workbooks { get; }
-    // Quit drops what was not saved (no prompt with DisplayAlerts off); there is no process to end.
-    public void Quit() { }
+    bool quit, alerts = true;
+    readonly Workbooks books;
+    public Application() => books = new Workbooks(this);
+    public bool DisplayAlerts { get => alerts; set { Live(); alerts = value; } }
+    public Workbooks Workbooks { get { Live(); return books; } }
+    // Quit drops what was not saved (no prompt with DisplayAlerts off) and ends the application: as with a COM server that is gone, its members then throw.
+    public void Quit() => quit = true;
+    void Live() { if (quit) throw new System.Runtime.InteropServices.COMException("The Excel application has quit."); }
 }
 
 public partial class Workbooks
