@@ -347,7 +347,9 @@ namespace Quavevia.Revit.DB
 
                 int last_r = last_row;
 
-                object[,] values = (object[,])worksheet.Range["A1:" + GetRangeItem(last_column).Last() + last_r.ToString()].Value;
+                object value = worksheet.Range["A1:" + GetRangeItem(last_column).Last() + last_r.ToString()].Value;
+                object[,] values = value as object[,] ?? (object[,])Array.CreateInstance(typeof(object), new[] { 1, 1 }, new[] { 1, 1 });
+                if (!(value is object[,])) values[1, 1] = value;
 
                 int nRows = values.GetUpperBound(0);
                 int nCols = values.GetUpperBound(1);

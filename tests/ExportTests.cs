@@ -86,6 +86,7 @@ public class ExportTests
         excel.RenameSheet(book, 1, "One");
         excel.CopySheetAfter(book, "One");
         excel.DeleteSheet(book, "Sheet1");
+        excel.GetSheet(book, 1).Range["A1"].Value2 = "z";
         excel.GetSheet(book, "Last").Range["A1:B1"].Value2 = new[,] { { "x", "y" } };
         Assert.Equal(new[] { "One", "Last", "One (2)" }, excel.GetSheetsNames(book));
         Assert.Equal(new List<List<string>> { new[] { "x", "y" }.Concat(Enumerable.Repeat("", 24)).ToList() }, excel.GetRange(excel.GetSheet(book, 2)));
@@ -93,6 +94,7 @@ public class ExportTests
         Assert.Equal(new[] { "One", "Last", "One (2)" }, McExcel.GetSheetNames(path));
         Assert.Equal(new[] { "x", "y" }, McExcel.GetSheetData(path, "Last", out var widths).Single());
         Assert.Equal(2, widths.Count);
+        Assert.Equal("z", McExcel.GetSheetData(path, "One", out _).Single().Single());
     }
 
     // J19: rows to a semicolon text file and back; McText splits on any of the given separators.
