@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace Quavevia.Revit.DB.Tests;
+
+public class UiTests
+{
+    static (Wall, Wall, ViewPlan) TwoWallsInPlan(Document doc) => Host.Run(doc, () =>
+    {
+        var level = Level.Create(doc, 0);
+        var a = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), level.Id, false);
+        var b = Wall.Create(doc, Line.CreateBound(new XYZ(0, 5, 0), new XYZ(10, 5, 0)), level.Id, false);
+        var vft = new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(v => v.ViewFamily == ViewFamily.FloorPlan);
+        return (a, b, ViewPlan.Create(doc, vft.Id, level.Id));
+    });
+
+    // J27: a view's export gives the lines of the chosen elements only, grouped per element.
+    [Fact]
+    public void ViewExportGivesOnlyTheChosenElementsLines()
+    {
+        var doc = Host.NewDocument();
+        var (a, b, plan) = TwoWallsInPlan(doc);
+        var found = plan.GetExportElements(new List<McElement> { a.ToMc() }, DisplayStyle.Wireframe);
+        Assert.Equal(a.ToMc().Id, Assert.Single(found).Element.Id);
+        Assert.Equal(12, found[0].Curves.Count);
+        Assert.All(b.GetCurves(plan, DisplayStyle.Wireframe), c => Assert.Equal(5, c.GetEndPoint(0).Y, 0));
+    }
+
+    // J27: an element hidden in the active view is not visible in it; the other is.
+    [Fact]
+    public void IsVisibleInViewFollowsTheActiveView()
+    {
+        var doc = Host.NewDocument();
+        var (a, b, plan) = TwoWallsInPlan(doc);
+        Host.Run(doc, () => plan.HideElements(new List<ElementId> { b.Id }));
+        doc.ActiveView = plan;
+        Assert.True(a.IsVisibleInView());
+        Assert.False(b.IsVisibleInView());
+    }
+
+    // J28: ribbon texts are read by tab, panel and index, re-wrapped onto two lines.
+    [Fact]
+    public void RibbonTextIsReadAndWrapped()
+    {
+        var ui = new UIControlledApplication(new Autodesk.Revit.ApplicationServices.Application());
+        ui.CreateRibbonTab("UiTests");
+        var panel = ui.CreateRibbonPanel("UiTests", "Walls");
+        panel.AddItem(new PushButtonData("b0", "Wall", "a.dll", "A"));
+        panel.AddItem(new PushButtonData("b1", "Create New Wall", "a.dll", "A"));
+        var id = CaltatraRevit.GetPanels("UiTests").Single().Source.Id;
+        Assert.Equal("Walls", CaltatraRevit.GetText("UiTests", id));
+        Assert.Equal("Create" + Environment.NewLine + "New Wall", CaltatraRevit.GetText("UiTests", id, 1));
+        Assert.Equal("", CaltatraRevit.GetText("UiTests", id, 2));
+    }
+
+    // J29: task dialogs answer with the button pressed (the stand-in presses the default one).
+    [Fact]
+    public void TaskDialogsReturnTheButtonPressed()
+    {
+        Assert.Equal("Ok", CaltatraWindow.Base("T", "Instruction", "Content", ""));
+        Assert.Equal("Yes", CaltatraWindow.Base("T", "", "Content", "", null, TaskDialogCommonButtons.Yes | TaskDialogCommonButtons.No));
+        Assert.Equal("Close", CaltatraWindow.UrlLink("T", "I", "C", "", ""));
+    }
+
+    // J29: the failure preprocessor deletes warnings and resolves errors, so the transaction commits.
+    [Fact]
+    public void WarningFailurerLetsTheCommitThrough()
+    {
+        var doc = Host.NewDocument();
+        var warning = FailureDefinition.CreateFailureDefinition(new FailureDefinitionId(Guid.NewGuid()), FailureSeverity.Warning, "w").GetId();
+        var error = FailureDefinition.CreateFailureDefinition(new FailureDefinitionId(Guid.NewGuid()), FailureSeverity.Error, "e").GetId();
+        using var t = new Transaction(doc, "t");
+        t.SetFailureHandlingOptions(t.GetFailureHandlingOptions().SetFailuresPreprocessor(new CaltatraFailures.WarningFailurer()));
+        t.Start();
+        var level = Level.Create(doc, 3);
+        doc.PostFailure(new FailureMessage(warning));
+        doc.PostFailure(new FailureMessage(error));
+        Assert.Equal(TransactionStatus.Committed, t.Commit());
+        Assert.True(level.IsValidObject);
+        Assert.NotNull(doc.GetElement(level.Id));
+    }
+}
