@@ -2658,7 +2658,7 @@ namespace Quavevia.Revit.DB
         }
         static void ExportView(List<McElement> lst_mc, Autodesk.Revit.DB.View exportableView, Autodesk.Revit.DB.DisplayStyle displayStyle, bool includeGeometricObjects, bool export2DIncludingAnnotationObjects, bool export2DGeometricObjectsIncludingPatternLines, out IList<McExportElement> items)
         {
-            TessellatedGeomAndText2DExportContext context = new TessellatedGeomAndText2DExportContext(lst_mc, out items);
+            TessellatedGeomAndText2DExportContext context = new TessellatedGeomAndText2DExportContext(exportableView.Document, lst_mc, out items);
 
             Autodesk.Revit.DB.CustomExporter exporter = new Autodesk.Revit.DB.CustomExporter(exportableView.Document, context);
             exporter.IncludeGeometricObjects = includeGeometricObjects;

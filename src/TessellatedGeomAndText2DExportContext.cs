@@ -31,9 +31,12 @@ namespace Quavevia.Revit.DB
         /// to null in OnElementEnd2D, so callbacks outside an element fail the membership check.
         /// </summary>
         private string m_currentElem = "";
+        // The exported view's document, which holds the link instances of linked elements.
+        private Document m_doc;
 
-        public TessellatedGeomAndText2DExportContext(List<McElement> lst_mc, out IList<McExportElement> curves)
+        public TessellatedGeomAndText2DExportContext(Document doc, List<McElement> lst_mc, out IList<McExportElement> curves)
         {
+            this.m_doc = doc;
             this._lst_mc = lst_mc;
             this._lst_mc_str = lst_mc.Select(x => x.Id).ToList();
             // The caller gets this same list instance, so it sees every entry added during the
@@ -106,8 +109,7 @@ namespace Quavevia.Revit.DB
             
             else
             {
-                // The link instance itself is looked up in the active document.
-                RevitLinkInstance rli = McDocument.ActiveDocument.GetElement(node.LinkInstanceId) as RevitLinkInstance;
+                RevitLinkInstance rli = m_doc.GetElement(node.LinkInstanceId) as RevitLinkInstance;
                 var ee = rli.GetLinkDocument().GetElement(node.ElementId);
                 m_currentElem = McElement.Create(ee, rli).Id;
             }
@@ -202,7 +204,7 @@ namespace Quavevia.Revit.DB
                     {
                         // The first kept segment of an element creates its entry with a one-line
                         // curve list.
-                        m_curves.Add(new McExportElement(CaltatraElement.ToMc(m_currentElem), new System.Collections.Generic.List<Curve>() { Line.CreateBound(first, second) }));
+                        m_curves.Add(new McExportElement(_lst_mc.First(x => x.Id == m_currentElem), new System.Collections.Generic.List<Curve>() { Line.CreateBound(first, second) }));
                     }
 
                 }
@@ -228,7 +230,7 @@ namespace Quavevia.Revit.DB
                         }
                         else
                         {
-                            m_curves.Add(new McExportElement(CaltatraElement.ToMc(m_currentElem), new System.Collections.Generic.List<Curve>() { Line.CreateBound(first, second) }));
+                            m_curves.Add(new McExportElement(_lst_mc.First(x => x.Id == m_currentElem), new System.Collections.Generic.List<Curve>() { Line.CreateBound(first, second) }));
                         }
 
                     }

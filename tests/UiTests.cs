@@ -30,6 +30,22 @@ public class UiTests
         Assert.All(b.GetCurves(plan, DisplayStyle.Wireframe), c => Assert.Equal(5, c.GetEndPoint(0).Y, 0));
     }
 
+    // J27: a view of a document other than the active one gives the lines of its links' chosen elements.
+    [Fact]
+    public void ExportOfAnotherDocumentsViewFindsItsLinkedElements()
+    {
+        var host = Host.NewDocument();
+        var (_, _, plan) = TwoWallsInPlan(host);
+        var linked = host.Application.NewProjectDocument(UnitSystem.Metric);
+        var wall = Host.Run(linked, () => Wall.Create(linked, Line.CreateBound(XYZ.Zero, new XYZ(0, 8, 0)), Level.Create(linked, 0).Id, false));
+        linked.SaveAs(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".rvt"));
+        var link = Host.Run(host, () => RevitLinkInstance.Create(host, RevitLinkType.Create(host, ModelPathUtils.ConvertUserVisiblePathToModelPath(linked.PathName), new RevitLinkOptions(false)).ElementId));
+        Host.NewDocument();
+        var found = plan.GetExportElements(new List<McElement> { wall.ToMc(link) }, DisplayStyle.Wireframe);
+        Assert.Equal(wall.ToMc(link).Id, Assert.Single(found).Element.Id);
+        Assert.Same(wall, found[0].Element.Element);
+    }
+
     // J27: an element hidden in the active view is not visible in it; the other is.
     [Fact]
     public void IsVisibleInViewFollowsTheActiveView()
