@@ -14,9 +14,11 @@ public class UiTests
         var level = Level.Create(doc, 0);
         var a = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), level.Id, false);
         var b = Wall.Create(doc, Line.CreateBound(new XYZ(0, 5, 0), new XYZ(10, 5, 0)), level.Id, false);
-        var vft = new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(v => v.ViewFamily == ViewFamily.FloorPlan);
-        return (a, b, ViewPlan.Create(doc, vft.Id, level.Id));
+        return (a, b, ViewPlan.Create(doc, ViewType(doc, ViewFamily.FloorPlan), level.Id));
     });
+
+    static ElementId ViewType(Document doc, ViewFamily family) =>
+        new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(v => v.ViewFamily == family).Id;
 
     // J27: a view's export gives the lines of the chosen elements only, grouped per element.
     [Fact]
@@ -51,9 +53,10 @@ public class UiTests
     public void IsVisibleInViewFollowsTheActiveView()
     {
         var doc = Host.NewDocument();
-        var (a, b, plan) = TwoWallsInPlan(doc);
-        Host.Run(doc, () => plan.HideElements(new List<ElementId> { b.Id }));
-        doc.ActiveView = plan;
+        var (a, b, _) = TwoWallsInPlan(doc);
+        var view = Host.Run(doc, () => View3D.CreateIsometric(doc, ViewType(doc, ViewFamily.ThreeDimensional)));
+        Host.Run(doc, () => view.HideElements(new List<ElementId> { b.Id }));
+        doc.ActiveView = view;
         Assert.True(a.IsVisibleInView());
         Assert.False(b.IsVisibleInView());
     }
