@@ -32,6 +32,19 @@ public class UiTests
         Assert.All(b.GetCurves(plan, DisplayStyle.Wireframe), c => Assert.Equal(5, c.GetEndPoint(0).Y, 0));
     }
 
+    // J27: a crop box leaving pieces shorter than the short-curve tolerance: those pieces are dropped, the rest kept.
+    [Fact]
+    public void SegmentsUnderTheShortCurveToleranceAreDropped()
+    {
+        var doc = Host.NewDocument();
+        var (a, _, plan) = TwoWallsInPlan(doc);
+        plan.CropBox = new BoundingBoxXYZ { Min = new XYZ(-5, -2, 0), Max = new XYZ(0.001, 2, 0) };
+        plan.CropBoxActive = true;
+        var curves = a.GetCurves(plan, DisplayStyle.Wireframe);
+        Assert.Equal(4, curves.Count);
+        Assert.All(curves, c => Assert.Equal(0, c.GetEndPoint(1).X, 6));
+    }
+
     // J27: a view of a document other than the active one gives the lines of its links' chosen elements.
     [Fact]
     public void ExportOfAnotherDocumentsViewFindsItsLinkedElements()

@@ -7,7 +7,8 @@
 // coordinates: curves as OnCurve then OnLineSegment (lines) or OnPolylineSegments (tessellated curves), solids' edges
 // as OnFaceEdge2D then segments, geometry instances between OnInstanceBegin/OnInstanceEnd. A 3D context gets no faces
 // or meshes. Links shown in the view go between OnLinkBegin/OnLinkEnd, with the link's transform and the linked
-// document's model elements. Then OnViewEnd and Finish. No hidden-line removal, pattern lines or text.
+// document's model elements. Segments are cut at the view's active crop box (X and Y). Then OnViewEnd and Finish.
+// No hidden-line removal, pattern lines or text.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -195,10 +196,41 @@ public partial class CustomExporter : IDisposable
         }
     }
 
-    static void Segments(IExportContext2D c2d, Curve curve, Transform transform)
+    void Segments(IExportContext2D c2d, Curve curve, Transform transform)
     {
         var points = curve.Tessellate().Select(transform.OfPoint).ToList();
-        if (curve is Line) c2d.OnLineSegment(new LineSegment(points[0], points[points.Count - 1]));
-        else c2d.OnPolylineSegments(new PolylineSegments(points));
+        if (curve is Line) points = new List<XYZ> { points[0], points[points.Count - 1] };
+        // The drawing is cut at an active crop box: each run of the curve inside it goes out on its own.
+        var runs = new List<List<XYZ>> { points };
+        if (view.CropBoxActive && view.CropBox != null)
+        {
+            runs.Clear();
+            for (int i = 0; i + 1 < points.Count; i++)
+            {
+                var piece = Clip(points[i], points[i + 1], view.CropBox);
+                if (piece == null) continue;
+                if (runs.Count > 0 && runs[runs.Count - 1].Last().IsAlmostEqualTo(piece.Item1)) runs[runs.Count - 1].Add(piece.Item2);
+                else runs.Add(new List<XYZ> { piece.Item1, piece.Item2 });
+            }
+        }
+        foreach (var run in runs)
+            if (curve is Line) c2d.OnLineSegment(new LineSegment(run[0], run[run.Count - 1]));
+            else c2d.OnPolylineSegments(new PolylineSegments(run));
+    }
+
+    // The part of segment a-b inside the crop box's X and Y range (in the box's own coordinates), or null.
+    static Tuple<XYZ, XYZ> Clip(XYZ a, XYZ b, BoundingBoxXYZ box)
+    {
+        var inv = box.Transform.Inverse;
+        XYZ p = inv.OfPoint(a), d = inv.OfPoint(b) - p;
+        double t0 = 0, t1 = 1;
+        foreach (var (o, v, lo, hi) in new[] { (p.X, d.X, box.Min.X, box.Max.X), (p.Y, d.Y, box.Min.Y, box.Max.Y) })
+        {
+            if (Math.Abs(v) < 1e-12) { if (o < lo || o > hi) return null; continue; }
+            double s0 = (lo - o) / v, s1 = (hi - o) / v;
+            t0 = Math.Max(t0, Math.Min(s0, s1));
+            t1 = Math.Min(t1, Math.Max(s0, s1));
+        }
+        return t0 >= t1 ? null : Tuple.Create(a + (b - a) * t0, a + (b - a) * t1);
     }
 }
