@@ -51,7 +51,7 @@ namespace Quavevia.Revit.DB
                     tempVal += parameterStep;
                 }
                 while (tempVal < enVal);
-                if (Math.Abs(tempVal - enVal) > McDocument.ActiveDocument.Application.ShortCurveTolerance)
+                if (Math.Abs(tempVal - parameterStep - enVal) > McDocument.ActiveDocument.Application.ShortCurveTolerance)
                 {
                     yield return curve.GetEndPoint(1);
                 }
@@ -503,6 +503,7 @@ namespace Quavevia.Revit.DB
                             else
                             {
                                 finded_curves.Add(c);
+                                point = c.EndPoint();
                             }
                         }
                         if (finded_curves[0].StartPoint().DistanceTo(finded_curves.Last().EndPoint()) > 0)

@@ -880,6 +880,7 @@ namespace Quavevia.Revit.DB
                         {
                             // Non-line curves are appended as is.
                             curveloop_new.Add(curve);
+                            prev_end = curve.EndPoint();
                         }
                     }
 

@@ -301,7 +301,7 @@ namespace Quavevia.Revit.DB
 		    public static List<XYZ> Project(this Outline outline)
 				{
 					Line line = outline.GetLine();
-					Plane plane = outline.MinimumPoint.GetPlaneByNormalAndOrigin(XYZ.BasisZ);
+					Plane plane = XYZ.BasisZ.GetPlaneByNormalAndOrigin(outline.MinimumPoint);
 					return line.Project(plane).Tessellate().ToList();
 				}
 

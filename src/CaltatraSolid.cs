@@ -789,7 +789,7 @@ namespace Quavevia.Revit.DB
         {
             var lstSolid = new List<Solid>() { solid1, solid2 };
             var solidLow = lstSolid.OrderBy(x => x.Volume).First();
-            var solidHigh = lstSolid.OrderByDescending(x => x.Volume).First();
+            var solidHigh = solidLow == solid1 ? solid2 : solid1;
 
             foreach (var l in solidLow.OffsetEdges(offset_contact))
             {
@@ -872,11 +872,11 @@ namespace Quavevia.Revit.DB
 
                 if (subfacetype == SubfaceType.Top)
                 {
-                    f0 = -1;
+                    f0 = 1;
                 }
                 else if (subfacetype == SubfaceType.Bottom)
                 {
-                    f0 = 1;
+                    f0 = -1;
                 }
                 else if (subfacetype == null)
                 {

@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Xunit;
+
+namespace Quavevia.Revit.DB.Tests;
+
+public class GeometryTests
+{
+    static List<XYZ> Rect(double w, double h, double z = 0) => new() { new XYZ(0, 0, z), new XYZ(w, 0, z), new XYZ(w, h, z), new XYZ(0, h, z) };
+    static List<XYZ> LShape() => new() { XYZ.Zero, new XYZ(4, 0, 0), new XYZ(4, 1, 0), new XYZ(1, 1, 0), new XYZ(1, 3, 0), new XYZ(0, 3, 0) };
+    static Solid Box(double x0, double w, double h, double z = 0) => Rect(w, w, z).Select(p => p + new XYZ(x0, 0, 0)).ToList().ToCurveloop().ToSolid(h);
+    static void Near(XYZ a, XYZ b) => Assert.True(a.IsAlmostEqualTo(b), $"{a} != {b}");
+
+    // J7: points of a rectangle give their extents, outline, middle, loop and plane; loops, circle and sphere from a point.
+    [Fact]
+    public void PointsOfARectangle()
+    {
+        Host.NewDocument();
+        var pts = Rect(4, 2, 1);
+        pts.Add(new XYZ(2, 1, 3));
+        Assert.Equal(2, pts.Height(), 9);
+        var ol = pts.ToOutline();
+        Near(new XYZ(0, 0, 1), ol.MinimumPoint);
+        Near(new XYZ(4, 2, 3), ol.MaximumPoint);
+        Near(new XYZ(2, 1, 2), pts.MidPoint());
+        var loop = Rect(4, 2).ToCurveloop();
+        Assert.Equal(4, loop.Count());
+        Assert.Equal(8, loop.Area(), 6);
+        Assert.Equal(1, Math.Abs(Rect(4, 2).GetPlane().Normal.Z), 9);
+        Near(new XYZ(2, 5, 0), new XYZ(2, 5, 7).Project(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero)));
+        Near(new XYZ(2, 0, 0), new XYZ(2, 5, 0).Project(Line.CreateBound(XYZ.Zero, new XYZ(4, 0, 0))));
+        Near(new XYZ(1, 1, 0), new List<XYZ> { XYZ.Zero, new XYZ(3, 0, 0), new XYZ(0, 3, 0) }.Center3Points());
+        Assert.Equal(4, new XYZ(1, 1, 0).ToCurveloopXY(0.5).Count());
+        Assert.Equal(1, new XYZ(1, 1, 0).ToCurveloopXY(0.5).Area(), 6);
+        Assert.Equal(Math.PI, XYZ.Zero.ToCurveloop(1.0).Area(), 2);
+        Assert.InRange(XYZ.Zero.ToSolid(1).Volume, 4.1, 4.19);
+    }
+
+    // J7 rules: distinct keeps points farther apart than the tolerance; sorting by X, by nearest neighbour; extents.
+    [Fact]
+    public void DistinctAndSortingOrders()
+    {
+        Host.NewDocument();
+        var pts = new List<XYZ> { new XYZ(3, 0, 0), new XYZ(3.05, 0, 0), new XYZ(1, 0, 0), new XYZ(2, 0, 0) };
+        Assert.Equal(3, pts.Distinct(0.1).Count);
+        Assert.Equal(4, pts.Distinct(0.01).Count);
+        Assert.Equal(new[] { 1, 2, 3, 3.05 }, pts.Sorting().Select(p => p.X));
+        Assert.Equal(new[] { 1, 2, 3, 3.05 }, pts.ToList().SortByDistance().Select(p => p.X));
+        Assert.Equal(new[] { 5, 0.0 }, new List<XYZ> { new XYZ(2, 0, 0), XYZ.Zero, new XYZ(5, 0, 0), new XYZ(3, 0, 0) }.GetPointsExtents().Select(p => p.X));
+    }
+
+    // J7 rule: a point is in a solid by ray parity, on both sides along the ray.
+    [Fact]
+    public void PointInSolidByRayParity()
+    {
+        Host.NewDocument();
+        var box = Box(0, 4, 3);
+        Assert.True(new XYZ(2, 2, 1).InSolid(box));
+        Assert.False(new XYZ(2, 6, 1).InSolid(box));
+        Assert.False(new XYZ(2, 2, 5).InSolid(box));
+    }
+
+    // J8: a line is divided and tessellated by step and count; an L-shaped loop gives area, triangles and a solid.
+    [Fact]
+    public void CurvesAndAnLShapedLoop()
+    {
+        Host.NewDocument();
+        var line = Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0));
+        Assert.Equal(new[] { 0, 2, 4, 6, 8, 10.0 }, line.Divide(2).Select(p => Math.Round(p.X, 6)));
+        Assert.Equal(new[] { 0, 4, 8, 10.0 }, line.Divide(4).Select(p => Math.Round(p.X, 6)));
+        Assert.Equal(6, line.Tessellate(5).Count);
+        Assert.Equal(5, line.SetLength(5).Length, 9);
+        Near(new XYZ(5, 0, 0), line.MidPoint());
+        Near(new XYZ(-1, 0, 0), line.Offset(1).GetEndPoint(0));
+        var l = LShape().ToCurveloop();
+        Assert.Equal(6, l.Area(), 6);
+        Assert.True(l.IsHorizontal());
+        Assert.Equal(4, l.Triangulate().Count());
+        Assert.Equal(12, l.ToSolid(2).Volume, 6);
+        Assert.Equal(6, l.Project(5).Area(), 6);
+        var lo = new McLineOffset(Line.CreateBound(XYZ.Zero, new XYZ(3, 0, 0)), 1) { Line1 = Line.CreateBound(new XYZ(3, 0, 0), new XYZ(6, 0, 0)), Line2 = Line.CreateBound(new XYZ(6, 0, 0), new XYZ(10, 0, 0)) };
+        lo.EditWidth(-1);
+        Assert.Equal(10, lo.CurveLoop.Area(), 6);
+        Assert.Equal(10, lo.Triangles.Sum(t => t.Area()), 6);
+        Assert.Equal(new[] { "ab", "bc" }, "abc".Grouping_abc_ab_bc().Select(g => string.Concat(g)));
+        Assert.Equal(new[] { "abc", "bca" }, "abc".Grouping_abcd_abc_bcd().Select(g => string.Concat(g)));
+    }
+
+    // J8 rule: short lines are dropped from loops that hold an arc, the next line bridging from the arc's end.
+    [Fact]
+    public void ShortLinesDroppedPastAnArc()
+    {
+        Host.NewDocument();
+        var arcLoop = new List<Curve> { Line.CreateBound(XYZ.Zero, new XYZ(4, 0, 0)), Line.CreateBound(new XYZ(4, 0, 0), new XYZ(4, 0.005, 0)),
+            Line.CreateBound(new XYZ(4, 0.005, 0), new XYZ(4, 2, 0)), Arc.Create(new XYZ(4, 2, 0), new XYZ(0, 2, 0), new XYZ(2, 4, 0)), Line.CreateBound(new XYZ(0, 2, 0), XYZ.Zero) };
+        Assert.Equal(4, arcLoop.ToCurveloop(0.01).Count());
+        Assert.Equal(4, CurveLoop.Create(arcLoop).Approximation(0.01).Count());
+    }
+
+    // J8 rule: the offset sign decides growing or shrinking whatever the loop direction (the area decides).
+    [Fact]
+    public void OffsetSignGrowsOrShrinksByArea()
+    {
+        Host.NewDocument();
+        foreach (var loop in new[] { Rect(4, 2).ToCurveloop(), Rect(4, 2).ToCurveloop().CreateReversed() })
+        {
+            Assert.Equal(6 * 4, loop.Offset(1).Area(), 6);
+            Assert.Equal(3, loop.Offset(-0.5).Area(), 6);
+        }
+        Assert.Null(Rect(4, 2).ToCurveloop().Offset(-1.5));
+    }
+
+    // J9: a box solid made by extrusion and a wall's solid give faces by side, booleans, edges, transform and scale.
+    [Fact]
+    public void FacesAndSolidsOfABoxAndAWall()
+    {
+        var doc = Host.NewDocument();
+        var box = Box(0, 4, 3);
+        Assert.Single(box.GetFaces(SubfaceType.Top));
+        Assert.True(box.GetFaces(SubfaceType.Top)[0].IsTop());
+        Assert.True(box.GetFaces(SubfaceType.Bottom)[0].IsBottom());
+        Assert.Equal(4, box.GetFaces(SubfaceType.Side).Count);
+        Assert.Equal(12, box.GetEdges().Count);
+        Assert.Equal(3, box.Height(), 9);
+        Assert.Equal(96, box.Union(Box(10, 4, 3)).Volume, 6);
+        Assert.Equal(24, box.Difference(Box(2, 4, 3)).Volume, 6);
+        Assert.Equal(24, box.Intersect(Box(2, 4, 3)).Volume, 6);
+        Assert.True(box.IsContactFaces(Box(4, 2, 3), 0.01, true));
+        Assert.False(box.IsContactFaces(Box(5, 4, 3), 0.01, true));
+        Assert.Equal(8 * 48, box.ScaleBy(ScaleType.Centroid, 2).Volume, 6);
+        Near(new XYZ(2, 2, 6.5), box.TransformZ(5).ComputeCentroid());
+        var top = box.GetFaces(SubfaceType.Top)[0];
+        Assert.Equal(16, top.CurveloopBase().Area(), 6);
+        Assert.Equal(32, top.ToSolid(2).Volume, 6);
+        Wall wall = null;
+        Host.Run(doc, () => wall = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), Level.Create(doc, 0).Id, false));
+        var ws = wall.GetSolid();
+        Assert.Equal(10 * 10 * wall.Width, ws.Volume, 6);
+        Assert.Equal(10 * wall.Width, ws.GetFaces(SubfaceType.Top).Sum(f => f.Area), 6);
+        Assert.NotEmpty(wall.GetFaces());
+        Assert.Equal(ws.Volume, wall.GetSolids().Sum(s => s.Volume), 6);
+    }
+
+    // J10: transforms move points and loops; outlines and boxes come from points, loops, solids and elements.
+    [Fact]
+    public void TransformsOutlinesAndBoxes()
+    {
+        Host.NewDocument();
+        Near(new XYZ(1, 2, 5), new XYZ(1, 2, 3).TransformZ(ZType.Add, 2));
+        Near(new XYZ(1, 2, 0), new XYZ(1, 2, 3).TransformZ(ZType.MoveTo, 0));
+        Near(new XYZ(3, 2, 3), new XYZ(1, 2, 3).Transform(XYZ.BasisX, 2));
+        Near(new XYZ(1, 5, 0), XYZ.Zero.Transform(Transform.CreateTranslation(new XYZ(1, 5, 0))));
+        var loop = Rect(4, 2).ToCurveloop();
+        var ol = loop.ToOutline();
+        Assert.True(ol.IsPointIn(new XYZ(2, 1, 0)));
+        Assert.False(ol.IsPointIn(new XYZ(5, 1, 0)));
+        Near(new XYZ(2, 1, 0), ol.MidPoint());
+        Assert.True(ol.IsIntersectOrContains(Rect(1, 1).ToCurveloop().ToOutline()));
+        var bb = loop.GetBoundingBoxXYZ();
+        Assert.Equal(8, bb.CurveLoop(FaceType.Bottom).Area(), 6);
+        Assert.Equal(8, bb.CurveLoop(FaceType.Top).Area(), 6);
+        Assert.Equal(4 * 2 * 1, new Outline(XYZ.Zero, new XYZ(4, 2, 1)).ToSolid().Volume, 6);
+        Assert.Equal(2, new Outline(XYZ.Zero, new XYZ(4, 2, 1)).Project().Count);
+    }
+
+    // J10 rule: the outline of a rotated box covers its turned corners.
+    [Fact]
+    public void OutlineFromARotatedBox()
+    {
+        Host.NewDocument();
+        var bb = new BoundingBoxXYZ { Min = XYZ.Zero, Max = new XYZ(2, 2, 1), Transform = Transform.CreateRotation(XYZ.BasisZ, Math.PI / 4) };
+        var ol = bb.GetSolid().ToOutline();
+        var r = Math.Sqrt(2);
+        Near(new XYZ(-r, 0, 0), ol.MinimumPoint);
+        Near(new XYZ(r, 2 * r, 1), ol.MaximumPoint);
+    }
+}
