@@ -477,9 +477,9 @@ namespace Quavevia.Revit.DB
         /// <returns>Boolean.</returns>
         public static bool IsHorizontal(this CurveLoop curveloop)
         {
-            // Horizontal means either the normal compares equal to BasisZ or every vertex has
-            // exactly the same Z; there is no tolerance on the Z values.
-            return curveloop.Normal() == XYZ.BasisZ || curveloop.Tessellate().Select((x) => x.Z).Distinct().Count() == 1;
+            // Horizontal means either the normal is almost BasisZ or every vertex has exactly the
+            // same Z.
+            return curveloop.Normal().IsAlmostEqualTo(XYZ.BasisZ) || curveloop.Tessellate().Select((x) => x.Z).Distinct().Count() == 1;
         }
         /// <summary>
         /// Add line out curveloop.

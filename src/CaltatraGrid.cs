@@ -17,7 +17,7 @@ namespace Quavevia.Revit.DB
             {
                 return CaltatraCurveLoop.ToFace(grid.GetCurveLoop());
             }
-            return CaltatraCurveLoop.ToFace(CaltatraCurveLoop.ToCurveloop(CaltatraCurve.ToLine(line), CurveLoopOrientation.Z, 1e+06));
+            return CaltatraCurveLoop.ToFace(CaltatraCurveLoop.ToCurveloop(CaltatraCurve.ToLine(grid.Curve), CurveLoopOrientation.Z, 1e+06));
         }
 
         /// <summary>

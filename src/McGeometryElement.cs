@@ -407,7 +407,7 @@ namespace Quavevia.Revit.DB
                     {
                         foreach (var geomObj2 in GetGeometryObjects0(geom))
                         {
-                            list.Add(geomObj);
+                            list.Add(geomObj2);
                         }
                     }
                 }

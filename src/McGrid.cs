@@ -23,7 +23,7 @@ namespace Quavevia.Revit.DB
             }
             else
             {
-                return CaltatraCurveLoop.ToCurveloop(line.ToLine(), CurveLoopOrientation.Z, 1000000).ToFace();
+                return CaltatraCurveLoop.ToCurveloop(grid.Curve.ToLine(), CurveLoopOrientation.Z, 1000000).ToFace();
             }
         }
 

@@ -77,6 +77,7 @@ public class GeometryTests
         var l = LShape().ToCurveloop();
         Assert.Equal(6, l.Area(), 6);
         Assert.True(l.IsHorizontal());
+        Assert.True(new List<XYZ> { XYZ.Zero, new XYZ(4, 0, 1e-9), new XYZ(4, 2, 0), new XYZ(0, 2, 0) }.ToCurveloop().IsHorizontal());
         Assert.Equal(4, l.Triangulate().Count());
         Assert.Equal(12, l.ToSolid(2).Volume, 6);
         Assert.Equal(6, l.Project(5).Area(), 6);
@@ -141,6 +142,32 @@ public class GeometryTests
         Assert.Equal(10 * wall.Width, ws.GetFaces(SubfaceType.Top).Sum(f => f.Area), 6);
         Assert.NotEmpty(wall.GetFaces());
         Assert.Equal(ws.Volume, wall.GetSolids().Sum(s => s.Volume), 6);
+    }
+
+    // J9: a family instance's geometry instance gives its placed solid and faces; line and arc grids give faces.
+    [Fact]
+    public void InstanceGeometryAndGrids()
+    {
+        var doc = Host.NewDocument();
+        var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GeoBlock.rfa");
+        System.IO.File.WriteAllLines(path, new[] { "Category: OST_GenericModel", "Box: 2 2 3" });
+        var (fi, g, a) = Host.Run(doc, () =>
+        {
+            doc.LoadFamily(path, out Family f);
+            var s = (FamilySymbol)doc.GetElement(f.GetFamilySymbolIds().First());
+            return (doc.Create.NewFamilyInstance(new XYZ(5, 0, 0), s, Level.Create(doc, 0), Autodesk.Revit.DB.Structure.StructuralType.NonStructural),
+                Grid.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0))), Grid.Create(doc, Arc.Create(XYZ.Zero, new XYZ(10, 0, 0), new XYZ(5, 5, 0))));
+        });
+        var objs = fi.GetGeometryElement().GetGeometryObjects();
+        var solid = Assert.IsType<Solid>(Assert.Single(objs));
+        Assert.Equal(12, solid.Volume, 6);
+        Near(new XYZ(5, 0, 1.5), solid.ComputeCentroid());
+        Assert.Equal(6, fi.GetFaces().Count);
+        Assert.Single(fi.GetGeometryElement().GetGeometryInstances());
+        Assert.True(fi.GetSolid().GetEdges().All(e => e.IsHorizontal() || e.IsVertical()));
+        Assert.NotNull(CaltatraGrid.GetFace(g));
+        Assert.Equal(1e7, McGrid.GetFace(a).Area, 3);
+        Assert.Equal(1e7, CaltatraGrid.GetFace(a).Area, 3);
     }
 
     // J10: transforms move points and loops; outlines and boxes come from points, loops, solids and elements.
