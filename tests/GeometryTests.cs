@@ -170,6 +170,26 @@ public class GeometryTests
         Assert.Equal(1e7, CaltatraGrid.GetFace(a).Area, 3);
     }
 
+    // J9/J10 rule: a linked wall's solid and box are moved by the link's transform.
+    [Fact]
+    public void LinkedWallSolidAndBox()
+    {
+        var linked = Host.NewDocument();
+        var wall = Host.Run(linked, () => Wall.Create(linked, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), Level.Create(linked, 0).Id, false));
+        linked.SaveAs(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GeoLinked.rvt"));
+        var doc = linked.Application.NewProjectDocument(UnitSystem.Metric);
+        new McConnection(doc).Open(doc);
+        var link = Host.Run(doc, () =>
+        {
+            var li = RevitLinkInstance.Create(doc, RevitLinkType.Create(doc, ModelPathUtils.ConvertUserVisiblePathToModelPath(linked.PathName), new RevitLinkOptions(false)).ElementId);
+            ElementTransformUtils.MoveElement(doc, li.Id, new XYZ(0, 20, 0));
+            return li;
+        });
+        Near(new XYZ(5, 20, 5), wall.GetSolid(link).ComputeCentroid());
+        Near(new XYZ(5, 20, 5), wall.GetBoundingBoxXYZ(link).MidPoint());
+        Near(new XYZ(5, 0, 5), wall.GetBoundingBoxXYZ().MidPoint());
+    }
+
     // J10: transforms move points and loops; outlines and boxes come from points, loops, solids and elements.
     [Fact]
     public void TransformsOutlinesAndBoxes()
