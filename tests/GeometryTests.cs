@@ -100,6 +100,23 @@ public class GeometryTests
         Assert.Equal(4, CurveLoop.Create(arcLoop).Approximation(0.01).Count());
     }
 
+    // J8: loops are intersected through solids; grid points fall inside the loop; meshes give triangles.
+    [Fact]
+    public void LoopBooleansGridPointsAndMeshes()
+    {
+        Host.NewDocument();
+        var a = Rect(4, 2).ToCurveloop();
+        var b = Rect(4, 2).Select(p => p + new XYZ(2, 0, 0)).ToList().ToCurveloop();
+        Assert.Equal(4, a.Intersect(b).Area(), 6);
+        var nodes = LShape().ToCurveloop().Tessellate(0.5, 0.5);
+        Assert.Equal(7, nodes.Count(p => Math.Abs(p.Y - 0.5) < 1e-9));
+        Assert.All(nodes, p => Assert.False(p.X > 1.01 && p.Y > 1.01));
+        var tris = Box(0, 4, 3).GetFaces(SubfaceType.Top)[0].Triangulate().Triangulate();
+        Assert.Equal(2, tris.Count);
+        Assert.Equal(16, tris.Sum(t => t.Area()), 6);
+        Assert.Equal(new SubfaceType?[] { SubfaceType.Top, SubfaceType.Bottom, SubfaceType.Side }, Box(0, 4, 3).GetFaces().Select(f => f.SubfaceType()).Distinct().OrderBy(t => t));
+    }
+
     // J8 rule: the offset sign decides growing or shrinking whatever the loop direction (the area decides).
     [Fact]
     public void OffsetSignGrowsOrShrinksByArea()
@@ -131,6 +148,7 @@ public class GeometryTests
         Assert.True(box.IsContactFaces(Box(4, 2, 3), 0.01, true));
         Assert.False(box.IsContactFaces(Box(5, 4, 3), 0.01, true));
         Assert.Equal(8 * 48, box.ScaleBy(ScaleType.Centroid, 2).Volume, 6);
+        Assert.Equal(2 * 16 + 4 * 12, box.OffsetShell(1).Volume, 6);
         Near(new XYZ(2, 2, 6.5), box.TransformZ(5).ComputeCentroid());
         var top = box.GetFaces(SubfaceType.Top)[0];
         Assert.Equal(16, top.CurveloopBase().Area(), 6);
