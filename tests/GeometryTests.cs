@@ -228,6 +228,12 @@ public class GeometryTests
         Assert.Equal(8, bb.CurveLoop(FaceType.Top).Area(), 6);
         Assert.Equal(4 * 2 * 1, new Outline(XYZ.Zero, new XYZ(4, 2, 1)).ToSolid().Volume, 6);
         Assert.Equal(2, new Outline(XYZ.Zero, new XYZ(4, 2, 1)).Project().Count);
+        var around = new XYZ(1, 1, 1).ToOutline(1, 2);
+        Near(new XYZ(0, 0, -1), around.MinimumPoint);
+        Near(new XYZ(2, 2, 3), around.MaximumPoint);
+        var grown = bb.Offset(1, 2);
+        Near(new XYZ(-1, -1, -2), grown.Min);
+        Near(new XYZ(5, 3, 2), grown.Max);
     }
 
     // J10 rule: the outline of a rotated box covers its turned corners.
