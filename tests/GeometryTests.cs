@@ -100,7 +100,7 @@ public class GeometryTests
         Assert.Equal(4, CurveLoop.Create(arcLoop).Approximation(0.01).Count());
     }
 
-    // J8: loops are intersected through solids; grid points fall inside the loop; meshes give triangles.
+    // J8: loops are intersected and split by a level through solids; grid points fall inside the loop; meshes give triangles.
     [Fact]
     public void LoopBooleansGridPointsAndMeshes()
     {
@@ -111,6 +111,11 @@ public class GeometryTests
         var nodes = LShape().ToCurveloop().Tessellate(0.5, 0.5);
         Assert.Equal(7, nodes.Count(p => Math.Abs(p.Y - 0.5) < 1e-9));
         Assert.All(nodes, p => Assert.False(p.X > 1.01 && p.Y > 1.01));
+        var side = new List<XYZ> { XYZ.Zero, new XYZ(4, 0, 0), new XYZ(4, 0, 4), new XYZ(0, 0, 4) }.ToCurveloop();
+        var parts = side.GetCurveloopsSideDivideElev(Rect(4, 1, 2).ToCurveloop()).ToList();
+        Assert.Equal(4, parts.Count);
+        Assert.True(parts.Take(2).All(p => p.Tessellate().All(q => q.Z > 2 - 1e-6)) && parts.Skip(2).All(p => p.Tessellate().All(q => q.Z < 2 + 1e-6)));
+        Assert.Equal(16, parts.Sum(p => p.Area()), 6);
         var tris = Box(0, 4, 3).GetFaces(SubfaceType.Top)[0].Triangulate().Triangulate();
         Assert.Equal(2, tris.Count);
         Assert.Equal(16, tris.Sum(t => t.Area()), 6);
