@@ -74,6 +74,16 @@ public class GeometryTests
         Assert.Equal(5, line.SetLength(5).Length, 9);
         Near(new XYZ(5, 0, 0), line.MidPoint());
         Near(new XYZ(-1, 0, 0), line.Offset(1).GetEndPoint(0));
+        Near(new XYZ(5, -5, 0), line.Rotate().GetEndPoint(0));
+        Assert.Equal(225, Line.CreateBound(XYZ.Zero, new XYZ(-1, -1, 0)).AngleDegrees(), 6);
+        Assert.Equal(45, Line.CreateBound(XYZ.Zero, new XYZ(-1, -1, 0)).AngleDegrees180(), 6);
+        Near(new XYZ(4, 0, 0), Line.CreateBound(new XYZ(0, 0, 3), new XYZ(4, 0, 5)).ProjectXY().GetEndPoint(1));
+        Near(new XYZ(2, 0, 0), line.IntersectWith(Line.CreateBound(new XYZ(2, -1, 0), new XYZ(2, 1, 0))).Single());
+        Assert.True(line.IsParallel(Line.CreateBound(new XYZ(9, 3, 0), new XYZ(1, 3, 0))));
+        Assert.True(Line.CreateBound(XYZ.Zero, XYZ.BasisZ).IsVertical() && line.IsHorizontalX() && !line.IsHorizontalY());
+        var through = Line.CreateBound(new XYZ(-2, 2, 1), new XYZ(8, 2, 1));
+        Assert.Equal(4, through.Intersect(Box(0, 4, 3), SolidCurveIntersectionMode.CurveSegmentsInside).Single().Length, 6);
+        Assert.Equal(2, through.Intersect(Box(0, 4, 3), SolidCurveIntersectionMode.CurveSegmentsOutside).Count);
         var l = LShape().ToCurveloop();
         Assert.Equal(6, l.Area(), 6);
         Assert.True(l.IsHorizontal());
@@ -189,6 +199,7 @@ public class GeometryTests
         Assert.Single(fi.GetGeometryElement().GetGeometryInstances());
         Assert.True(fi.GetSolid().GetEdges().All(e => e.IsHorizontal() || e.IsVertical()));
         Assert.NotNull(CaltatraGrid.GetFace(g));
+        Assert.Equal(10, g.GetCurves().Single().Length, 6);
         Assert.Equal(1e7, McGrid.GetFace(a).Area, 3);
         Assert.Equal(1e7, CaltatraGrid.GetFace(a).Area, 3);
     }
