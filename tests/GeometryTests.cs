@@ -234,6 +234,10 @@ public class GeometryTests
         Near(new XYZ(3, 2, 3), new XYZ(1, 2, 3).Transform(XYZ.BasisX, 2));
         Near(new XYZ(1, 5, 0), XYZ.Zero.Transform(Transform.CreateTranslation(new XYZ(1, 5, 0))));
         var loop = Rect(4, 2).ToCurveloop();
+        Near(new XYZ(3, 0, 0), loop.Transform(MoveType.X, 3).Tessellate()[0]);
+        Near(new XYZ(0, 3, 0), loop.Transform(MoveType.Y, 3).Tessellate()[0]);
+        Near(new XYZ(3, 0, 0), Line.CreateBound(XYZ.Zero, XYZ.BasisY).Transform(MoveType.X, 3).GetEndPoint(0));
+        Near(new XYZ(0, 0, -2), loop.Transform(MoveType.NormalNegate, 2).Tessellate()[0]);
         var ol = loop.ToOutline();
         Assert.True(ol.IsPointIn(new XYZ(2, 1, 0)));
         Assert.False(ol.IsPointIn(new XYZ(5, 1, 0)));
