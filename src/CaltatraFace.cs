@@ -35,7 +35,7 @@ namespace Quavevia.Revit.DB
                 normal = normal.Negate();
             }
             var trans = Autodesk.Revit.DB.Transform.CreateTranslation(normal * offset);
-            var newface = SolidUtils.CreateTransformed(face.ToSolid(offset, normal.Negate()), trans).GetFaces().First(x => x.Normal().IsAlmostEqualTo(normal_base, 1e-06));
+            var newface = SolidUtils.CreateTransformed(face.ToSolid(offset, normal_base.Negate()), trans).GetFaces().First(x => x.Normal().IsAlmostEqualTo(normal_base, 1e-06));
             return newface;
         }
 

@@ -224,6 +224,23 @@ public class GeometryTests
         Near(new XYZ(5, 0, 5), wall.GetBoundingBoxXYZ().MidPoint());
     }
 
+    // J9 rule: a face with a hole gives its outer and inner loops apart; a face moves along its normal or against it.
+    [Fact]
+    public void FaceLoopsByKindAndMoves()
+    {
+        Host.NewDocument();
+        var hole = Rect(2, 2).Select(p => p + new XYZ(1, 1, 0)).Reverse().ToList().ToCurveloop();
+        var plate = GeometryCreationUtilities.CreateExtrusionGeometry(new[] { Rect(4, 4).ToCurveloop(), hole }, XYZ.BasisZ, 1);
+        var top = plate.GetFaces(SubfaceType.Top).Single();
+        Assert.Equal(16, top.CurveLoopsBy(CaltatraFace.CurveLoopType.Outer).Single().Area(), 6);
+        Assert.Equal(4, top.CurveLoopsBy(CaltatraFace.CurveLoopType.Inner).Single().Area(), 6);
+        Assert.Equal(2, top.CurveLoopsBy(CaltatraFace.CurveLoopType.All).Count);
+        Assert.Equal(3, top.Transform(2, false).Middle().Z, 6);
+        Assert.Equal(-1, top.Transform(2, true).Middle().Z, 6);
+        Assert.Equal(4, top.ToOutline().MaximumPoint.X, 6);
+        Assert.Equal(1, plate.GetFaces(SubfaceType.Side).First().Height(), 6);
+    }
+
     // J10: transforms move points and loops; outlines and boxes come from points, loops, solids and elements.
     [Fact]
     public void TransformsOutlinesAndBoxes()
