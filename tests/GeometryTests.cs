@@ -174,6 +174,12 @@ public class GeometryTests
         Assert.Equal(10 * 10 * wall.Width, ws.Volume, 6);
         Assert.Equal(10 * wall.Width, ws.GetFaces(SubfaceType.Top).Sum(f => f.Area), 6);
         Assert.NotEmpty(wall.GetFaces());
+        var edges = ws.GetEdges();
+        Assert.Equal(4, edges.Count(e => e.IsVertical()));
+        Assert.All(edges, e => Assert.True(e.GetCurve().InOutLine(wall.ToOutline().Offset(0.01))));
+        var wf = ws.GetFaces(SubfaceType.Top)[0];
+        Assert.Equal(wf.Area, wf.Reference.ToFace().Area, 6);
+        Assert.Equal(wall.Id, wf.Reference.ToMc().Element.Id);
         Assert.Equal(ws.Volume, wall.GetSolids().Sum(s => s.Volume), 6);
     }
 
