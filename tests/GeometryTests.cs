@@ -160,6 +160,8 @@ public class GeometryTests
         Assert.Equal(96, box.Union(Box(10, 4, 3)).Volume, 6);
         Assert.Equal(24, box.Difference(Box(2, 4, 3)).Volume, 6);
         Assert.Equal(24, box.Intersect(Box(2, 4, 3)).Volume, 6);
+        Assert.True(box.IsIntersecting(Box(2, 4, 3)) && !box.IsIntersecting(Box(5, 4, 3)));
+        Assert.Equal(12, box.TriangulatedSolidOrShell().Count);
         Assert.True(box.IsContactFaces(Box(4, 2, 3), 0.01, true));
         Assert.False(box.IsContactFaces(Box(5, 4, 3), 0.01, true));
         Assert.Equal(8 * 48, box.ScaleBy(ScaleType.Centroid, 2).Volume, 6);
