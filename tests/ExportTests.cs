@@ -22,9 +22,6 @@ public class ExportTests
     static List<McRow> Rows(params string[] lines) => lines.Select(l => new McRow(l.Split(';').ToList())).ToList();
     static string Values(IEnumerable<McRow> rows) => string.Join("/", rows.Select(r => string.Join(";", r.Cells.Select(c => c.Value))));
 
-    // CaltatraRow is internal: the add-in's own export extensions, called by name.
-    static object RowExport(string name, params object[] args) => typeof(McRow).Assembly.GetType("Quavevia.Revit.DB.CaltatraRow").GetMethod(name).Invoke(null, args);
-
     // J18: three rows with a merged range and a coloured cell written by ToSchedule, read back by the project and by ClosedXML.
     [Fact]
     public void Excel_ToSchedule_ThenGetRows()
@@ -54,7 +51,7 @@ public class ExportTests
         excel.SetRows(rows, out var message);
         Assert.Equal("", message);
         Assert.Equal(Values(rows), Values(McExcel.Open(path, "S").GetRows()));
-        Assert.True((bool)RowExport("ExportToExcel", rows, path, "Table"));
+        Assert.True(rows.ExportToExcel(path, "Table"));
         var sheet = McExcel.GetSheetNameBy("Table");
         Assert.Contains(sheet, McExcel.GetSheetNames(path));
         Assert.Equal(Values(rows), Values(McExcel.Open(path, sheet).GetRows()));
@@ -103,7 +100,7 @@ public class ExportTests
     {
         var path = Temp("t.txt");
         var rows = Rows("a;b", "1;;3");
-        Assert.True((bool)RowExport("ExportToText", rows, path, "T"));
+        Assert.True(rows.ExportToText(path, "T"));
         Assert.Equal(new[] { "a;b", "1;;3" }, File.ReadAllLines(path));
         Assert.Equal(Values(rows), Values(McText.GetRows(path, ";")));
         File.WriteAllText(path, "x,y;z");
