@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Xunit;
+
+namespace Quavevia.Revit.DB.Tests;
+
+public class ElementTests
+{
+    Document doc;
+    Level l0, l1;
+    Wall w10, w20, lw;
+    Floor floor;
+    RevitLinkInstance link;
+
+    // Host: levels 0 and 10, walls of 10 ft and 20 ft, a floor; a link with one wall, moved 100 ft along X.
+    void Build()
+    {
+        doc = Host.NewDocument();
+        var ldoc = doc.Application.NewProjectDocument(UnitSystem.Metric);
+        Host.Run(ldoc, () =>
+        {
+            var ll = Level.Create(ldoc, 0);
+            lw = Wall.Create(ldoc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), ll.Id, false);
+            lw.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("L1");
+        });
+        var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".rvt");
+        ldoc.SaveAs(path);
+        Host.Run(doc, () =>
+        {
+            l0 = Level.Create(doc, 0);
+            l1 = Level.Create(doc, 10);
+            w10 = Wall.Create(doc, Line.CreateBound(new XYZ(0, 20, 0), new XYZ(10, 20, 0)), l0.Id, false);
+            w20 = Wall.Create(doc, Line.CreateBound(new XYZ(0, 40, 0), new XYZ(20, 40, 0)), l1.Id, false);
+            w10.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("A1");
+            w20.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("B2");
+            w10.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).Set("north");
+            var sq = CurveLoop.Create(new List<Curve> { Line.CreateBound(new XYZ(0, 0, 0), new XYZ(5, 0, 0)), Line.CreateBound(new XYZ(5, 0, 0), new XYZ(5, 5, 0)),
+                Line.CreateBound(new XYZ(5, 5, 0), new XYZ(0, 5, 0)), Line.CreateBound(new XYZ(0, 5, 0), new XYZ(0, 0, 0)) });
+            floor = Floor.Create(doc, new List<CurveLoop> { sq }, doc.GetDefaultElementTypeId(ElementTypeGroup.FloorType), l0.Id);
+            var type = RevitLinkType.Create(doc, ModelPathUtils.ConvertUserVisiblePathToModelPath(path), new RevitLinkOptions(false));
+            link = RevitLinkInstance.Create(doc, type.ElementId);
+            ElementTransformUtils.MoveElement(doc, link.Id, new XYZ(100, 0, 0));
+        });
+        new McConnection(doc).Open(doc);
+    }
+
+    static List<string> Ids(IEnumerable<McElement> els) => els.Select(e => e.Id).OrderBy(s => s).ToList();
+    static Outline Box(double x0, double x1) => new Outline(new XYZ(x0, -1, -1), new XYZ(x1, 50, 20));
+
+    // J3: queries reach the model and its link; link elements come back with their link instance.
+    [Fact]
+    public void QueriesCoverModelAndLinks()
+    {
+        Build();
+        var walls = new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls).GetElements();
+        Assert.Equal(3, walls.Count);
+        Assert.Same(link, walls.Single(e => e.Element == lw).LinkElement);
+        Assert.Equal(new[] { lw }, doc.GetLinkElementsBy(BuiltInCategory.OST_Walls).Select(e => e.Element));
+        Assert.Equal(new[] { floor.Id }, doc.GetElementsBy(typeof(Floor)).Select(e => e.Id));
+        var box = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.CreateViaThicken(Line.CreateBound(new XYZ(104, 0, 1), new XYZ(106, 0, 1)), 2, XYZ.BasisZ) }, XYZ.BasisZ, 2);
+        Assert.Equal(new[] { lw }, new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls).IntersectWithIterator(box).Select(e => e.Element));
+        Assert.Equal(new[] { lw }, new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls, box).GetElements().Select(e => e.Element));
+        Assert.Equal(new[] { link }, McDocument.RevitLinks);
+        Assert.Contains(McDocument.Walls.GetWallBasicTypes(doc), t => t.Id == w10.GetTypeId());
+    }
+
+    // J4: wrapping and the id strings of host and link elements.
+    [Fact]
+    public void IdsRoundTripThroughStrings()
+    {
+        Build();
+        var host = McElement.Create(w10, null);
+        var linked = lw.ToMc(link);
+        Assert.Equal(w10.Id.IntegerValue.ToString(), host.Id);
+        Assert.Equal($"({link.Id.IntegerValue}){lw.Id.IntegerValue}", linked.Id);
+        var back = linked.Id.ToMc();
+        Assert.Same(lw, back.Element);
+        Assert.Same(link, back.LinkElement);
+        Assert.Same(w10, host.Id.ToElement());
+        Assert.Equal(new[] { w10, lw }, (host.Id + "•" + linked.Id).ToMcList().ToElements());
+        Assert.Equal(new[] { w10.Id, w20.Id }, new List<Element> { w10, w20 }.ToIds());
+        Assert.True(host.IsValid() && host.IsEditable() && host.IsWorkSetOpen());
+        Host.Run(doc, () => doc.Delete(w10.Id));
+        Assert.False(host.IsValid());
+    }
+
+    // J4 rule: malformed or unknown id strings give an empty wrapper.
+    [Theory]
+    [InlineData("")]
+    [InlineData("0")]
+    [InlineData("-1")]
+    [InlineData("abc")]
+    [InlineData("(x)5")]
+    [InlineData("(5)x")]
+    [InlineData("999999")]
+    public void BadIdStringsGiveInvalidElements(string s)
+    {
+        Build();
+        Assert.False(s.ToMc().IsValid());
+        Assert.False($"({w10.Id.IntegerValue}){w10.Id.IntegerValue}".ToMc().IsValid());
+    }
+
+    // J5: quantities, names and levels of the model.
+    [Fact]
+    public void QuantitiesAndMetadata()
+    {
+        Build();
+        Assert.Equal(10, w10.Height(), 6);
+        Assert.Equal(100 / (2 * 10.0), w10.Width(), 6);
+        Assert.Equal(100, w10.Area(), 6);
+        Assert.Equal(("A1", "north"), (w10.Mark(), w10.Comments()));
+        Assert.Same(w10.WallType, w10.ToMc().GetTypeElement());
+        Assert.Equal(new[] { l0, l1 }, doc.GetSortedLevels_Elevation());
+        Assert.Equal(new[] { l1 }, l0.LevelsTop());
+        Assert.Equal(new[] { l0 }, l1.LevelsBottom());
+        Assert.Same(l1, doc.GetLevelBy(12.0));
+        Assert.Same(l1, doc.GetLevelBy(l1.Name));
+        Assert.Same(l1, McLevel.GetGeometryObjectBottomLevel(Line.CreateBound(new XYZ(0, 0, 10), new XYZ(5, 0, 10))));
+        Assert.Equal("+3.500", McLevel.ConvertToElevation(3502));
+        Assert.Equal("-0.010", McLevel.ConvertToElevation(-12));
+        Assert.Equal(3048, 10.0.ToMm(), 6);
+        Assert.Contains(BuiltInCategory.OST_Walls, CaltatraBuiltInCategory.ModelCategories());
+    }
+
+    // J6: placement in host coordinates, relations and moves.
+    [Fact]
+    public void PlacementAndRelations()
+    {
+        Build();
+        var linked = lw.ToMc(link);
+        Assert.True(linked.BaseCurve().GetEndPoint(1).IsAlmostEqualTo(new XYZ(110, 0, 0)));
+        Assert.True(linked.MidPoint().IsAlmostEqualTo(new XYZ(105, 0, 5)));
+        Assert.True(linked.GetTransform().Origin.IsAlmostEqualTo(new XYZ(100, 0, 0)));
+        Assert.Same(l1, w20.ToMc().GetLevel().Element);
+        Assert.Equal(4, floor.BaseCurveLoop().Count());
+        w10.TransformX(3, true);
+        Assert.True(w10.BaseCurve().GetEndPoint(0).IsAlmostEqualTo(new XYZ(3, 20, 0)));
+        Host.Run(doc, () => w10.SetLocationCurve(Line.CreateBound(XYZ.Zero, new XYZ(0, 7, 0))));
+        Assert.Equal(7, w10.BaseCurve().Length, 6);
+    }
+
+    // J3 rule: each comparison symbol on a number (wall length 10 or 20 ft); '!' inverts.
+    [Theory]
+    [InlineData("=", "10", "A1")]
+    [InlineData("<", "15", "A1")]
+    [InlineData(">", "15", "B2")]
+    [InlineData(">=", "20", "B2")]
+    [InlineData("<=", "10", "A1")]
+    [InlineData("!=", "10", "B2")]
+    public void NumberConditions(string symbol, string value, string mark)
+    {
+        Build();
+        var cond = new List<McParameterValueProvider> { new() { ParameterName = "Length", MathSymbol = symbol, Value = value } };
+        Assert.Equal(new[] { mark }, new McFilteredElementCollector(true, false, new List<BuiltInCategory> { BuiltInCategory.OST_Walls }, cond).GetElements().Select(e => e.Element.Mark()));
+    }
+
+    // J3 rule: each comparison symbol on text (marks A1, B2).
+    [Theory]
+    [InlineData("=", "A1", "A1")]
+    [InlineData("!=", "A1", "B2")]
+    [InlineData("Contains", "2", "B2")]
+    [InlineData("BeginsWith", "A", "A1")]
+    [InlineData("EndsWith", "1", "A1")]
+    [InlineData(">", "A1", "B2")]
+    [InlineData(">=", "A5", "B2")]
+    [InlineData("<", "B2", "A1")]
+    [InlineData("<=", "B1", "A1")]
+    public void TextConditions(string symbol, string value, string mark)
+    {
+        Build();
+        var cond = new List<McParameterValueProvider> { new() { ParameterName = "Mark", MathSymbol = symbol, Value = value } };
+        Assert.Equal(new[] { mark }, new McFilteredElementCollector(true, false, typeof(Wall), cond).GetElements().Select(e => e.Element.Mark()));
+    }
+
+    // J3 rule: the flags split host and link results; an outline is taken into the link's coordinates.
+    [Fact]
+    public void HostAndLinkSplit()
+    {
+        Build();
+        var host = Ids(new McFilteredElementCollector(true, false, BuiltInCategory.OST_Walls).GetElements());
+        var links = new McFilteredElementCollector(false, true, BuiltInCategory.OST_Walls).GetElements();
+        Assert.Equal(Ids(new[] { w10.ToMc(), w20.ToMc() }), host);
+        Assert.All(links, e => Assert.Same(link, e.LinkElement));
+        Assert.Equal(new[] { lw }, links.Select(e => e.Element));
+        Assert.Equal(new[] { lw }, new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls, Box(95, 120)).GetElements().Select(e => e.Element));
+        Assert.Empty(doc.GetLinkElementsBy(BuiltInCategory.OST_Walls, Box(-5, 30)));
+        Assert.Equal(new[] { lw }, new McFilteredElementCollector(link).GetElements().Where(e => e.Element is Wall).Select(e => e.Element));
+    }
+
+    // J3 rule: excluded ids drop out of every later read.
+    [Fact]
+    public void ExclusionAppliesToLaterReads()
+    {
+        Build();
+        var q = new McFilteredElementCollector(true, false, BuiltInCategory.OST_Walls);
+        q.CollectExclude(new List<ElementId> { w10.Id });
+        Assert.Equal(new[] { w20 }, q.GetElements().Select(e => e.Element));
+    }
+}
