@@ -56,7 +56,7 @@ namespace Quavevia.Revit.DB
             }
 
             Level _level;
-            _level = levels.Where(x => x.Elevation <= Zmax || x.Elevation >= Zmin).FirstOrDefault();
+            _level = levels.Where(x => x.Elevation <= Zmax && x.Elevation >= Zmin).FirstOrDefault();
             if (_level != null) return _level;
             else
             {
