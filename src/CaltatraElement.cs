@@ -555,7 +555,7 @@ namespace Quavevia.Revit.DB
             param = elem.get_Parameter(BuiltInParameter.HOST_AREA_COMPUTED);
             if ((param != null) && (param.HasValue))
             {
-                return param.AsDouble();
+                area = param.AsDouble();
             }
 
             if (area != 0)
