@@ -448,7 +448,7 @@ namespace Quavevia.Revit.DB
 
                 if (rlink != null)
                 {
-                    usolid_final = SolidUtils.CreateTransformed(usolid_base, rlink.GetTotalTransform());
+                    usolid_final = usolid_base;
                 }
                 else
                 {
@@ -739,6 +739,7 @@ namespace Quavevia.Revit.DB
                 if (e0 == null) { IsValid = false; collect.collector = null; return null; }
 
                 bool isReverseVal = mathSymbol.Contains("!");
+                mathSymbol = mathSymbol.Replace("!", "");
 
                 _param = e0.LookupParameter(ParameterName);
 
@@ -769,7 +770,7 @@ namespace Quavevia.Revit.DB
                     {
                         FilterStringRuleEvaluator rule = null;
 
-                        if (mathSymbol.Contains("="))
+                        if (mathSymbol == "=")
                         {
                             rule = new FilterStringEquals();
                         }
@@ -785,7 +786,7 @@ namespace Quavevia.Revit.DB
                         {
                             rule = new FilterStringEndsWith();
                         }
-                        else if (mathSymbol.Contains(">"))
+                        else if (mathSymbol == ">")
                         {
                             rule = new FilterStringGreater();
                         }
@@ -793,7 +794,7 @@ namespace Quavevia.Revit.DB
                         {
                             rule = new FilterStringGreaterOrEqual();
                         }
-                        else if (mathSymbol.Contains("<"))
+                        else if (mathSymbol == "<")
                         {
                             rule = new FilterStringLess();
                         }
