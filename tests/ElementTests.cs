@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
 using Xunit;
 
 namespace Quavevia.Revit.DB.Tests;
@@ -14,17 +15,27 @@ public class ElementTests
     Wall w10, w20, lw;
     Floor floor;
     RevitLinkInstance link;
+    FamilyInstance door, hdoor;
+
+    static FamilySymbol Door(Document d, string file)
+    {
+        d.LoadFamily(file, out Family fam);
+        return (FamilySymbol)d.GetElement(fam.GetFamilySymbolIds().First());
+    }
 
     // Host: levels 0 and 10, walls of 10 ft and 20 ft, a floor; a link with one wall, moved 100 ft along X.
     void Build()
     {
         doc = Host.NewDocument();
         var ldoc = doc.Application.NewProjectDocument(UnitSystem.Metric);
+        var fam = Path.Combine(Path.GetTempPath(), "Door.rfa");
+        File.WriteAllText(fam, "Category: OST_Doors\nBox: 3 0.5 7");
         Host.Run(ldoc, () =>
         {
             var ll = Level.Create(ldoc, 0);
             lw = Wall.Create(ldoc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), ll.Id, false);
             lw.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("L1");
+            door = ldoc.Create.NewFamilyInstance(new XYZ(5, 0, 0), Door(ldoc, fam), lw, ll, StructuralType.NonStructural);
         });
         var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".rvt");
         ldoc.SaveAs(path);
@@ -37,6 +48,7 @@ public class ElementTests
             w10.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("A1");
             w20.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("B2");
             w10.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).Set("north");
+            hdoor = doc.Create.NewFamilyInstance(new XYZ(5, 20, 0), Door(doc, fam), w10, l0, StructuralType.NonStructural);
             var sq = CurveLoop.Create(new List<Curve> { Line.CreateBound(new XYZ(0, 0, 0), new XYZ(5, 0, 0)), Line.CreateBound(new XYZ(5, 0, 0), new XYZ(5, 5, 0)),
                 Line.CreateBound(new XYZ(5, 5, 0), new XYZ(0, 5, 0)), Line.CreateBound(new XYZ(0, 5, 0), new XYZ(0, 0, 0)) });
             floor = Floor.Create(doc, new List<CurveLoop> { sq }, doc.GetDefaultElementTypeId(ElementTypeGroup.FloorType), l0.Id);
@@ -136,6 +148,14 @@ public class ElementTests
         Assert.True(linked.GetTransform().Origin.IsAlmostEqualTo(new XYZ(100, 0, 0)));
         Assert.Same(l1, w20.ToMc().GetLevel().Element);
         Assert.Equal(4, floor.BaseCurveLoop().Count());
+        var d = door.ToMc(link);
+        Assert.Same(lw, d.Host().Element);
+        Assert.Same(link, d.Host().LinkElement);
+        Assert.True(d.GetLocationPoint().IsAlmostEqualTo(new XYZ(105, 0, 0)));
+        Assert.True(d.GetTransform().Origin.IsAlmostEqualTo(new XYZ(105, 0, 0)));
+        Host.Run(doc, () => { hdoor.SetLocationPoint(new XYZ(6, 20, 0)); hdoor.SetLocationRotation(Math.PI / 2); });
+        Assert.True(hdoor.GetLocationPoint().IsAlmostEqualTo(new XYZ(6, 20, 0)));
+        Assert.Equal(Math.PI / 2, hdoor.GetLocationRotation(), 6);
         w10.TransformX(3, true);
         Assert.True(w10.BaseCurve().GetEndPoint(0).IsAlmostEqualTo(new XYZ(3, 20, 0)));
         Host.Run(doc, () => w10.SetLocationCurve(Line.CreateBound(XYZ.Zero, new XYZ(0, 7, 0))));
