@@ -1373,7 +1373,7 @@ namespace Quavevia.Revit.DB
                 var tr = ((Autodesk.Revit.DB.FamilyInstance)mcelem.Element).GetTotalTransform();
                 if (mcelem.LinkElement != null)
                 {
-                    tr.Multiply(mcelem.LinkElement.GetTotalTransform());
+                    tr = tr.Multiply(mcelem.LinkElement.GetTotalTransform());
                 }
                 return tr;
             }
