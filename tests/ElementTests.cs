@@ -76,7 +76,14 @@ public class ElementTests
         Assert.Equal(new[] { lw }, new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls).IntersectWithIterator(box).Select(e => e.Element));
         Assert.Equal(new[] { lw }, new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls, box).GetElements().Select(e => e.Element));
         Assert.Equal(new[] { link }, McDocument.RevitLinks);
-        Assert.Contains(McDocument.Walls.GetWallBasicTypes(doc), t => t.Id == w10.GetTypeId());
+        Assert.Contains(doc.GetWallBasicTypes(), t => t.Id == w10.GetTypeId());
+        Assert.Equal(new[] { hdoor.Symbol }, doc.GetDoorTypes());
+        Assert.Same(hdoor.Symbol.Family, doc.GetFamilyByName(BuiltInCategory.OST_Doors, "Door"));
+        Assert.Equal(new[] { hdoor }, doc.GetElementsBy(typeof(FamilyInstance), BuiltInCategory.OST_Doors, TargetSelectBy.Family, "Door"));
+        Assert.Same(door, doc.GetLinkElement(door.UniqueId).Element);
+        var (plan, vs, key) = Host.Run(doc, () => (ViewPlan.Create(doc, new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(t => t.ViewFamily == ViewFamily.FloorPlan).Id, l0.Id),
+            ViewSchedule.CreateSchedule(doc, new ElementId(BuiltInCategory.OST_Walls)), ViewSchedule.CreateKeySchedule(doc, new ElementId(BuiltInCategory.OST_Rooms))));
+        Assert.Equal((plan, vs, key), (doc.GetViewByName(plan.Name), doc.GetViewSchedules().Single(), doc.GetViewKeySchedules().Single()));
     }
 
     // J4: wrapping and the id strings of host and link elements.
@@ -135,6 +142,10 @@ public class ElementTests
         Assert.Equal("-0.010", McLevel.ConvertToElevation(-12));
         Assert.Equal(3048, 10.0.ToMm(), 6);
         Assert.Contains(BuiltInCategory.OST_Walls, CaltatraBuiltInCategory.ModelCategories());
+        Assert.Equal((CategoryType.Model, CategoryType.Annotation), (w10.GetCategoryType(), l0.GetCategoryType()));
+        Assert.Equal("Door", hdoor.GetFamilyName());
+        var phases = new FilteredElementCollector(doc).OfClass(typeof(Phase)).Cast<Phase>().ToList();
+        Assert.Equal((1, 2, -1, 10000), (phases[0].PhaseNumber(), McPhase.PhaseNumber(phases[1].Id, doc), McPhase.PhaseNumber(ElementId.InvalidElementId, doc), McPhase.PhaseDemolishedNumber(ElementId.InvalidElementId, doc)));
     }
 
     // J6: placement in host coordinates, relations and moves.
