@@ -162,6 +162,9 @@ public class ElementTests
         var d = door.ToMc(link);
         Assert.Same(lw, d.Host().Element);
         Assert.Same(link, d.Host().LinkElement);
+        Assert.Equal(new[] { d.Id }, lw.ToMc(link).NestedElements().Select(e => e.Id));
+        Assert.Equal(new Element[] { w20 }, l1.NestedElements());
+        Assert.Contains(lw, link.NestedElements());
         Assert.True(d.GetLocationPoint().IsAlmostEqualTo(new XYZ(105, 0, 0)));
         Assert.True(d.GetTransform().Origin.IsAlmostEqualTo(new XYZ(105, 0, 0)));
         Host.Run(doc, () => { hdoor.SetLocationPoint(new XYZ(6, 20, 0)); hdoor.SetLocationRotation(Math.PI / 2); });
