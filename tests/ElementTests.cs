@@ -224,6 +224,14 @@ public class ElementTests
         Assert.Equal(new[] { lw }, new McFilteredElementCollector(link).GetElements().Where(e => e.Element is Wall).Select(e => e.Element));
     }
 
+    // J3 rule: a level step drops the sources that lack the level (the link has no second level).
+    [Fact]
+    public void LevelStepSkipsSourcesWithoutTheLevel()
+    {
+        Build();
+        Assert.Equal(new[] { w20 }, doc.GetFilteredElementCollectors(true, true).OfCategory(BuiltInCategory.OST_Walls).OfLevel(l1.Name).CollectToElements().Select(e => e.Element));
+    }
+
     // J3 rule: excluded ids drop out of every later read.
     [Fact]
     public void ExclusionAppliesToLaterReads()
