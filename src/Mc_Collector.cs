@@ -651,7 +651,7 @@ namespace Quavevia.Revit.DB
                     collects[i] = null;
                 }
             }
-            return collects;
+            return collects.Where(x => x != null).ToList();
         }
         public static List<FilteredElementCollectorUtil> OfLevel(this List<FilteredElementCollectorUtil> collects, ElementId levelId)
         {
