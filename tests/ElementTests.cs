@@ -209,6 +209,17 @@ public class ElementTests
         Assert.Equal(new[] { mark }, new McFilteredElementCollector(true, false, typeof(Wall), cond).GetElements().Select(e => e.Element.Mark()));
     }
 
+    // J3 rule: an id condition on a level parameter keeps the elements of that level; '!' inverts.
+    [Theory]
+    [InlineData("=", "B2")]
+    [InlineData("!=", "A1")]
+    public void LevelConditions(string symbol, string mark)
+    {
+        Build();
+        var cond = new List<McParameterValueProvider> { new() { ParameterName = "Base Constraint", MathSymbol = symbol, Value = l1.Id.IntegerValue.ToString() } };
+        Assert.Equal(new[] { mark }, new McFilteredElementCollector(true, false, typeof(Wall), cond).GetElements().Select(e => e.Element.Mark()));
+    }
+
     // J3 rule: the flags split host and link results; an outline is taken into the link's coordinates.
     [Fact]
     public void HostAndLinkSplit()
@@ -221,6 +232,8 @@ public class ElementTests
         Assert.Equal(new[] { lw }, links.Select(e => e.Element));
         Assert.Equal(new[] { lw }, new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls, Box(95, 120)).GetElements().Select(e => e.Element));
         Assert.Empty(doc.GetLinkElementsBy(BuiltInCategory.OST_Walls, Box(-5, 30)));
+        var marked = new List<McParameterValueProvider> { new() { ParameterName = "Mark", MathSymbol = "BeginsWith", Value = "L" } };
+        Assert.Same(link, new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls, Box(-5, 120), marked).GetElements().Single().LinkElement);
         Assert.Equal(new[] { lw }, new McFilteredElementCollector(link).GetElements().Where(e => e.Element is Wall).Select(e => e.Element));
     }
 
