@@ -880,7 +880,7 @@ namespace Quavevia.Revit.DB
                         {
                             if (mathSymbol == "=")
                             {
-                                Level level = e0.Document.GetElement(_param.AsElementId()) as Level;
+                                Level level = int.TryParse(value, out int levelId) ? e0.Document.GetElement(new ElementId(levelId)) as Level : null;
 
                                 if (level != null)
                                 {
