@@ -81,9 +81,10 @@ public class ElementTests
         Assert.Same(hdoor.Symbol.Family, doc.GetFamilyByName(BuiltInCategory.OST_Doors, "Door"));
         Assert.Equal(new[] { hdoor }, doc.GetElementsBy(typeof(FamilyInstance), BuiltInCategory.OST_Doors, TargetSelectBy.Family, "Door"));
         Assert.Same(door, doc.GetLinkElement(door.UniqueId).Element);
-        var (plan, vs, key) = Host.Run(doc, () => (ViewPlan.Create(doc, new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(t => t.ViewFamily == ViewFamily.FloorPlan).Id, l0.Id),
-            ViewSchedule.CreateSchedule(doc, new ElementId(BuiltInCategory.OST_Walls)), ViewSchedule.CreateKeySchedule(doc, new ElementId(BuiltInCategory.OST_Rooms))));
-        Assert.Equal((plan, vs, key), (doc.GetViewByName(plan.Name), doc.GetViewSchedules().Single(), doc.GetViewKeySchedules().Single()));
+        ElementId Vft(ViewFamily f) => new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(t => t.ViewFamily == f).Id;
+        var (plan, v3, vs, key, gp) = Host.Run(doc, () => (ViewPlan.Create(doc, Vft(ViewFamily.FloorPlan), l0.Id), View3D.CreateIsometric(doc, Vft(ViewFamily.ThreeDimensional)),
+            ViewSchedule.CreateSchedule(doc, new ElementId(BuiltInCategory.OST_Walls)), ViewSchedule.CreateKeySchedule(doc, new ElementId(BuiltInCategory.OST_Rooms)), GlobalParameter.Create(doc, "G", SpecTypeId.Length)));
+        Assert.Equal((plan, v3, vs, key, gp), (doc.GetViewByName(plan.Name), doc.DefaultView3d(), doc.GetViewSchedules().Single(), doc.GetViewKeySchedules().Single(), doc.GetGlobalParameterElements().Single()));
     }
 
     // J4: wrapping and the id strings of host and link elements.
