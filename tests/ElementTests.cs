@@ -255,4 +255,14 @@ public class ElementTests
         q.CollectExclude(new List<ElementId> { w10.Id });
         Assert.Equal(new[] { w20 }, q.GetElements().Select(e => e.Element));
     }
+
+    // J3 rule: a query over given elements keeps to them and narrows by an outline.
+    [Fact]
+    public void GivenElementsNarrowByOutline()
+    {
+        Build();
+        var given = new List<Element> { w10, w20, floor };
+        Assert.Equal(given, new McFilteredElementCollector(given).GetElements().Select(e => e.Element));
+        Assert.Equal(new[] { w20 }, new McFilteredElementCollector(given, new Outline(new XYZ(-1, 39, -1), new XYZ(25, 41, 20))).GetElements().Select(e => e.Element));
+    }
 }
