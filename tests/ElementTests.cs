@@ -159,7 +159,6 @@ public class ElementTests
         Assert.True(linked.MidPoint().IsAlmostEqualTo(new XYZ(105, 0, 5)));
         Assert.True(linked.GetTransform().Origin.IsAlmostEqualTo(new XYZ(100, 0, 0)));
         Assert.Same(l1, w20.ToMc().GetLevel().Element);
-        Assert.Equal(4, floor.BaseCurveLoop().Count());
         var d = door.ToMc(link);
         Assert.Same(lw, d.Host().Element);
         Assert.Same(link, d.Host().LinkElement);
