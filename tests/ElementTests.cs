@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Xunit;
@@ -147,6 +148,20 @@ public class ElementTests
         Assert.Equal("Door", hdoor.GetFamilyName());
         var phases = new FilteredElementCollector(doc).OfClass(typeof(Phase)).Cast<Phase>().ToList();
         Assert.Equal((1, 2, -1, 10000), (phases[0].PhaseNumber(), McPhase.PhaseNumber(phases[1].Id, doc), McPhase.PhaseNumber(ElementId.InvalidElementId, doc), McPhase.PhaseDemolishedNumber(ElementId.InvalidElementId, doc)));
+    }
+
+    // J5 rule: values round to the document's display accuracy (plain or exponent form) only in imperial documents.
+    [Fact]
+    public void RoundingFollowsDocumentAccuracy()
+    {
+        var doc = new Application().NewProjectDocument(UnitSystem.Imperial);
+        var units = doc.GetUnits();
+        units.SetFormatOptions(SpecTypeId.Length, new FormatOptions(UnitTypeId.Feet, 1e-5));
+        Host.Run(doc, () => doc.SetUnits(units));
+        new McConnection(doc).Open(doc);
+        Assert.Equal((1.23457, 1.23), (1.234567.rnd_Length(), 1.234567.rnd_Area()));
+        Host.NewDocument();
+        Assert.Equal(1.234567, 1.234567.rnd_Length());
     }
 
     // J6: placement in host coordinates, relations and moves.
