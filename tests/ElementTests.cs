@@ -100,6 +100,7 @@ public class ElementTests
         var back = linked.Id.ToMc();
         Assert.Same(lw, back.Element);
         Assert.Same(link, back.LinkElement);
+        Assert.Same(lw, lw.Id.ToMc(link).Element);
         Assert.Same(w10, host.Id.ToElement());
         Assert.Equal(new[] { w10, lw }, (host.Id + "•" + linked.Id).ToMcList().ToElements());
         Assert.Equal(new[] { w10.Id, w20.Id }, new List<Element> { w10, w20 }.ToIds());
