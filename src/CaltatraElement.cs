@@ -53,7 +53,7 @@ namespace Quavevia.Revit.DB
         }
         public static McElement ToMc(this Autodesk.Revit.DB.ElementId elemid, Autodesk.Revit.DB.RevitLinkInstance rlink)
         {
-            return McElement.Create(elemid.ToElement(), rlink);
+            return McElement.Create(rlink == null ? elemid.ToElement() : elemid.ToElement(rlink.GetLinkDocument()), rlink);
         }
         public static Autodesk.Revit.DB.Element ToElement(this Autodesk.Revit.DB.ElementId id, Autodesk.Revit.DB.Document doc)
         {
