@@ -27,6 +27,7 @@ public partial class Document
         var g = Doc.AddElement(new Group { members = elementIds.ToList() }, BuiltInCategory.OST_IOSModelGroups);
         g.SetTypeId(type.Id);
         g.Name = type.Name;
+        g.Place(new LocationPoint(Group.Origin(Doc, elementIds)));
         foreach (var id in elementIds) Doc.GetElement(id).GroupId = g.Id;
         return g;
     }
