@@ -192,6 +192,17 @@ public class ElementTests
         Assert.Equal(7, w10.BaseCurve().Length, 6);
     }
 
+    // J6: the same member in every other copy of a group.
+    [Fact]
+    public void SimilarElementsInOtherGroupCopies()
+    {
+        Build();
+        var copy = Host.Run(doc, () => doc.Create.PlaceGroup(new XYZ(0, 100, 0), doc.Create.NewGroup(new List<ElementId> { w10.Id, w20.Id }).GroupType));
+        var similar = w20.ToMc().SimilarElementsInGroups().Single().Element;
+        Assert.Contains(similar.Id, copy.GetMemberIds());
+        Assert.Equal(20, similar.BaseCurve().Length, 6);
+    }
+
     // J3 rule: each comparison symbol on a number (wall length 10 or 20 ft); '!' inverts.
     [Theory]
     [InlineData("=", "10", "A1")]
