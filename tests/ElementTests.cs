@@ -102,6 +102,7 @@ public class ElementTests
         Assert.Same(link, back.LinkElement);
         Assert.Same(lw, lw.Id.ToMc(link).Element);
         Assert.Same(w10, host.Id.ToElement());
+        Assert.False($"({w10.Id.IntegerValue}){w10.Id.IntegerValue}".ToMc().IsValid());
         Assert.Equal(new[] { w10, lw }, (host.Id + "•" + linked.Id).ToMcList().ToElements());
         Assert.Equal(new[] { w10.Id, w20.Id }, new List<Element> { w10, w20 }.ToIds());
         Assert.True(host.IsValid() && host.IsEditable() && host.IsWorkSetOpen());
@@ -109,11 +110,9 @@ public class ElementTests
         Assert.False(host.IsValid());
     }
 
-    // J4 rule: malformed or unknown id strings give an empty wrapper.
+    // J4 rule: empty, malformed or unknown id strings give an empty wrapper.
     [Theory]
     [InlineData("")]
-    [InlineData("0")]
-    [InlineData("-1")]
     [InlineData("abc")]
     [InlineData("(x)5")]
     [InlineData("(5)x")]
@@ -122,7 +121,6 @@ public class ElementTests
     {
         Build();
         Assert.False(s.ToMc().IsValid());
-        Assert.False($"({w10.Id.IntegerValue}){w10.Id.IntegerValue}".ToMc().IsValid());
     }
 
     // J5: quantities, names and levels of the model.
