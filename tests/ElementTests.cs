@@ -101,7 +101,7 @@ public class ElementTests
         Assert.Same(lw, back.Element);
         Assert.Same(link, back.LinkElement);
         Assert.Same(lw, lw.Id.ToMc(link).Element);
-        Assert.Same(w10, host.Id.ToElement());
+        Assert.Equal((w10, lw), (host.Id.ToElement(), linked.Id.ToElement()));
         Assert.False($"({w10.Id.IntegerValue}){w10.Id.IntegerValue}".ToMc().IsValid());
         Assert.Equal(new[] { w10, lw }, (host.Id + "•" + linked.Id).ToMcList().ToElements());
         Assert.Equal(new[] { w10.Id, w20.Id }, new List<Element> { w10, w20 }.ToIds());
