@@ -81,7 +81,7 @@ namespace Quavevia.Revit.DB
         {
             if (elink.Contains(")") & elink.Contains("("))
             {
-                return elink.Split(')')[1].ToMc().Element;
+                return elink.ToMc().Element;
             }
             else
             {
