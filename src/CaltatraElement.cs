@@ -53,7 +53,7 @@ namespace Quavevia.Revit.DB
         }
         public static McElement ToMc(this Autodesk.Revit.DB.ElementId elemid, Autodesk.Revit.DB.RevitLinkInstance rlink)
         {
-            return McElement.Create(elemid.ToElement(), rlink);
+            return McElement.Create(rlink == null ? elemid.ToElement() : elemid.ToElement(rlink.GetLinkDocument()), rlink);
         }
         public static Autodesk.Revit.DB.Element ToElement(this Autodesk.Revit.DB.ElementId id, Autodesk.Revit.DB.Document doc)
         {
@@ -81,7 +81,7 @@ namespace Quavevia.Revit.DB
         {
             if (elink.Contains(")") & elink.Contains("("))
             {
-                return elink.Split(')')[1].ToMc().Element;
+                return elink.ToMc().Element;
             }
             else
             {
@@ -555,7 +555,7 @@ namespace Quavevia.Revit.DB
             param = elem.get_Parameter(BuiltInParameter.HOST_AREA_COMPUTED);
             if ((param != null) && (param.HasValue))
             {
-                return param.AsDouble();
+                area = param.AsDouble();
             }
 
             if (area != 0)
@@ -1373,7 +1373,7 @@ namespace Quavevia.Revit.DB
                 var tr = ((Autodesk.Revit.DB.FamilyInstance)mcelem.Element).GetTotalTransform();
                 if (mcelem.LinkElement != null)
                 {
-                    tr.Multiply(mcelem.LinkElement.GetTotalTransform());
+                    tr = tr.Multiply(mcelem.LinkElement.GetTotalTransform());
                 }
                 return tr;
             }
