@@ -186,7 +186,7 @@ namespace Quavevia.Revit.DB {
 				if (parameterType == ParameterType.Area)
 				{
 					if (McDocument.ActiveDocument.DisplayUnitSystem == DisplayUnit.IMPERIAL)
-						return CaltatraMath.ToCommaString(CaltatraConverter.rnd_Area(CaltatraConverter.ToFt2(val)));
+						return CaltatraMath.ToCommaString(CaltatraConverter.rnd_Area(CaltatraConverter.ToM2(val)));
 					return CaltatraMath.ToCommaString(val);
 				}
 				if (parameterType == ParameterType.Volume)
@@ -302,7 +302,7 @@ namespace Quavevia.Revit.DB {
 				else if (parameterType == ParameterType.Length)
 				{
 					if (flag)
-						Set(gp, CaltatraConverter.rnd_Length(CaltatraConverter.ToMm(val)));
+						Set(gp, CaltatraConverter.rnd_Length(CaltatraConverter.ToFt(val)));
 					else
 						Set(gp, val);
 				}

@@ -38,5 +38,13 @@ namespace Quavevia.Revit.DB
             Transparency = transparency;
             IsLinesColorByFill = isLinesColorByFill;
         }
+
+        // The graphic of a filter applied to a view, read from its overrides.
+        internal static McParameterFilterGraphic Get(ParameterFilterElement filter, View view)
+        {
+            OverrideGraphicSettings ogs = view.GetFilterOverrides(filter.Id);
+            Autodesk.Revit.DB.Color c = ogs.SurfaceForegroundPatternColor, l = ogs.ProjectionLineColor;
+            return new McParameterFilterGraphic(filter, view, Color.FromArgb(c.Red, c.Green, c.Blue), ogs.Transparency, l.Red == c.Red && l.Green == c.Green && l.Blue == c.Blue);
+        }
     }
 }
