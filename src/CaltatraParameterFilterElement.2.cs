@@ -11,7 +11,7 @@ namespace Quavevia.Revit.DB
         {
             try
             {
-                FilteredElementCollector collector = new FilteredElementCollector(filter.Document);
+                FilteredElementCollector collector = new FilteredElementCollector(rlink == null ? filter.Document : rlink.GetLinkDocument());
                 collector.WhereElementIsNotElementType();
                 ElementMulticategoryFilter fltr = new ElementMulticategoryFilter(filter.GetCategories());
                 collector.WherePasses(fltr);
@@ -155,11 +155,11 @@ namespace Quavevia.Revit.DB
 
         public static ParameterFilterElement CreateParameterFilter(this Document doc,string FilterName, List<BuiltInCategory> bics, BuiltInParameter bip,string valueStringEqual)
         {
-            List<ParameterFilterElement> filters = GetParameterFilterElements(Quavevia.Revit.DB.McDocument.ActiveDocument, FilterName);
+            List<ParameterFilterElement> filters = GetParameterFilterElements(doc, FilterName);
             if (filters.Count == 0)
             {
                 ElementParameterFilter PHskFilter = new ElementParameterFilter(new FilterStringRule(new ParameterValueProvider(new ElementId(bip)), new FilterStringEquals(), valueStringEqual));
-                return ParameterFilterElement.Create(McDocument.ActiveDocument, FilterName, bics.Select(x => new ElementId(x)).ToList(), PHskFilter);
+                return ParameterFilterElement.Create(doc, FilterName, bics.Select(x => new ElementId(x)).ToList(), PHskFilter);
             }
             else
             {
