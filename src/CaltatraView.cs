@@ -60,7 +60,7 @@ namespace Quavevia.Revit.DB
                 {
                     try
                     {
-                        view.Document.Delete(item.Id);
+                        view.RemoveFilter(item.Id);
                     }
                     catch { }
 

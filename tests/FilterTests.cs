@@ -63,7 +63,7 @@ public class FilterTests
         Host.Run(doc, () => { view.AddFilter(b, DColor.Lime); gb.RemoveInView(); });
         Assert.False(view.IsFilter("Zone=B"));
         Assert.True(view.IsFilter("Zone=A"));
-        view.RemoveFilter("Zone=A", true);
+        Host.Run(doc, () => view.RemoveFilter("Zone=A", false));
         Assert.Empty(view.GetFilters());
         Assert.Equal(2, doc.GetParameterFilterElements().Count);
     }
