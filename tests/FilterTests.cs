@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Structure;
 using Xunit;
 using DColor = System.Drawing.Color;
@@ -83,5 +82,30 @@ public class FilterTests
         Assert.Same(doc, f.Document);
         var found = f.GetElements(link).Single();
         Assert.Equal((lw.Id, link.Id), (found.Element.Id, found.LinkElement.Id));
+    }
+}
+
+public class SavedFilterTests
+{
+    // J15: a saved filter's parameter line decodes into McFilterParameter; the navigator keeps lists per model path,
+    // the current path's list wins, else the largest, and clearing drops only the current path's list.
+    // (McFilter.Get and QuaveviaFilter hold WPF images and do not load under Mono: followed through the code.)
+    [Fact]
+    public void FilterParametersDecodeAndNavigatorListsFollowThePath()
+    {
+        var p = new McFilterParameter("Mark∘Type∘tip");
+        Assert.Equal(("Mark", ParameterHost.Type, "tip"), (p.Name, p.Host, p.ToolTip));
+        var doc = Host.NewDocument();
+        var walls = Host.Run(doc, () => { var l = Level.Create(doc, 0); return Enumerable.Range(0, 3).Select(i => Wall.Create(doc, Line.CreateBound(new XYZ(i, 0, 0), new XYZ(i, 5, 0)), l.Id, false).ToMc()).ToList(); });
+        McNavigator._PathFile_Current = "A.rvt";
+        McNavigator.AddCurrentDocumentFilterElements(walls.Take(1).ToList());
+        McNavigator._PathFile_Current = "B.rvt";
+        McNavigator.AddCurrentDocumentFilterElements(walls.Take(2).ToList());
+        McNavigator._PathFile_Current = "A.rvt";
+        Assert.Single(McNavigator.GetCurrentElements());
+        McNavigator.ClearCurrentDocumentFilterElements();
+        McNavigator._PathFile_Current = "C.rvt";
+        Assert.Equal(2, McNavigator.GetCurrentElements().Count);
+        McNavigator._dict_lst_all_combobox_elements.Clear();
     }
 }
