@@ -22,7 +22,7 @@ public class ParameterTests
         return doc;
     }
 
-    // J11: value strings, lookups by BuiltInParameterType, cloning (not the system Id) and the level copied by a
+    // J11: value strings, lookups by BuiltInParameterType, cloning (not the system Id nor hub properties) and the level copied by a
     // dependent rule.
     [Fact]
     public void ValuesAreReadClonedAndCopied()
@@ -32,8 +32,13 @@ public class ParameterTests
         var (a, b) = Host.Run(doc, () => { l0 = Level.Create(doc, 0); var l1 = Level.Create(doc, 3); return (NewWall(doc, l0, 0), NewWall(doc, l1, 5)); });
         var gm = new ElementId(BuiltInCategory.OST_GenericModel);
         var (c, d) = Host.Run(doc, () => (DirectShape.CreateElement(doc, gm), DirectShape.CreateElement(doc, gm)));
+        var model = CaltatraHub.GetProperties().First(p => p.Name == "Model")._Guid;
         Host.Run(doc, () =>
         {
+            c.SetHubId(a);
+            d.SetHubId(b);
+            c.get_Parameter(model).Set("m1");
+            d.get_Parameter(model).Set("m2");
             c.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("A1");
             c.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).Set("note");
             d.CloneParameterValue(c);
@@ -42,6 +47,7 @@ public class ParameterTests
         Assert.Equal("A1", d.LookupParameter(BuiltInParameterType.Mark));
         Assert.Equal("note", d.LookupParameter(BuiltInParameterType.Comments));
         Assert.Equal(d.Id.IntegerValue.ToString(), d.get_Parameter(McString.GetGuid("Id", ParameterType.Text)).AsString());
+        Assert.Equal("m2", d.get_Parameter(model).AsString());
         Assert.Equal(l0.Id, b.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT).AsElementId());
         Assert.Equal("3048", a.get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH).AsValueStringUnitNo().Trim());
         Assert.Equal(l0.Name, b.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT).GetAsValueString());
