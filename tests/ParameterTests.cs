@@ -127,4 +127,24 @@ public class ParameterTests
         UpdateProperties.Refresh();
         Assert.False(b.get_Parameter(filters).HasValue);
     }
+
+    // J13 rule: Refresh works a global formula out for each element of the view filter of the same name.
+    [Fact]
+    public void RefreshWritesFormulaValuesIntoFilteredElements()
+    {
+        var doc = Host.NewDocument();
+        var (a, b) = Host.Run(doc, () =>
+        {
+            var l = Level.Create(doc, 0);
+            var w = new[] { NewWall(doc, l, 0), NewWall(doc, l, 5) };
+            w[0].get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("7");
+            w[1].get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("8");
+            doc.CreateParameterFilter("Comments", new List<BuiltInCategory> { BuiltInCategory.OST_Walls }, BuiltInParameter.ALL_MODEL_MARK, "7");
+            GlobalParameter.Create(doc, "Comments", ParameterType.Text).Set("=[Mark]*2");
+            return (w[0], w[1]);
+        });
+        UpdateProperties.Refresh();
+        Assert.Equal("14", a.LookupParameter(BuiltInParameterType.Comments));
+        Assert.Equal("", b.LookupParameter(BuiltInParameterType.Comments));
+    }
 }
