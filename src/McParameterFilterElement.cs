@@ -44,7 +44,7 @@ namespace Quavevia.Revit.DB
         {
             OverrideGraphicSettings ogs = view.GetFilterOverrides(filter.Id);
             Autodesk.Revit.DB.Color c = ogs.SurfaceForegroundPatternColor, l = ogs.ProjectionLineColor;
-            return new McParameterFilterGraphic(filter, view, Color.FromArgb(c.Red, c.Green, c.Blue), ogs.Transparency, l.Red == c.Red && l.Green == c.Green && l.Blue == c.Blue);
+            return new McParameterFilterGraphic(filter, view, Color.FromArgb(c.Red, c.Green, c.Blue), ogs.Transparency, l.IsValid && l.Red == c.Red && l.Green == c.Green && l.Blue == c.Blue);
         }
     }
 }
