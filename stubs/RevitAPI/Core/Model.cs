@@ -60,7 +60,8 @@ public partial class Level : Element
 
 public partial class Family : Element
 {
-    public Category FamilyCategory => Category;
+    // A family element has no category of its own; its family category is that of its types.
+    public Category FamilyCategory { get; internal set; }
     public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(Document.AllElements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
     public bool IsInPlace => false;
     public bool IsEditable => true;

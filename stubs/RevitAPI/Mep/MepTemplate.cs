@@ -26,7 +26,7 @@ internal static class MepTemplate
         Type(doc, new PipeInsulationType(), BuiltInCategory.OST_PipeInsulations, "Pipe Insulation", "Fiberglass");
         foreach (var (bic, family) in new[] { (BuiltInCategory.OST_DuctFitting, "Duct Fitting"), (BuiltInCategory.OST_PipeFitting, "Pipe Fitting"), (BuiltInCategory.OST_ConduitFitting, "Conduit Fitting") })
         {
-            var f = doc.AddElement(new Family(), bic);
+            var f = doc.AddElement(new Family { FamilyCategory = doc.Settings.Categories[bic] });
             f.Name = family;
             foreach (var kind in new[] { "Elbow", "Tee", "Union" }) Type(doc, new FamilySymbol { Family = f }, bic, family, kind);
         }
