@@ -9,7 +9,7 @@ using Quavevia.Proc;
 
 namespace Quavevia.Revit.DB
 {
-	public static class CaltatraComments 
+	public static partial class CaltatraComments 
 	{
 		public static class Accelerator
 		{
@@ -148,6 +148,8 @@ namespace Quavevia.Revit.DB
 	        public string Group { get; set; }
 	        public string Parent { get; set; }
 	        public DataStorage DataStorage { get; set; }
+	        public DateTime Created_Modified => Date;
+	        public CommentTagType CommentStatus => ImagePackIcon != null && IconTags.TryGetValue(ImagePackIcon, out var tag) ? tag : CommentTagType.Null;
 
 	        public McComment(string _UserName, string _Date, string _Group, string _ImagePackIcon, string _Comment)
 	        {

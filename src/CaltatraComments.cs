@@ -1,16 +1,12 @@
 /*
- * Stores review comments on an element in one shared text parameter and maps each comment tag to
- * one of ten coloured 16-pixel icons read from disk. The stored value is a JSON array of strings,
- * and each string is itself a serialized McComment. GetComments reads that format and
- * ReWriteComments writes it, and GetLastCommentStatus uses GetComments to report the newest tag.
+ * Maps each comment tag to one of ten coloured 16-pixel icons read from disk, and reports the tag of
+ * an element's newest comment. The comments themselves are read and written by CaltatraComments.2.cs
+ * (one comment a line in the shared parameter McCm_Comments); GetLastCommentStatus uses its GetComments.
  * GetBitmap and GetImage both call GetImagesPackIcon and pick an icon by its Id string, so the
- * labels given when loading must match the lookups exactly. The nested Accelerator holds static
- * lists that every caller in the process shares.
+ * labels given when loading must match the lookups exactly.
  */
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using QuaveviaIfc;
-using QuaveviaProc;
 using Newtonsoft.Json;
 using NLog;
 using System;
@@ -22,28 +18,8 @@ using System.Windows.Forms;
 
 namespace Quavevia.Revit.DB
 {
-    public static class CaltatraComments
+    public static partial class CaltatraComments
     {
-        /// <summary>
-        /// The four static members are shared process-wide. GetSchema swaps each list for a new
-        /// empty one, sets CommentSchema to null and returns null, so any reference taken earlier
-        /// still points at the old lists.
-        /// </summary>
-        public static class Accelerator
-        {
-            internal static List<McComment> PendingComments = new List<McComment>();
-            internal static List<DataStorage> DataStorages = new List<DataStorage>();
-            internal static List<Document> Documents = new List<Document>();
-            internal static Schema CommentSchema = null;
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            public static Schema GetSchema()
-            {
-            CommentSchema = null;
-            Documents = new List<Document>();
-            PendingComments = new List<McComment>();
-            DataStorages = new List<DataStorage>(); return default;
-            }
-        }
         /// <summary>
         /// Reads all ten icon files again on every call, with paths built from
         /// Directory.GetCurrentDirectory(), so the result depends on the process working directory.
@@ -181,41 +157,28 @@ if (!lst_comm.Any())
 return lst_comm.OrderByDescending(comm => comm.Created_Modified).FirstOrDefault().CommentStatus;
         }
 
-        /// <summary>
-        /// The parameter is decoded twice, first as a list of strings and then each string as a
-        /// McComment. Empty or invalid JSON yields an empty list, and results come back newest
-        /// first.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static IEnumerable<McComment> GetComments(this Element el)
-        {
-var ParQuaveviaComments = el.GetParameterValue(ParameterServices.NameSpaceCommentString);
-if (!ParQuaveviaComments.IsNotNullOrEmpty() || !ParQuaveviaComments.IsValidJson())
-    return new List<McComment>();
+        // The tag each icon stands for (the pairs of GetBitmap): a comment's ImagePackIcon names its status.
+        internal static readonly Dictionary<string, CommentTagType> IconTags = new Dictionary<string, CommentTagType> {
+            ["iconRed16"] = CommentTagType.Building, ["iconOrangeLight16"] = CommentTagType.Coordination, ["iconOrange16"] = CommentTagType.Design,
+            ["iconYellow16"] = CommentTagType.Field, ["iconPink16"] = CommentTagType.Information, ["iconCian16"] = CommentTagType.Missing,
+            ["iconPurpoole16"] = CommentTagType.Note, ["iconBlue16"] = CommentTagType.Question, ["iconGrenn16"] = CommentTagType.Request,
+            ["iconOrangeBright16"] = CommentTagType.Resolved };
 
-return JsonConvert.DeserializeObject<List<string>>(ParQuaveviaComments).Select(a => JsonConvert.DeserializeObject<McComment>(a)).OrderByDescending(comm => comm.Created_Modified).ToList();
-        }
-        
-        /// <summary>
-        /// Writes the same two-level format that GetComments reads and replaces the whole stored
-        /// list, so callers must pass every comment they want to keep.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void ReWriteComments(this Element el, List<McComment> lst_comments)
-        {
-try
-{
-    var ParQuaveviaComments = el.LookupParameter(ParameterServices.NameSpaceCommentString);
-    // Returns without writing when the parameter is missing, not shared or read-only.
-    if (ParQuaveviaComments == null || !ParQuaveviaComments.IsShared || ParQuaveviaComments.IsReadOnly)
-        return;
+        // A relative path written with '\\' joined to a folder, in the separators of the running system.
+        static string ToSingleStringPathname(this string dir, string relative) => Path.Combine(dir, relative.Replace('\\', Path.DirectorySeparatorChar));
+        static McPackIcon ToMcPackAsBytes(this string path, string id) => new McPackIcon(id, File.ReadAllBytes(path));
+        static System.Drawing.Bitmap ToBitmap(this byte[] data) => new System.Drawing.Bitmap(new MemoryStream(data));
+        // The comment icons are coloured tags drawn to read on both the light and the dark theme: kept as they are.
+        static System.Windows.Media.ImageSource AdjustBitmapSourceWithTheme(this System.Windows.Media.ImageSource source) => source;
+    }
 
-    // Parameter.Set changes the document and so needs an open transaction. Any exception,
-    // including one raised when no transaction is open, is caught below and nothing is reported.
-    ParQuaveviaComments.Set(lst_comments.Select(comm => comm.ToJson()).ToList().ToJson());
-}
-catch (Exception ex)
-{ }
-        }
+    // An icon read from a PNG file: its id, the file's bytes and the WPF image made from them when first asked for.
+    public partial class McPackIcon
+    {
+        object source;
+        public string Id { get; }
+        public byte[] Data { get; }
+        public System.Windows.Media.ImageSource Source { get => (System.Windows.Media.ImageSource)(source ??= McImage.NewBitmapImage(new System.Drawing.Bitmap(new MemoryStream(Data)), 16)); set => source = value; }
+        public McPackIcon(string id, byte[] data) { Id = id; Data = data; }
     }
 }

@@ -23,5 +23,6 @@ namespace Quavevia.Revit.DB
         Question,
         Null,
         Refresh,
+        Building, Coordination, Design, Field, Information, Missing, Note, Request, Resolved,
     }
 }

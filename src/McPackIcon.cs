@@ -12,7 +12,7 @@ namespace Quavevia.Revit.DB
     /// <summary>
     /// Комментарий - Иконка приложения
     /// </summary>
-    public class McPackIcon
+    public partial class McPackIcon
     {
         #region Переменные
         private readonly string nameEng;

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+using Comment = Quavevia.Revit.DB.CaltatraComments.McComment;
+
+namespace Quavevia.Revit.DB.Tests;
+
+public class ModelFeatureTests
+{
+    static Wall NewWall(Document doc) => Host.Run(doc, () => Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), Level.Create(doc, 0).Id, false));
+
+    // J22: comments written to a wall are read back with their status; the newest gives the element's status and its icon.
+    [Fact]
+    public void CommentsOnAWall()
+    {
+        var doc = Host.NewDocument();
+        McDocument.ActiveUIControlledApplication = new UIControlledApplication(doc.Application);
+        var wall = NewWall(doc);
+        Host.Run(doc, () => wall.ReWriteComments(new List<Comment> {
+            new(doc.Application.Username, "2024-05-01 10:00", "G", "iconBlue16", "Why?"), new("Ann", "2024-05-02 10:00", "G", "iconOrangeBright16", "Done") }));
+        var comments = wall.GetComments().ToList();
+        Assert.Equal(new[] { "Why?", "Done" }, comments.Select(c => c.Comment));
+        Assert.Equal("Question,Resolved", string.Join(",", comments.Select(c => c.CommentStatus)));
+        Assert.Equal("Ann", comments[1].UserOrYou);
+        Assert.NotEqual(doc.Application.Username, comments[0].UserOrYou);
+        Assert.Equal(CommentTagType.Resolved, wall.GetLastCommentStatus());
+        var cwd = Directory.GetCurrentDirectory();
+        Directory.SetCurrentDirectory(Path.GetDirectoryName(new System.Uri(typeof(CaltatraComments).Assembly.CodeBase).LocalPath));
+        try { Assert.Equal(16, CommentTagType.Resolved.GetBitmap(false).Width); }
+        finally { Directory.SetCurrentDirectory(cwd); }
+    }
+
+    // J22 rules: fields split at U+1160, else at '¦'; a '¦' in the text is kept as '|'; no comments is Missing.
+    [Fact]
+    public void CommentSeparators()
+    {
+        var doc = Host.NewDocument();
+        McDocument.ActiveUIControlledApplication = new UIControlledApplication(doc.Application);
+        var wall = NewWall(doc);
+        Assert.Equal(CommentTagType.Missing, wall.GetLastCommentStatus());
+        Host.Run(doc, () => wall.ReWriteComments(new List<Comment> { new("Ann", "", "G", "iconRed16", "a¦b") }));
+        var param = wall.get_Parameter(McString.GetGuid("McCm_Comments", ParameterType.Text));
+        Assert.Equal(new[] { "Ann", "G", "iconRed16", "a|b" }, param.AsString().Split('\u1160').Where((_, i) => i != 1));
+        Host.Run(doc, () => param.Set(param.AsString() + "\nBob¦2024-05-03 10:00¦G¦iconGrenn16¦old form"));
+        var comments = wall.GetComments().ToList();
+        Assert.Equal(new[] { "a|b", "old form" }, comments.Select(c => c.Comment));
+        Assert.Equal(CommentTagType.Request, comments[1].CommentStatus);
+    }
+}
