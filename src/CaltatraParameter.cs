@@ -358,7 +358,7 @@ namespace Quavevia.Revit.DB {
 
 			// ▼Hub平面図 プロパティガードをおじゃま虫で設定する <- Converter.CloneParameter.CxParamInstance
 			if (el_set is DirectShape && CaltatraHub.IsHub(el_set as DirectShape))
-				exclude_Prm_guids.AddRange(CaltatraHub.GetProperties().Select(x => x._Guid));
+				exclude_Prm_guids.AddRange(CaltatraHub.GetProperties().Select(x => x._Guid).Append(CaltatraHub.HubGuid()));
 
 			// パラメータ群と照合して、
 			foreach (Parameter quarry_parameter in el_read.GetOrderedParameters())

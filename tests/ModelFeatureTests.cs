@@ -49,4 +49,25 @@ public class ModelFeatureTests
         Assert.Equal(new[] { "a|b", "old form" }, comments.Select(c => c.Comment));
         Assert.Equal(CommentTagType.Request, comments[1].CommentStatus);
     }
+
+    static Solid Box(double x, double h) => GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CaltatraBoundingBox.CurveLoop(new BoundingBoxXYZ { Min = new XYZ(x, 0, 0), Max = new XYZ(x + 2, 3, h) }) }, XYZ.BasisZ, h);
+
+    // J23: a direct shape linked to a host wall as its hub takes the wall's solid, its geometry properties and the default material.
+    [Fact]
+    public void HubFollowsItsHost()
+    {
+        var doc = Host.NewDocument();
+        var wall = NewWall(doc);
+        var ds = Host.Run(doc, () => McDocument.Create.ToDirectShape(Box(20, 1), BuiltInCategory.OST_GenericModel, false));
+        Host.Run(doc, () => ds.SetHubId(wall));
+        Assert.True(ds.IsHub());
+        Assert.Same(wall, ((McElement)ds.GetHubId().Single()).Element);
+        Host.Run(doc, () => ds.UpdateHub());
+        Assert.Equal(wall.GetSolid().Volume, ds.GetSolid().Volume, 6);
+        var volume = ds.get_Parameter(CaltatraHub.GetProperties().First(p => p.Name == "Volume")._Guid);
+        Assert.Equal(wall.GetSolid().Volume, volume.AsDouble(), 6);
+        var hubs = CaltatraHub.GetHubElements();
+        Assert.Contains(ds, hubs);
+        Assert.DoesNotContain(wall, hubs);
+    }
 }
