@@ -70,4 +70,33 @@ public class ModelFeatureTests
         Assert.Contains(ds, hubs);
         Assert.DoesNotContain(wall, hubs);
     }
+
+    // J23: a direct shape made from a solid takes new solids and is painted on every face; a mass shape is found with its solid.
+    [Fact]
+    public void DirectShapeTakesSolidsAndPaint()
+    {
+        var doc = Host.NewDocument();
+        var paint = Host.Run(doc, () => McMaterial.Create("Paint", new Color(0, 128, 0), false));
+        var ds = McDocument.Create.ToDirectShape(Box(0, 1), BuiltInCategory.OST_Mass, true);
+        Host.Run(doc, () => { ds.EditShapeGeometry(new List<Solid> { Box(0, 2), Box(5, 1) }); ds.SetMaterialPaint(paint.Id); });
+        Assert.Equal(18, CaltatraSolid.GetSolids(ds).Sum(x => x.Volume), 6);
+        Assert.All(ds.GetFaces(), f => Assert.True(doc.IsPainted(ds.Id, f)));
+        Assert.Equal(18, doc.GetMasses().Single().Solid.Volume, 6);
+        Assert.Equal(4, McDocument.Create.CurveElementBy(CaltatraBoundingBox.CurveLoop(new BoundingBoxXYZ { Min = XYZ.Zero, Max = new XYZ(1, 1, 1) }), true).Count);
+    }
+
+    // J23: a material is created once with its colour and transparency and found again by name; an element without one reads its category's.
+    [Fact]
+    public void MaterialIsCreatedAndFoundAgain()
+    {
+        var doc = Host.NewDocument();
+        var red = McMaterial.Create("Red", new Color(255, 0, 0), 40, true);
+        Assert.Same(red, McMaterial.Create("Red", new Color(0, 0, 255), true));
+        Assert.Equal(new[] { 255, 40 }, new[] { (int)red.Color.Red, red.Transparency });
+        Assert.Contains(red, doc.GetMaterials());
+        var wall = NewWall(doc);
+        Host.Run(doc, () => doc.Settings.Categories[BuiltInCategory.OST_Walls].Material = red);
+        Assert.Same(red, BuiltInCategory.OST_Walls.GetMaterialDefault());
+        Assert.Same(red, new McElement(wall).GetMaterial(out _));
+    }
 }
