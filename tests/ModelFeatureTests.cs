@@ -99,4 +99,25 @@ public class ModelFeatureTests
         Assert.Same(red, BuiltInCategory.OST_Walls.GetMaterialDefault());
         Assert.Same(red, new McElement(wall).GetMaterial(out _));
     }
+
+    // J23 rules: hub ids "uid", "uid:n:SURFACE", "uid:n:LINEAR" give the element, a face and an edge; a face hub takes a slab of it; hub and host carry the whole hub parameter set.
+    [Fact]
+    public void HubIdForms()
+    {
+        var doc = Host.NewDocument();
+        var wall = NewWall(doc);
+        var ds = Host.Run(doc, () => McDocument.Create.ToDirectShape(Box(20, 1), BuiltInCategory.OST_GenericModel, false));
+        var geometry = wall.get_Geometry(new Options { ComputeReferences = true }).GetFaces();
+        var face = geometry.OrderByDescending(f => f.Area).First();
+        var edge = face.EdgeLoops[0].Cast<Edge>().First();
+        Host.Run(doc, () => ds.SetHubId(CaltatraMath.JoinList(new[] { wall.UniqueId, face.Reference.ConvertToStableRepresentation(doc), edge.Reference.ConvertToStableRepresentation(doc) })));
+        var ids = ds.GetHubId().ToList();
+        Assert.Same(wall, ((McElement)ids[0]).Element);
+        Assert.Equal(face.Area, ((Reference)ids[1]).ToFace().Area, 9);
+        Assert.Equal(edge.AsCurve().Length, ((Reference)ids[2]).ToEdge().AsCurve().Length, 9);
+        Assert.All(CaltatraHub.GetProperties().Select(p => p._Guid).Append(CaltatraHub.HubGuid()), g => { Assert.NotNull(ds.get_Parameter(g)); Assert.NotNull(wall.get_Parameter(g)); });
+        Host.Run(doc, () => ds.SetHubId(face.Reference.ConvertToStableRepresentation(doc)));
+        Host.Run(doc, () => ds.UpdateHub());
+        Assert.Equal(face.Area * 1 / 304.8, ds.GetSolid().Volume, 6);
+    }
 }
