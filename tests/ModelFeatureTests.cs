@@ -71,7 +71,7 @@ public class ModelFeatureTests
         Assert.DoesNotContain(wall, hubs);
     }
 
-    // J23: a direct shape made from a solid takes new solids and is painted on every face; a mass shape is found with its solid.
+    // J23: a direct shape made from a solid takes new solids and is painted on every face; a tessellated pyramid; a mass shape is found with its solid.
     [Fact]
     public void DirectShapeTakesSolidsAndPaint()
     {
@@ -82,6 +82,8 @@ public class ModelFeatureTests
         Assert.Equal(18, CaltatraSolid.GetSolids(ds).Sum(x => x.Volume), 6);
         Assert.All(ds.GetFaces(), f => Assert.True(doc.IsPainted(ds.Id, f)));
         Assert.Equal(18, doc.GetMasses().Single().Solid.Volume, 6);
+        CaltatraDirectShape.CreateTessellatedShape(doc, paint.Id);
+        Assert.Equal(4 * 4 * 5 / 3.0, CaltatraSolid.GetSolids(McDocument.GetElementsBy(doc, BuiltInCategory.OST_GenericModel).Single()).Sum(x => x.Volume), 6);
         Assert.Equal(4, McDocument.Create.CurveElementBy(CaltatraBoundingBox.CurveLoop(new BoundingBoxXYZ { Min = XYZ.Zero, Max = new XYZ(1, 1, 1) }), true).Count);
     }
 
