@@ -25,7 +25,7 @@ public class ClashTests
         + string.Join("", new[] { "Изображение", "Наименование конфликта", "Статус", "Дата обнаружения", "Точка конфликта", "Группа конфликтов" }.Select(t => Cell(t, "generalHeader")))
         + Cell("Идентификатор элемента", "item1Header") + Cell("Идентификатор элемента", "item2Header") + "</tr>" + string.Join("", rows) + "</table></body></html>";
 
-    static string Save(string html) { var path = Path.GetFullPath("/tmp/cls/report.html"); File.WriteAllText(path, html); return path; }
+    static string Save(string html) { var path = Path.Combine(Path.GetTempPath(), "clashes.html"); File.WriteAllText(path, html); return path; }
 
     // J21: a report's rows become clash results whose elements are found in the model and in the link named by the file cell.
     [Fact]
@@ -34,9 +34,9 @@ public class ClashTests
         var doc = Host.NewDocument();
         var linkDoc = doc.Application.NewProjectDocument(UnitSystem.Metric);
         var linked = NewWall(linkDoc);
-        linkDoc.SaveAs("/tmp/cls/Link.rvt");
+        linkDoc.SaveAs(Path.Combine(Path.GetTempPath(), "Link.rvt"));
         var wall = NewWall(doc);
-        Host.Run(doc, () => RevitLinkInstance.Create(doc, RevitLinkType.Create(doc, ModelPathUtils.ConvertUserVisiblePathToModelPath("/tmp/cls/Link.rvt"), new RevitLinkOptions(false)).ElementId));
+        Host.Run(doc, () => RevitLinkInstance.Create(doc, RevitLinkType.Create(doc, ModelPathUtils.ConvertUserVisiblePathToModelPath(Path.Combine(Path.GetTempPath(), "Link.rvt")), new RevitLinkOptions(false)).ElementId));
         new McConnection(doc).Open(doc);
         var main = doc.Title + ".rvt";
         var results = Clashes.Get(Save(Report(

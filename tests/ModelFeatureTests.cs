@@ -122,4 +122,21 @@ public class ModelFeatureTests
         Host.Run(doc, () => ds.UpdateHub());
         Assert.Equal(face.Area * 1 / 304.8, ds.GetSolid().Volume, 6);
     }
+
+    // J23: masses of a link come with the link and their solid placed where the link stands.
+    [Fact]
+    public void LinkMassesArePlacedByTheLink()
+    {
+        var doc = Host.NewDocument();
+        var linkDoc = doc.Application.NewProjectDocument(UnitSystem.Metric);
+        Host.Run(linkDoc, () => DirectShape.CreateElement(linkDoc, new ElementId(BuiltInCategory.OST_Mass)).SetShape(new List<GeometryObject> { Box(0, 1) }));
+        linkDoc.SaveAs(Path.Combine(Path.GetTempPath(), "Masses.rvt"));
+        var link = Host.Run(doc, () => RevitLinkInstance.Create(doc, RevitLinkType.Create(doc, ModelPathUtils.ConvertUserVisiblePathToModelPath(Path.Combine(Path.GetTempPath(), "Masses.rvt")), new RevitLinkOptions(false)).ElementId));
+        Host.Run(doc, () => ElementTransformUtils.MoveElement(doc, link.Id, new XYZ(0, 0, 10)));
+        new McConnection(doc).Open(doc);
+        Assert.Empty(doc.GetMasses());
+        var mass = doc.GetLinkMasses().Single();
+        Assert.Same(link, mass.McElement.LinkElement);
+        Assert.Equal(10, mass.Solid.GetBoundingBox().Transform.OfPoint(mass.Solid.GetBoundingBox().Min).Z, 6);
+    }
 }
