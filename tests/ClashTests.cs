@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Quavevia.NawisWorks.DB;
 using Xunit;
