@@ -55,7 +55,7 @@ namespace Quavevia.Revit.DB
             params_props.Add(param);
             param = new McParameter("Normal", builtInCategory, ParameterType.Text, true, BuiltInParameterGroup.INVALID, true, "");
             params_props.Add(param);
-            param = new McParameter("NormalOffset", builtInCategory, ParameterType.Text, true, BuiltInParameterGroup.INVALID, true, "");
+            param = new McParameter("NormalOffset", builtInCategory, ParameterType.Length, true, BuiltInParameterGroup.INVALID, true, "");
             params_props.Add(param);
             param = new McParameter("OffsetLoop", builtInCategory, ParameterType.Length, true, BuiltInParameterGroup.INVALID, true, "");
             params_props.Add(param);

@@ -139,4 +139,34 @@ public class ModelFeatureTests
         Assert.Same(link, mass.McElement.LinkElement);
         Assert.Equal(10, mass.Solid.GetBoundingBox().Transform.OfPoint(mass.Solid.GetBoundingBox().Min).Z, 6);
     }
+
+    // J23: a direct shape hubbed on three adaptive points becomes their triangle thickened along the Normal, moved by NormalOffset.
+    [Fact]
+    public void PointHubTakesItsTriangle()
+    {
+        var doc = Host.NewDocument();
+        File.WriteAllText(Path.Combine(Path.GetTempPath(), "McRf_Point.rfa"), "Category: OST_GenericModel");
+        var ds = Host.Run(doc, () => {
+            doc.LoadFamily(Path.Combine(Path.GetTempPath(), "McRf_Point.rfa"), out Family family);
+            var symbol = (FamilySymbol)doc.GetElement(family.GetFamilySymbolIds().First());
+            var points = new[] { XYZ.Zero, new XYZ(4, 0, 0), new XYZ(0, 3, 0) }.Select(p => {
+                var point = (ReferencePoint)doc.GetElement(AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, symbol)).Single());
+                point.Position = p;
+                return point;
+            }).ToList();
+            var shape = McDocument.Create.ToDirectShape(Box(20, 1), BuiltInCategory.OST_GenericModel, false);
+            shape.SetHubId(points);
+            return shape;
+        });
+        var props = CaltatraHub.GetProperties();
+        Host.Run(doc, () => {
+            ds.get_Parameter(props.First(p => p.Name == "Normal")._Guid).Set("Z");
+            ds.get_Parameter(props.First(p => p.Name == "Thickness")._Guid).Set(0.5);
+            ds.get_Parameter(props.First(p => p.Name == "NormalOffset")._Guid).Set(2.0);
+            ds.UpdateHub();
+        });
+        var box = ds.GetSolid().GetBoundingBox();
+        Assert.Equal(3, ds.GetSolid().Volume, 6);
+        Assert.Equal(2, box.Transform.OfPoint(box.Min).Z, 6);
+    }
 }
