@@ -52,7 +52,7 @@ public class ModelFeatureTests
 
     static Solid Box(double x, double h) => GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CaltatraBoundingBox.CurveLoop(new BoundingBoxXYZ { Min = new XYZ(x, 0, 0), Max = new XYZ(x + 2, 3, h) }) }, XYZ.BasisZ, h);
 
-    // J23: a direct shape linked to a host wall as its hub takes the wall's solid, its geometry properties and the default material.
+    // J23: a direct shape linked to a host wall as its hub takes the wall's solid and its geometry properties, and stays a hub.
     [Fact]
     public void HubFollowsItsHost()
     {
