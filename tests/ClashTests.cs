@@ -47,6 +47,7 @@ public class ClashTests
         Assert.Null(results[2].XYZ);
         var first = results[0];
         Assert.Equal("Группа", first.Group);
+        Assert.Equal("Активный", first.Status);
         Assert.Equal(new System.DateTime(2024, 5, 1, 10, 0, 0), first.Date);
         Assert.True(first.XYZ.IsAlmostEqualTo(new XYZ(1.5, 0, 3) * (1000 / 304.8)));
         Assert.Same(wall, first.Element1.McElement.Element);

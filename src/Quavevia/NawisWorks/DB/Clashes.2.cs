@@ -77,6 +77,8 @@ namespace Quavevia.NawisWorks.DB
 		public string Comments { get; }
 		public string Name { get; }
 		public string Group { get; }
+		public string Status { get; }
+		public string Distance { get; }
 		public DateTime Date { get; }
 		public XYZ XYZ { get; }
 		public bool IsValid { get; }
@@ -135,6 +137,8 @@ namespace Quavevia.NawisWorks.DB
 					Group = Children[props.Group].InnerText;
 				else
 					Group = "";
+				Status = props.Status != -1 ? Children[props.Status].InnerText : "";
+				Distance = props.Distance != -1 ? Children[props.Distance].InnerText : "";
 				List<HtmlNode> elem1 = ChildrenAll.Where(y => y.HasClass("элемент1Содержимое")).ToList();
 				HtmlNode id1_el = elem1.Where(y => y.Elements("i").Count() > 0).Where(y => y.Element("i").InnerText.StartsWith("ID")).FirstOrDefault();
 				HtmlNode file1_el = elem1.Where(y => y.Elements("i").Count() == 0).Where(x => x.InnerText.StartsWith("Файл") && x.InnerText.Contains(".rvt")).FirstOrDefault();
