@@ -186,7 +186,7 @@ namespace Quavevia.Revit.DB {
 				if (parameterType == ParameterType.Area)
 				{
 					if (McDocument.ActiveDocument.DisplayUnitSystem == DisplayUnit.IMPERIAL)
-						return CaltatraMath.ToCommaString(CaltatraConverter.rnd_Area(CaltatraConverter.ToFt2(val)));
+						return CaltatraMath.ToCommaString(CaltatraConverter.rnd_Area(CaltatraConverter.ToM2(val)));
 					return CaltatraMath.ToCommaString(val);
 				}
 				if (parameterType == ParameterType.Volume)
@@ -302,7 +302,7 @@ namespace Quavevia.Revit.DB {
 				else if (parameterType == ParameterType.Length)
 				{
 					if (flag)
-						Set(gp, CaltatraConverter.rnd_Length(CaltatraConverter.ToMm(val)));
+						Set(gp, CaltatraConverter.rnd_Length(CaltatraConverter.ToFt(val)));
 					else
 						Set(gp, val);
 				}
@@ -358,7 +358,7 @@ namespace Quavevia.Revit.DB {
 
 			// ▼Hub平面図 プロパティガードをおじゃま虫で設定する <- Converter.CloneParameter.CxParamInstance
 			if (el_set is DirectShape && CaltatraHub.IsHub(el_set as DirectShape))
-				exclude_Prm_guids.AddRange(CaltatraHub.GetProperties().Select(x => x._Guid));
+				exclude_Prm_guids.AddRange(CaltatraHub.GetProperties().Select(x => x._Guid).Append(CaltatraHub.HubGuid()));
 
 			// パラメータ群と照合して、
 			foreach (Parameter quarry_parameter in el_read.GetOrderedParameters())
