@@ -16,7 +16,7 @@ namespace Quavevia.Revit.DB
         /// <returns></returns>
         public static XYZ TransformXY(this XYZ pt, AnglePlus angplus, double angle, double distance)
         {
-            if (angplus == AnglePlus.Ang90)
+            if (angplus == AnglePlus.Ang0)
                 return pt.PolarP2(angle, distance);
             else if (angplus == AnglePlus.Ang180)
                 return pt.PolarPi(angle, distance);
