@@ -169,10 +169,10 @@ namespace Quavevia.Revit.DB
             XYZ P2 = TESS[1];
             double AngleXY = CaltatraMath.GetAngle(P1.TransformZ(ZType.MoveTo, 0), P2.TransformZ(ZType.MoveTo, 0));
 
-            XYZ findpnt1 = P1.TransformXY(AnglePlus.Ang90, Math.PI, offsetXY);
-            findpnt1 = findpnt1.TransformXY(AnglePlus.Ang90, Math.PI + Math.PI / 2, offsetXY);
-            XYZ findpnt2 = P2.TransformXY(AnglePlus.Ang90, 0, offsetXY);
-            findpnt2 = findpnt2.TransformXY(AnglePlus.Ang90, Math.PI / 2, offsetXY);
+            XYZ findpnt1 = P1.TransformXY(AnglePlus.Ang0, Math.PI, offsetXY);
+            findpnt1 = findpnt1.TransformXY(AnglePlus.Ang0, Math.PI + Math.PI / 2, offsetXY);
+            XYZ findpnt2 = P2.TransformXY(AnglePlus.Ang0, 0, offsetXY);
+            findpnt2 = findpnt2.TransformXY(AnglePlus.Ang0, Math.PI / 2, offsetXY);
 
             findpnt1 = findpnt1.TransformZ(ZType.Add, -offsetZ);
             findpnt2 = findpnt2.TransformZ(ZType.Add, +offsetZ);

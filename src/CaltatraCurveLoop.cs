@@ -112,8 +112,8 @@ namespace Quavevia.Revit.DB
                         // The first node is moved one step in X and one in Y away from the origin,
                         // so no node sits on the anchoring edges. Example: origin (0,0), stepX 2,
                         // stepY 3 gives a first node at (2,3).
-                        point = point.TransformXY(AnglePlus.Ang90, 0, stepX);
-                        point = point.TransformXY(AnglePlus.Ang0, 0, stepY);
+                        point = point.TransformXY(AnglePlus.Ang0, 0, stepX);
+                        point = point.TransformXY(AnglePlus.Ang90, 0, stepY);
                         // start remembers the first node of the current row so every row restarts
                         // at the same X.
                         XYZ start = point;
@@ -164,11 +164,11 @@ namespace Quavevia.Revit.DB
                                     }
                                 }
                                 // Moves one step along X within the current row.
-                                point = point.TransformXY(AnglePlus.Ang90, 0, stepX);
+                                point = point.TransformXY(AnglePlus.Ang0, 0, stepX);
                             }
                             // The next row is derived from the saved row start, not from the last
                             // node, so X is reset and only Y grows by stepY.
-                            point = start.TransformXY(AnglePlus.Ang0, 0, stepY);
+                            point = start.TransformXY(AnglePlus.Ang90, 0, stepY);
                             start = point;
                         }
                     }

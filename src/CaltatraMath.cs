@@ -24,10 +24,10 @@ public static class CaltatraMath
     public static bool IsEquals(this double a, double b, double tolerance) => Math.Abs(a - b) <= tolerance;
 
     /// <summary>
-    /// Plan angle of the direction from one point to another, in radians measured from the Y axis, as
+    /// Plan angle of the direction from one point to another, in radians from the X axis, as
     /// CaltatraTransform.TransformXY with AnglePlus.Ang0 takes it.
     /// </summary>
-    public static double GetAngle(this XYZ from, XYZ to) => Math.Atan2(to.Y - from.Y, to.X - from.X) - Math.PI / 2;
+    public static double GetAngle(this XYZ from, XYZ to) => Math.Atan2(to.Y - from.Y, to.X - from.X);
 
     /// <summary>
     /// Angle of the vector (x, y) from the X axis, in degrees between -180 and 180.

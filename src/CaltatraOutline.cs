@@ -129,8 +129,8 @@ namespace Quavevia.Revit.DB
 					if (offset < CaltatraConverter.ToFt(2d))
 					    offset = CaltatraConverter.ToFt(4d);
 					
-					var transform = pnt.TransformXY(AnglePlus.Ang90, Math.PI, offset).TransformXY(AnglePlus.Ang90, Math.PI * 1.5, offset);
-					var transform1 = pnt.TransformXY(AnglePlus.Ang90, 0d, offset).TransformXY(AnglePlus.Ang90, Math.PI / 2, offset);
+					var transform = pnt.TransformXY(AnglePlus.Ang0, Math.PI, offset).TransformXY(AnglePlus.Ang0, Math.PI * 1.5, offset);
+					var transform1 = pnt.TransformXY(AnglePlus.Ang0, 0d, offset).TransformXY(AnglePlus.Ang0, Math.PI / 2, offset);
 
 					var cross1 = transform.TransformZ(ZType.Add, -Zoffset);
 					transform1 = transform1.TransformZ(ZType.Add, Zoffset);

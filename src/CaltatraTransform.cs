@@ -16,7 +16,7 @@ namespace Quavevia.Revit.DB
         /// <returns></returns>
         public static XYZ TransformXY(this XYZ pt, AnglePlus angplus, double angle, double distance)
         {
-            if (angplus == AnglePlus.Ang0)
+            if (angplus == AnglePlus.Ang90)
                 return pt.PolarP2(angle, distance);
             else if (angplus == AnglePlus.Ang180)
                 return pt.PolarPi(angle, distance);
@@ -207,12 +207,12 @@ namespace Quavevia.Revit.DB
             var ptX = curveloop.Tessellate()[0];
             if (type == MoveType.X)
             {
-                var transform = Autodesk.Revit.DB.Transform.CreateTranslation(ptX.TransformXY(AnglePlus.Ang90, 0, value) - ptX);
+                var transform = Autodesk.Revit.DB.Transform.CreateTranslation(ptX.TransformXY(AnglePlus.Ang0, 0, value) - ptX);
                 returncurveloop = curveloop.CreateTransformed(transform);
             }
             else if (type == MoveType.Y)
             {
-                var transform = Autodesk.Revit.DB.Transform.CreateTranslation(ptX.TransformXY(AnglePlus.Ang0, 0, value) - ptX);
+                var transform = Autodesk.Revit.DB.Transform.CreateTranslation(ptX.TransformXY(AnglePlus.Ang90, 0, value) - ptX);
                 returncurveloop = curveloop.CreateTransformed(transform);
             }
             else if (type == MoveType.Z)
@@ -259,12 +259,12 @@ namespace Quavevia.Revit.DB
             var ptX = curve.Tessellate()[0];
             if (type == MoveType.X)
             {
-                var transform = Autodesk.Revit.DB.Transform.CreateTranslation(ptX.TransformXY(AnglePlus.Ang90, 0, value) - ptX);
+                var transform = Autodesk.Revit.DB.Transform.CreateTranslation(ptX.TransformXY(AnglePlus.Ang0, 0, value) - ptX);
                 returnCurve = curve.CreateTransformed(transform);
             }
             else if (type == MoveType.Y)
             {
-                var transform = Autodesk.Revit.DB.Transform.CreateTranslation(ptX.TransformXY(AnglePlus.Ang0, 0, value) - ptX);
+                var transform = Autodesk.Revit.DB.Transform.CreateTranslation(ptX.TransformXY(AnglePlus.Ang90, 0, value) - ptX);
                 returnCurve = curve.CreateTransformed(transform);
             }
             else if (type == MoveType.Z)
