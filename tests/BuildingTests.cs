@@ -116,13 +116,21 @@ public class BuildingTests
         Assert.Null(level.GetCompoundStructure());
     }
 
-    // J24 rules: a rectangular wall opening's area is its width along the wall by its height.
+    // J24 rules: the normal of a door and a wall's points on a location line lie across the wall; a rectangular
+    // wall opening's width and area.
     [Fact]
-    public void RectangularOpeningArea()
+    public void OpeningNormalWidthAndWallOffsetPoints()
     {
         var doc = Host.NewDocument();
-        var (_, middle, _, _, _) = TwoRooms(doc);
+        var (_, middle, _, _, door) = TwoRooms(doc);
+        var normal = door.GetLineNormal(null, 2);
+        Assert.True(normal.Direction.IsAlmostEqualTo(XYZ.BasisY) || normal.Direction.IsAlmostEqualTo(-XYZ.BasisY));
+        Assert.True(normal.Evaluate(0.5, true).IsAlmostEqualTo(new XYZ(5, 10, 3.5)));
+        var pts = middle.GetPointsOffset(null, WallLocationLine.FinishFaceExterior);
+        var side = middle.Orientation * 100 / 304.8;
+        Assert.True(pts[0].IsAlmostEqualTo(new XYZ(0, 10, 0) + side) && pts[1].IsAlmostEqualTo(new XYZ(10, 10, 0) + side));
         var opening = Host.Run(doc, () => doc.Create.NewOpening(middle, new XYZ(1, 10, 1), new XYZ(3, 10, 4)));
+        Assert.Equal(2, opening.Width(), 9);
         Assert.Equal(6, opening.Area(), 9);
     }
 
