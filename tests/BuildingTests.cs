@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -16,17 +15,6 @@ public class BuildingTests
     static CurveLoop Rect(double x0, double y0, double x1, double y1) => CurveLoop.Create(new List<Curve> {
         Line.CreateBound(new XYZ(x0, y0, 0), new XYZ(x1, y0, 0)), Line.CreateBound(new XYZ(x1, y0, 0), new XYZ(x1, y1, 0)),
         Line.CreateBound(new XYZ(x1, y1, 0), new XYZ(x0, y1, 0)), Line.CreateBound(new XYZ(x0, y1, 0), new XYZ(x0, y0, 0)) });
-
-    // WinForms measures text only with an X display under Mono: start a virtual one when there is none.
-    static void Display()
-    {
-        if (Environment.GetEnvironmentVariable("DISPLAY") != null || !File.Exists("/usr/bin/Xvfb")) return;
-        var x = Process.Start(new ProcessStartInfo("/usr/bin/Xvfb", "-displayfd 1 -nolisten tcp") { RedirectStandardOutput = true, UseShellExecute = false });
-        Environment.SetEnvironmentVariable("DISPLAY", ":" + x.StandardOutput.ReadLine());
-        EventHandler stop = (_, _) => { if (!x.HasExited) x.Kill(); };
-        AppDomain.CurrentDomain.DomainUnload += stop;
-        AppDomain.CurrentDomain.ProcessExit += stop;
-    }
 
     static T First<T>(Document doc) where T : Element => new FilteredElementCollector(doc).OfClass(typeof(T)).Cast<T>().First();
 
@@ -241,7 +229,6 @@ public class BuildingTests
     [Fact]
     public void JoinedDimensionKeepsTextsAndMovesLeaders()
     {
-        Display();
         var (doc, view, w) = ParallelWalls(0, 6, 12);
         var line = Line.CreateBound(new XYZ(5, -2, 0), new XYZ(5, 14, 0));
         var shared = Side(w[1], ShellLayerType.Interior);
@@ -262,7 +249,6 @@ public class BuildingTests
     [Fact]
     public void VerticalDimensionMovesNarrowSegmentText()
     {
-        Display();
         var doc = Host.NewDocument();
         var (view, dim) = Host.Run(doc, () =>
         {
@@ -284,7 +270,6 @@ public class BuildingTests
     [Fact]
     public void TextSizeFollowsTextAndFont()
     {
-        Display();
         var doc = Host.NewDocument();
         var type = (TextNoteType)doc.GetElement(doc.GetDefaultElementTypeId(ElementTypeGroup.TextNoteType));
         double one = "1".GetWidth(type), four = "1000".GetWidth(type), h = "1000".GetHeight(type);
