@@ -361,7 +361,7 @@ namespace Quavevia.Revit.DB
         /// <returns>New curveloop.</returns>
         public static CurveLoop ToCurveloop(this Curve cur, CurveLoopOrientation type, double width)
         {
-            // Flat: a rectangle is built around the chord from the curve's start point to its end
+            // XY (flat): a rectangle is built around the chord from the curve's start point to its end
             // point; arcs keep only their endpoints.
             if (type == CurveLoopOrientation.XY)
             {
