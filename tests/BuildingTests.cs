@@ -321,4 +321,33 @@ public class BuildingTests
         Assert.Contains(walls[0].GetStructuralConnections(), e => e.Id == floor.Id);
         Assert.Empty(walls[2].GetStructuralConnections());
     }
+
+    // J24: stairs of two runs joined by a landing, with railings built on them: runs, landings, railings and a railing's host.
+    [Fact]
+    public void StairsPartsAndRailingHost()
+    {
+        var doc = Host.NewDocument();
+        var (b, t) = Host.Run(doc, () => (Level.Create(doc, 0), Level.Create(doc, 10)));
+        ElementId id;
+        using (var scope = new StairsEditScope(doc, "stairs"))
+        {
+            id = scope.Start(b.Id, t.Id);
+            Host.Run(doc, () =>
+            {
+                var r1 = StairsRun.CreateStraightRun(doc, id, Line.CreateBound(XYZ.Zero, new XYZ(8, 0, 0)), StairsRunJustification.Center);
+                var r2 = StairsRun.CreateStraightRun(doc, id, Line.CreateBound(new XYZ(12, 0, 0), new XYZ(20, 0, 0)), StairsRunJustification.Left);
+                StairsLanding.CreateAutomaticLanding(doc, r1.Id, r2.Id);
+            });
+            scope.Commit(null);
+        }
+        var type = new FilteredElementCollector(doc).OfClass(typeof(RailingType)).First().Id;
+        Host.Run(doc, () => Railing.Create(doc, id, type, RailPlacementPosition.Treads));
+        var stairs = (Stairs)doc.GetElement(id);
+        Assert.Equal(2, stairs.GetRuns().Count);
+        Assert.Single(stairs.GetLandings());
+        Assert.Empty(stairs.GetSupports());
+        var railings = stairs.GetRailings();
+        Assert.Equal(2, railings.Count);
+        Assert.Equal(id, railings[0].GetHost().Id);
+    }
 }
