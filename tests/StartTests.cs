@@ -49,5 +49,7 @@ public class StartTests
         Assert.Equal("Wand", McLanguage.Get("Wall¦Стена¦Wall¦Wand"));
         app.Language = LanguageType.Japanese;
         Assert.Equal("Wall", McLanguage.Get("Wall¦Стена¦Wall¦Wand"));
+        Assert.Equal("Activation", McLanguage.Get(ResLApp.Activation));
+        Assert.Equal("Пространства", Resources.McFilters.Analytical_Spaces);
     }
 }
