@@ -1309,7 +1309,7 @@ namespace Quavevia.Revit.DB
         /// </summary>
         internal static void CollectExclude(ref List<FilteredElementCollectorUtil> collects, List<ElementId> toExclude)
         {
-            foreach (var coll in collects)
+            foreach (var coll in collects.Where(c => c.rlink == null))
             {
                 coll.collector = coll.collector.Excluding(toExclude);
             }

@@ -270,14 +270,14 @@ public class ElementTests
         Assert.Equal(new[] { w20 }, doc.GetFilteredElementCollectors(true, true).OfCategory(BuiltInCategory.OST_Walls).OfLevel(l1.Name).CollectToElements().Select(e => e.Element));
     }
 
-    // J3 rule: excluded ids drop out of every later read.
+    // J3 rule: excluded ids drop out of every later read; they are the host's ids, so the link keeps its elements.
     [Fact]
     public void ExclusionAppliesToLaterReads()
     {
         Build();
-        var q = new McFilteredElementCollector(true, false, BuiltInCategory.OST_Walls);
-        q.CollectExclude(new List<ElementId> { w10.Id });
-        Assert.Equal(new[] { w20 }, q.GetElements().Select(e => e.Element));
+        var q = new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls);
+        q.CollectExclude(new List<ElementId> { w10.Id, lw.Id });
+        Assert.Equal(new Element[] { w20, lw }, q.GetElements().Select(e => e.Element));
     }
 
     // J3 rule: a query over given elements keeps to them and narrows by an outline.
