@@ -414,7 +414,7 @@ namespace Quavevia.Revit.DB
             {
                 var rlink = coll.rlink;
 
-                var usolid_final = rlink != null ? SolidUtils.CreateTransformed(usolid_base, rlink.GetTotalTransform()) : usolid_base;
+                var usolid_final = rlink != null ? SolidUtils.CreateTransformed(usolid_base, rlink.GetTotalTransform().Inverse) : usolid_base;
 
                 if (CaltatraSolid.IsValid(usolid_final))
                 {

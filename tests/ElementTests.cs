@@ -76,6 +76,7 @@ public class ElementTests
         var box = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.CreateViaThicken(Line.CreateBound(new XYZ(104, 0, 1), new XYZ(106, 0, 1)), 2, XYZ.BasisZ) }, XYZ.BasisZ, 2);
         Assert.Equal(new[] { lw }, new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls).IntersectWithIterator(box).Select(e => e.Element));
         Assert.Equal(new[] { lw }, new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls, box).GetElements().Select(e => e.Element));
+        Assert.Equal(new[] { lw }, doc.GetFilteredElementCollectors(true, true).OfCategory(BuiltInCategory.OST_Walls).IntersectWith(box).CollectToElements().Select(e => e.Element));
         Assert.Equal(new[] { link }, doc.GetRevitLinkInstances());
         Assert.Contains(doc.GetWallBasicTypes(), t => t.Id == w10.GetTypeId());
         Assert.Equal(new[] { hdoor.Symbol }, doc.GetDoorTypes());
