@@ -60,7 +60,7 @@ namespace Quavevia.Revit.DB
             if (_level != null) return _level;
             else
             {
-                _level = levels.Where(x => x.Elevation < Zmin).FirstOrDefault();
+                _level = levels.Where(x => x.Elevation < Zmin).LastOrDefault();
                 if (_level != null) return _level;
                 else
                 {

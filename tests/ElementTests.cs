@@ -140,6 +140,7 @@ public class ElementTests
         Assert.Same(l1, doc.GetLevelBy(12.0));
         Assert.Same(l1, doc.GetLevelBy(l1.Name));
         Assert.Same(l1, McLevel.GetGeometryObjectBottomLevel(Line.CreateBound(new XYZ(0, 0, 10), new XYZ(5, 0, 10))));
+        Assert.Same(l1, McLevel.GetGeometryObjectBottomLevel(Line.CreateBound(new XYZ(0, 0, 15), new XYZ(5, 0, 15))));
         Assert.Equal("+3.500", McLevel.ConvertToElevation(3502));
         Assert.Equal("-0.010", McLevel.ConvertToElevation(-12));
         Assert.Equal(3048, 10.0.ToMm(), 6);
