@@ -1373,7 +1373,7 @@ namespace Quavevia.Revit.DB
                 var tr = ((Autodesk.Revit.DB.FamilyInstance)mcelem.Element).GetTotalTransform();
                 if (mcelem.LinkElement != null)
                 {
-                    tr = tr.Multiply(mcelem.LinkElement.GetTotalTransform());
+                    tr = mcelem.LinkElement.GetTotalTransform().Multiply(tr);
                 }
                 return tr;
             }

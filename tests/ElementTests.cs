@@ -183,6 +183,8 @@ public class ElementTests
         Assert.Contains(lw, link.NestedElements());
         Assert.True(d.GetLocationPoint().IsAlmostEqualTo(new XYZ(105, 0, 0)));
         Assert.True(d.GetTransform().Origin.IsAlmostEqualTo(new XYZ(105, 0, 0)));
+        var turned = Host.Run(doc, () => { var t = RevitLinkInstance.Create(doc, link.GetTypeId()); ElementTransformUtils.RotateElement(doc, t.Id, Line.CreateBound(XYZ.Zero, XYZ.BasisZ), Math.PI / 2); ElementTransformUtils.MoveElement(doc, t.Id, new XYZ(50, 0, 0)); return t; });
+        Assert.True(door.ToMc(turned).GetTransform().Origin.IsAlmostEqualTo(new XYZ(50, 5, 0)));
         Host.Run(doc, () => { hdoor.SetLocationPoint(new XYZ(6, 20, 0)); hdoor.SetLocationRotation(Math.PI / 2); });
         Assert.True(hdoor.GetLocationPoint().IsAlmostEqualTo(new XYZ(6, 20, 0)));
         Assert.Equal(Math.PI / 2, hdoor.GetLocationRotation(), 6);
