@@ -155,7 +155,7 @@ namespace Quavevia.Revit.DB
 
         public static ParameterFilterElement CreateParameterFilter(this Document doc,string FilterName, List<BuiltInCategory> bics, BuiltInParameter bip,string valueStringEqual)
         {
-            List<ParameterFilterElement> filters = GetParameterFilterElements(doc, FilterName);
+            List<ParameterFilterElement> filters = GetParameterFilterElements(doc, FilterName).Where(x => x.Name == FilterName).ToList();
             if (filters.Count == 0)
             {
                 ElementParameterFilter PHskFilter = new ElementParameterFilter(new FilterStringRule(new ParameterValueProvider(new ElementId(bip)), new FilterStringEquals(), valueStringEqual));

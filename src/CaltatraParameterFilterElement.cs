@@ -75,7 +75,7 @@ namespace Quavevia.Revit.DB
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ParameterFilterElement CreateParameterFilter(this Document doc, string FilterName, List<BuiltInCategory> bics, BuiltInParameter bip, StorageType stype, MathOperation mathOperation, string value)
         {
-            List<ParameterFilterElement> filters = GetParameterFilterElements(doc, FilterName);
+            List<ParameterFilterElement> filters = GetParameterFilterElements(doc, FilterName).Where(x => x.Name == FilterName).ToList();
             if (filters.Count > 0)
                 return filters.First();
             ParameterValueProvider pvp = new ParameterValueProvider(new ElementId(bip));

@@ -65,6 +65,8 @@ public class FilterTests
         Host.Run(doc, () => view.RemoveFilter("Zone=A", false));
         Assert.Empty(view.GetFilters());
         Assert.Equal(2, doc.GetParameterFilterElements().Count);
+        var (z, z2) = Host.Run(doc, () => (doc.CreateParameterFilter("Zone", Bics, BuiltInParameter.ALL_MODEL_MARK, StorageType.String, MathOperation.Equal, "Z"), doc.CreateParameterFilter("Zone=", Bics, BuiltInParameter.ALL_MODEL_MARK, "Z")));
+        Assert.Equal(("Zone", "Zone="), (z.Name, z2.Name));
     }
 
     // J14 rules: a filter is created in the document it is asked of, not in the active one, and finds elements in a link.
