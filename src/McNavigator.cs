@@ -2,9 +2,9 @@
  * Keeps static, session-wide lists of filter elements and display elements, each keyed by the
  * model file path held in _PathFile_Current. It also looks up the selector split button's items
  * and the link instance that matches a filter. The Add and Clear methods write only under the
- * current path, so that path must be set first. Most Get methods take the non-empty entry with the
- * alphabetically first key. GetCurrentElements instead prefers the current path's entry and falls
- * back to the largest list.
+ * current path, so that path must be set first. The Get methods take the current path's entry;
+ * without one, GetCurrentDocumentFilters and GetCurrentDocumentElements take the non-empty entry
+ * with the alphabetically first key, and GetCurrentElements the largest list.
  */
 using System;
 using System.Linq;
@@ -73,10 +73,9 @@ namespace Quavevia.Revit.DB
 
             if (dict_s_b.Count() == 0) return null;
 
-            // Picks the entry with the alphabetically first key, not the one for
-            // _PathFile_Current. For example, with "A.rvt" holding 3 filters and "B.rvt" current,
-            // A's 3 filters come back. ToList returns a new list that shares the same elements.
-            return dict_s_b.OrderBy(x => x.Key).First().Value.ToList();
+            // Picks the entry for _PathFile_Current, else the one with the alphabetically first
+            // key. ToList returns a new list that shares the same elements.
+            return dict_s_b.OrderBy(x => x.Key != _PathFile_Current).ThenBy(x => x.Key).First().Value.ToList();
         }
         #endregion Parameter
 
@@ -92,9 +91,9 @@ namespace Quavevia.Revit.DB
 
             if (dict_s_b.Count() == 0) return null;
 
-            // Makes the same choice as GetCurrentDocumentFilters: the first non-empty entry by key
-            // order, returned as a new list.
-            return dict_s_b.OrderBy(x => x.Key).First().Value.ToList();
+            // Makes the same choice as GetCurrentDocumentFilters: the current path's entry, else the
+            // first non-empty entry by key order, returned as a new list.
+            return dict_s_b.OrderBy(x => x.Key != _PathFile_Current).ThenBy(x => x.Key).First().Value.ToList();
         }
 
         /// <summary>
@@ -154,8 +153,8 @@ namespace Quavevia.Revit.DB
         /// <returns>bool</returns>
         public static bool IsFilterByNavigator()
         {
-            // Always returns true; nothing here inspects the selector or the stored lists.
-            return true;
+            // True when the selector's current item is the filtered-elements one; false with no selector.
+            return GetSelectorBotton()?.Name == "Display Filtered Elements";
         }
 
         /// <summary>

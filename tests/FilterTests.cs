@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
 using Xunit;
 using DColor = System.Drawing.Color;
 
@@ -90,7 +91,8 @@ public class FilterTests
 public class SavedFilterTests
 {
     // J15: a saved filter's parameter line decodes into McFilterParameter; the navigator keeps lists per model path,
-    // the current path's list wins, else the largest, and clearing drops only the current path's list.
+    // the current path's list wins, else the largest, and clearing drops only the current path's list; the navigator
+    // filters when the selector's current item is "Display Filtered Elements".
     // (McFilter.Get and QuaveviaFilter hold WPF images and do not load under Mono: followed through the code.)
     [Fact]
     public void FilterParametersDecodeAndNavigatorListsFollowThePath()
@@ -101,13 +103,26 @@ public class SavedFilterTests
         var walls = Host.Run(doc, () => { var l = Level.Create(doc, 0); return Enumerable.Range(0, 3).Select(i => Wall.Create(doc, Line.CreateBound(new XYZ(i, 0, 0), new XYZ(i, 5, 0)), l.Id, false).ToMc()).ToList(); });
         McNavigator._PathFile_Current = "A.rvt";
         McNavigator.AddCurrentDocumentFilterElements(walls.Take(1).ToList());
+        McNavigator.AddCurrentDocumentFilter(new List<McParameterFilterElement> { new(null, null) });
         McNavigator._PathFile_Current = "B.rvt";
         McNavigator.AddCurrentDocumentFilterElements(walls.Take(2).ToList());
+        McNavigator.AddCurrentDocumentFilter(new List<McParameterFilterElement> { new(null, null), new(null, null) });
+        Assert.Equal((2, 2), (McNavigator.GetCurrentDocumentElements().Count, McNavigator.GetCurrentDocumentFilters().Count));
         McNavigator._PathFile_Current = "A.rvt";
         Assert.Single(McNavigator.GetCurrentElements());
         McNavigator.ClearCurrentDocumentFilterElements();
         McNavigator._PathFile_Current = "C.rvt";
         Assert.Equal(2, McNavigator.GetCurrentElements().Count);
+        var split = (SplitButton)new UIControlledApplication(new Application()).CreateRibbonPanel("Navigator").AddItem(new SplitButtonData("Selector", "Selector"));
+        split.AddPushButton(new PushButtonData("Display All Elements", "All", "a.dll", "A"));
+        var filtered = split.AddPushButton(new PushButtonData("Display Filtered Elements", "Filtered", "a.dll", "A"));
+        Assert.False(McNavigator.IsFilterByNavigator());
+        McNavigator.ButtonSelector = split;
+        Assert.False(McNavigator.IsFilterByNavigator());
+        split.CurrentButton = filtered;
+        Assert.True(McNavigator.IsFilterByNavigator());
+        McNavigator.ButtonSelector = null;
         McNavigator._dict_lst_all_combobox_elements.Clear();
+        McNavigator._dict_PFE_Current.Clear();
     }
 }
