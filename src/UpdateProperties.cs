@@ -310,6 +310,12 @@ namespace Quavevia.Revit.DB
                 }
                 catch { }
 
+                try
+                {
+                    CaltatraUpdateSystem.RefreshSystemParameters();
+                }
+                catch { }
+
                 transaction.Commit();
             }
 

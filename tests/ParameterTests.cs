@@ -99,13 +99,16 @@ public class ParameterTests
     }
 
     // J13: the start's updater stamps the level on added elements and restores it on changed ones; Refresh writes the names of the
-    // filters an element passes into McCm_Filters and clears it once the element passes none.
+    // filters an element passes into McCm_Filters and clears it once the element passes none, and a door's Host.
     [Fact]
     public void UpdaterAndRefreshStampSystemParameters()
     {
         var doc = Started();
         Level l0 = null;
         var (a, b) = Host.Run(doc, () => { l0 = Level.Create(doc, 0); return (NewWall(doc, l0, 0), NewWall(doc, l0, 5)); });
+        var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Door J13.rfa");
+        System.IO.File.WriteAllText(file, "Category: OST_Doors");
+        var door = Host.Run(doc, () => { doc.LoadFamily(file, out Family f); return doc.Create.NewFamilyInstance(new XYZ(0, 5, 0), (FamilySymbol)doc.GetElement(f.GetFamilySymbolIds().First()), a, l0, Autodesk.Revit.DB.Structure.StructuralType.NonStructural); });
         var level = McString.GetGuid("Level", ParameterType.Text);
         Assert.Equal(l0.Name, a.get_Parameter(level).AsString());
         Host.Run(doc, () => a.get_Parameter(level).Set("old"));
@@ -123,6 +126,7 @@ public class ParameterTests
         var filters = McString.GetGuid("McCm_Filters", ParameterType.Text);
         Assert.Equal("|F1|F2|", a.get_Parameter(filters).AsString());
         Assert.Equal("|F1|", b.get_Parameter(filters).AsString());
+        Assert.Equal(a.Name, door.get_Parameter(McString.GetGuid("Host", ParameterType.Text)).AsString());
         Host.Run(doc, () => b.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("z"));
         UpdateProperties.Refresh();
         Assert.False(b.get_Parameter(filters).HasValue);
