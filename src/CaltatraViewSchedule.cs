@@ -26,7 +26,7 @@ namespace Quavevia.Revit.DB
                 foreach (var fi in lst_field)
                 {
                     var name = fi.GetName();
-                    lst_str.Add(ne.LookupParameter(name).GetAsValueString(""));
+                    lst_str.Add(ne.LookupParameterTypeOrInst(name).GetAsValueString(""));
                 }
                 var mcr = new McRow(lst_str);
                 lst_mcra.Add(mcr);

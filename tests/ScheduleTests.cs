@@ -61,7 +61,7 @@ public class ScheduleTests
         Assert.Equal(1.0 / 48, rows[3].Cells[1].Height);
     }
 
-    // J16 rule: a descending sort on a parameter of the elements' type (read through the type) orders the rows.
+    // J16 rule: a descending sort on a parameter of the elements' type (read through the type) orders the rows; GetRows reads it too.
     [Fact]
     public void DescendingSortOnTypeParameter()
     {
@@ -82,6 +82,7 @@ public class ScheduleTests
             return s;
         });
         Assert.Equal(new[] { "W2", "W1", "W3" }, vs.GetRowsElements().Select(Marks));
+        Assert.Equal("W3|T1", string.Join("|", vs.GetRows().Last().Cells.Select(c => c.Value)));
     }
 
     // J16 rule: in a schedule that is not itemized, a row holds all elements of its group, by sorting and by probing.
