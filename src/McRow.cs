@@ -88,12 +88,8 @@ namespace Quavevia.Revit.DB
             {
                 transaction = new Transaction(McDocument.ActiveDocument, "Create schedule");
                 transaction.Start();
-                lst_parameters = CaltatraViewSchedule.CreateColumnsParameters(count_column,false);
             }
-            else
-            {
-                lst_parameters = CaltatraViewSchedule.CreateColumnsParameters(count_column,true);
-            }
+            lst_parameters = CaltatraViewSchedule.CreateColumnsParameters(count_column,false);
             try
             {
                 NLogU.Set("N.001");

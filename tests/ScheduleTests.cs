@@ -113,7 +113,7 @@ public class ScheduleTests
     }
 
     // J17: rows exported into a new schedule of text columns McSd_Column_i with hidden headings; the values of
-    // generic models in those parameters read back as the rows; a second export of the same name gets "(1)".
+    // generic models in those parameters read back as the rows; a second export of the same name gets "(1)", a third in the caller's transaction "(2)".
     [Fact]
     public void ExportsRowsToNewSchedule()
     {
@@ -132,6 +132,7 @@ public class ScheduleTests
         }));
         Assert.Equal(rows, vs.GetRowsBy(SectionType.Body).Select(r => r.Cells.Select(c => c.Value).ToList()));
         Assert.Equal("Sheet(1)", rows.Select(r => r.ToRow()).ToList().ExportToSchedule("Sheet", true).Name);
+        Assert.Equal("Sheet(2)", Host.Run(doc, () => rows.Select(r => r.ToRow()).ToList().ExportToSchedule("Sheet", false)).Name);
     }
 
     // J17: rows added to a key schedule are its key elements, one row each.
