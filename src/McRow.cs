@@ -44,7 +44,7 @@ namespace Quavevia.Revit.DB
     /// <summary>
     /// Расширение для класса QuaveviaRow
     /// </summary>
-    static class CaltatraRow
+    public static class CaltatraRow
     {
         #region QuaveviaRow
         public static McRow ToRow(this List<string> lst_string)

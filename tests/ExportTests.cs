@@ -94,13 +94,14 @@ public class ExportTests
         Assert.Equal("z", McExcel.GetSheetData(path, "One", out _).Single().Single());
     }
 
-    // J19: rows to a semicolon text file and back; McText splits on any of the given separators.
+    // J19: rows to a semicolon text file (CaltatraRow, reachable by an add-in) and back; McText splits on any of the given separators.
     [Fact]
     public void Text_ExportAndGetRows()
     {
         var path = Temp("t.txt");
         var rows = Rows("a;b", "1;;3");
         Assert.True(rows.ExportToText(path, "T"));
+        Assert.True(typeof(CaltatraRow).IsPublic);
         Assert.Equal(new[] { "a;b", "1;;3" }, File.ReadAllLines(path));
         Assert.Equal(Values(rows), Values(McText.GetRows(path, ";")));
         File.WriteAllText(path, "x,y;z");
