@@ -61,7 +61,7 @@ public class ScheduleTests
         Assert.Equal(1.0 / 48, rows[3].Cells[1].Height);
     }
 
-    // J16 rule: a descending sort on a parameter of the elements' type (read through the type) orders the rows.
+    // J16 rule: a descending sort on a parameter of the elements' type (read through the type) orders the rows; GetRows reads it too.
     [Fact]
     public void DescendingSortOnTypeParameter()
     {
@@ -82,6 +82,7 @@ public class ScheduleTests
             return s;
         });
         Assert.Equal(new[] { "W2", "W1", "W3" }, vs.GetRowsElements().Select(Marks));
+        Assert.Equal("W3|T1", string.Join("|", vs.GetRows().Last().Cells.Select(c => c.Value)));
     }
 
     // J16 rule: in a schedule that is not itemized, a row holds all elements of its group, by sorting and by probing.
@@ -112,7 +113,7 @@ public class ScheduleTests
     }
 
     // J17: rows exported into a new schedule of text columns McSd_Column_i with hidden headings; the values of
-    // generic models in those parameters read back as the rows; a second export of the same name gets "(1)".
+    // generic models in those parameters read back as the rows; a second export of the same name gets "(1)", a third in the caller's transaction "(2)".
     [Fact]
     public void ExportsRowsToNewSchedule()
     {
@@ -131,6 +132,7 @@ public class ScheduleTests
         }));
         Assert.Equal(rows, vs.GetRowsBy(SectionType.Body).Select(r => r.Cells.Select(c => c.Value).ToList()));
         Assert.Equal("Sheet(1)", rows.Select(r => r.ToRow()).ToList().ExportToSchedule("Sheet", true).Name);
+        Assert.Equal("Sheet(2)", Host.Run(doc, () => rows.Select(r => r.ToRow()).ToList().ExportToSchedule("Sheet", false)).Name);
     }
 
     // J17: rows added to a key schedule are its key elements, one row each.
