@@ -21,24 +21,24 @@ namespace Quavevia.Revit.DB
     public static partial class CaltatraComments
     {
         /// <summary>
-        /// Reads all ten icon files again on every call, with paths built from
-        /// Directory.GetCurrentDirectory(), so the result depends on the process working directory.
+        /// Reads all ten icon files again on every call, from .resources in the folder of this library's
+        /// assembly (McData.__ASSEMBLYDIRECTORY).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<McPackIcon> GetImagesPackIcon(bool UseTheme)
         {
 // Each label passed here appears verbatim as an Id in the lookups in GetBitmap and GetImage,
 // including iconGrenn16 and iconPurpoole16, so a label changed here must also change there.
-var orange = Directory.GetCurrentDirectory().ToSingleStringPathname(@".resources\commentsIcon16.png").ToMcPackAsBytes("iconOrange16");
-var orangeBright = Directory.GetCurrentDirectory().ToSingleStringPathname(@".resources\commentsIconBright16.png").ToMcPackAsBytes("iconOrangeBright16");
-var orangeLight = Directory.GetCurrentDirectory().ToSingleStringPathname(@".resources\commentsIconLight16.png").ToMcPackAsBytes("iconOrangeLight16");
-var green = Directory.GetCurrentDirectory().ToSingleStringPathname(@".resources\commentsIcon4037.png").ToMcPackAsBytes("iconGrenn16");
-var blue = Directory.GetCurrentDirectory().ToSingleStringPathname(@".resources\commentsIcon4038.png").ToMcPackAsBytes("iconBlue16");
-var pink = Directory.GetCurrentDirectory().ToSingleStringPathname(@".resources\commentsIcon4039.png").ToMcPackAsBytes("iconPink16");
-var purple = Directory.GetCurrentDirectory().ToSingleStringPathname(@".resources\commentsIcon4040.png").ToMcPackAsBytes("iconPurpoole16");
-var red = Directory.GetCurrentDirectory().ToSingleStringPathname(@".resources\commentsIcon4041.png").ToMcPackAsBytes("iconRed16");
-var yellow = Directory.GetCurrentDirectory().ToSingleStringPathname(@".resources\commentsIcon4042.png").ToMcPackAsBytes("iconYellow16");
-var cian = Directory.GetCurrentDirectory().ToSingleStringPathname(@".resources\commentsIcon4043.png").ToMcPackAsBytes("iconCian16");
+var orange = McData.__ASSEMBLYDIRECTORY.FullName.ToSingleStringPathname(@".resources\commentsIcon16.png").ToMcPackAsBytes("iconOrange16");
+var orangeBright = McData.__ASSEMBLYDIRECTORY.FullName.ToSingleStringPathname(@".resources\commentsIconBright16.png").ToMcPackAsBytes("iconOrangeBright16");
+var orangeLight = McData.__ASSEMBLYDIRECTORY.FullName.ToSingleStringPathname(@".resources\commentsIconLight16.png").ToMcPackAsBytes("iconOrangeLight16");
+var green = McData.__ASSEMBLYDIRECTORY.FullName.ToSingleStringPathname(@".resources\commentsIcon4037.png").ToMcPackAsBytes("iconGrenn16");
+var blue = McData.__ASSEMBLYDIRECTORY.FullName.ToSingleStringPathname(@".resources\commentsIcon4038.png").ToMcPackAsBytes("iconBlue16");
+var pink = McData.__ASSEMBLYDIRECTORY.FullName.ToSingleStringPathname(@".resources\commentsIcon4039.png").ToMcPackAsBytes("iconPink16");
+var purple = McData.__ASSEMBLYDIRECTORY.FullName.ToSingleStringPathname(@".resources\commentsIcon4040.png").ToMcPackAsBytes("iconPurpoole16");
+var red = McData.__ASSEMBLYDIRECTORY.FullName.ToSingleStringPathname(@".resources\commentsIcon4041.png").ToMcPackAsBytes("iconRed16");
+var yellow = McData.__ASSEMBLYDIRECTORY.FullName.ToSingleStringPathname(@".resources\commentsIcon4042.png").ToMcPackAsBytes("iconYellow16");
+var cian = McData.__ASSEMBLYDIRECTORY.FullName.ToSingleStringPathname(@".resources\commentsIcon4043.png").ToMcPackAsBytes("iconCian16");
 
 // Order does not matter to the lookups, which search by Id and not by position.
 var listIcons = new[] { cian, yellow, red, purple, pink, blue, green, orangeLight, orangeBright, orange }.ToList();

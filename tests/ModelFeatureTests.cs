@@ -27,8 +27,9 @@ public class ModelFeatureTests
         Assert.Equal("Ann", comments[1].UserOrYou);
         Assert.NotEqual(doc.Application.Username, comments[0].UserOrYou);
         Assert.Equal(CommentTagType.Resolved, wall.GetLastCommentStatus());
+        // The icons lie beside the library, whatever the working directory (the runner's is the build folder, the host's is not).
         var cwd = Directory.GetCurrentDirectory();
-        Directory.SetCurrentDirectory(Path.GetDirectoryName(new System.Uri(typeof(CaltatraComments).Assembly.CodeBase).LocalPath));
+        Directory.SetCurrentDirectory(Path.GetTempPath());
         try { Assert.Equal(16, CommentTagType.Resolved.GetBitmap(false).Width); }
         finally { Directory.SetCurrentDirectory(cwd); }
     }
