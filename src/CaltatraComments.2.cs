@@ -32,7 +32,7 @@ namespace Quavevia.Revit.DB
 	        if (param != null)
 	        {
 		        var txt_comments = CaltatraParameter.GetAsValueString(param, "").Split(new[]{ Environment.NewLine }, StringSplitOptions.None);
-		        return txt_comments.ToList().Where(x => x!="").Select(x => ToMcCommentParameter(x));
+		        return txt_comments.ToList().Where(x => x!="").Select(x => ToMcCommentParameter(x)).Where(x => x != null);
 	        }
 	        return new List<McComment>();
         }

@@ -49,6 +49,9 @@ public class ModelFeatureTests
         var comments = wall.GetComments().ToList();
         Assert.Equal(new[] { "a|b", "old form" }, comments.Select(c => c.Comment));
         Assert.Equal(CommentTagType.Request, comments[1].CommentStatus);
+        Host.Run(doc, () => param.Set("typed by hand"));
+        Assert.Empty(wall.GetComments());
+        Assert.Equal(CommentTagType.Missing, wall.GetLastCommentStatus());
     }
 
     static Solid Box(double x, double h) => GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CaltatraBoundingBox.CurveLoop(new BoundingBoxXYZ { Min = new XYZ(x, 0, 0), Max = new XYZ(x + 2, 3, h) }) }, XYZ.BasisZ, h);
