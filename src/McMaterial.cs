@@ -129,7 +129,7 @@ namespace Quavevia.Revit.DB
                 {
                     ElementId elId = Material.Create(doc, name);
                     material = doc.GetElement(elId) as Material;
-                    material.Transparency = 0;
+                    material.Transparency = Transparency;
 
                     FillPatternElement FillPatternElement = CaltatraParameterFilterElement.GetFillPatternSolidElement(doc);
                     if (FillPatternElement == null)

@@ -99,6 +99,7 @@ public class ModelFeatureTests
         var red = McMaterial.Create("Red", new Color(255, 0, 0), 40, true);
         Assert.Same(red, McMaterial.Create("Red", new Color(0, 0, 255), true));
         Assert.Equal(new[] { 255, 40 }, new[] { (int)red.Color.Red, red.Transparency });
+        Assert.Equal(60, Host.Run(doc, () => McMaterial.Create("Glass", new Color(0, 0, 255), 60, false)).Transparency);
         Assert.Contains(red, doc.GetMaterials());
         var wall = NewWall(doc);
         Host.Run(doc, () => doc.Settings.Categories[BuiltInCategory.OST_Walls].Material = red);
