@@ -23,7 +23,7 @@ namespace Quavevia.Revit.DB
             prop.Value = "";
             var collector = new McFilteredElementCollector(true, false, new List<McParameterValueProvider>() { prop });
             var list = collector.GetElements(); 
-            return list.Select(x => x.Element).GroupBy(x => CaltatraConverter.ToIdLink(x)).Select(x => x.First()).ToList();
+            return list.Select(x => x.Element).Where(x => x.IsHub()).GroupBy(x => CaltatraConverter.ToIdLink(x)).Select(x => x.First()).ToList();
         }
         
         private static List<McParameter> CreatePropertiesByCurve()

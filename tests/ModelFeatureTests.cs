@@ -71,8 +71,7 @@ public class ModelFeatureTests
         var volume = ds.get_Parameter(CaltatraHub.GetProperties().First(p => p.Name == "Volume")._Guid);
         Assert.Equal(wall.GetSolid().Volume, volume.AsDouble(), 6);
         var hubs = CaltatraHub.GetHubElements();
-        Assert.Contains(ds, hubs);
-        Assert.DoesNotContain(wall, hubs);
+        Assert.Equal(new Element[] { ds }, hubs);
     }
 
     // J23: a direct shape made from a solid takes new solids and is painted on every face; a tessellated pyramid; a mass shape is found with its solid.
