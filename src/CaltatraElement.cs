@@ -983,7 +983,8 @@ namespace Quavevia.Revit.DB
         }
         /// <summary>
         /// The element's base line in model coordinates: the opening line of a window, door or cut, else its
-        /// location curve, grid line or model line, moved by the link's transform.
+        /// location curve, grid line, model line, the bottom edge of a wall opening's boundary or a rebar's first
+        /// centerline curve, moved by the link's transform.
         /// </summary>
         public static Autodesk.Revit.DB.Curve BaseCurve(this Autodesk.Revit.DB.Element elem, Autodesk.Revit.DB.RevitLinkInstance rlink)
         {
@@ -996,6 +997,8 @@ namespace Quavevia.Revit.DB
             if (elem.Location is Autodesk.Revit.DB.LocationCurve lc) curve = lc.Curve;
             else if (elem is Autodesk.Revit.DB.Grid grid) curve = grid.Curve;
             else if (elem is Autodesk.Revit.DB.CurveElement ce) curve = ce.GeometryCurve;
+            else if (elem is Autodesk.Revit.DB.Opening) curve = elem.BaseCurveLoop(null)?.BaseCurve();
+            else if (elem is Autodesk.Revit.DB.Structure.Rebar rebar) curve = rebar.CenterlineCurves(null).FirstOrDefault();
             if (curve == null || rlink == null) return curve;
             return curve.CreateTransformed(rlink.GetTotalTransform());
         }

@@ -316,7 +316,7 @@ namespace Quavevia.Revit.DB
             var baseCurve = opening.BaseCurve(rlink);
             double h = CaltatraElement.Height(opening);
             double angle = baseCurve.Angle();
-            XYZ p = baseCurve.MidPoint().TransformZ(ZType.MoveTo, h / 2);
+            XYZ p = baseCurve.MidPoint().TransformZ(ZType.Add, h / 2);
 
             XYZ p1 = p.TransformXY(AnglePlus.Ang90, angle, ray_value);
             XYZ p2 = p.TransformXY(AnglePlus.Ang270, angle, ray_value);

@@ -110,7 +110,7 @@ public class BuildingTests
     public void OpeningNormalWidthAndWallOffsetPoints()
     {
         var doc = Host.NewDocument();
-        var (_, middle, _, _, door) = TwoRooms(doc);
+        var (_, middle, _, b, door) = TwoRooms(doc);
         var normal = door.GetLineNormal(null, 2);
         Assert.True(normal.Direction.IsAlmostEqualTo(XYZ.BasisY) || normal.Direction.IsAlmostEqualTo(-XYZ.BasisY));
         Assert.True(normal.Evaluate(0.5, true).IsAlmostEqualTo(new XYZ(5, 10, 3.5)));
@@ -120,6 +120,8 @@ public class BuildingTests
         var opening = Host.Run(doc, () => doc.Create.NewOpening(middle, new XYZ(1, 10, 1), new XYZ(3, 10, 4)));
         Assert.Equal(2, opening.Width(), 9);
         Assert.Equal(6, opening.Area(), 9);
+        Assert.True(opening.GetLineNormal(null, 2).Evaluate(0.5, true).IsAlmostEqualTo(new XYZ(2, 10, 2.5)));
+        Assert.Equal(new[] { door.Id, opening.Id }, b.GetBoundaryOpenings().Select(x => x.Element.Id).OrderBy(x => x.IntegerValue));
     }
 
     // J24 rules: a part's host is the element it was made from; a revision's clouds.
@@ -194,6 +196,9 @@ public class BuildingTests
         Assert.True(loops[4].First().GetEndPoint(0).IsAlmostEqualTo(new XYZ(9, 0, 1)));
         Host.Run(doc, () => rebar.Offset(XYZType.EndPoint, 1));
         Assert.Equal(8, rebar.GetCenterlineCurves(true, true, true)[0].Length, 9);
+        Host.Run(doc, () => rebar.Offset(XYZType.StartPoint, 1));
+        var bar = rebar.GetCenterlineCurves(true, true, true)[0];
+        Assert.True(bar.GetEndPoint(0).IsAlmostEqualTo(new XYZ(1, 0, 0)) && bar.GetEndPoint(1).IsAlmostEqualTo(new XYZ(1, 0, 9)));
     }
 
     static (Document doc, View view, Wall[] walls) ParallelWalls(params double[] ys)

@@ -43,9 +43,9 @@ public partial class Element : IDisposable
     public virtual ElementId ChangeTypeId(ElementId id) { Change(() => typeId, v => typeId = v, id); return id; }
     internal void SetTypeId(ElementId id) => typeId = id;
 
-    public virtual BoundingBoxXYZ get_BoundingBox(View view)
+    public virtual BoundingBoxXYZ get_BoundingBox(View view) => BoxOf(GetGeometryObjects(new Options()).SelectMany(PointsOf).ToList());
+    internal static BoundingBoxXYZ BoxOf(IList<XYZ> pts)
     {
-        var pts = GetGeometryObjects(new Options()).SelectMany(PointsOf).ToList();
         if (pts.Count == 0) return null;
         return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
     }

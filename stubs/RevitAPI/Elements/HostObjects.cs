@@ -393,6 +393,8 @@ public partial class Opening : Element
     public IList<XYZ> BoundaryRect { get; internal set; }
     public CurveArray BoundaryCurves { get; internal set; }
     internal override bool DependsOn(Element host) => host == Host;
+    // The box of its boundary: the rectangle's two corners or the profile's curves.
+    public override BoundingBoxXYZ get_BoundingBox(View view) => BoxOf(BoundaryRect ?? BoundaryCurves.Cast<Curve>().SelectMany(c => c.Tessellate()).ToList());
 }
 
 // A curtain wall's grid: U lines at heights above the wall's base, V lines at distances along its (straight) line;
