@@ -261,7 +261,7 @@ namespace Quavevia.Revit.DB
         public static DuctLining Lining(this Duct mc)
         {
             var doc = mc.Document;
-            return InsulationLiningBase.GetInsulationIds(doc, mc.Id)
+            return InsulationLiningBase.GetLiningIds(doc, mc.Id)
                 .Select(x => x.ToElement(doc))
                 .Where(x => x is DuctLining)
                 .FirstOrDefault() as DuctLining;

@@ -166,6 +166,8 @@ public class BuildingTests
         Assert.Null(d1.Lining());
         Assert.Equal(0.1, d1.InsulationThickness());
         Assert.Equal(0, d2.InsulationThickness());
+        var lining = Host.Run(doc, () => DuctLining.Create(doc, d2.Id, First<DuctLiningType>(doc).Id, 0.05));
+        Assert.Equal(lining.Id, d2.Lining().Id);
         Assert.Equal(ConnectorProfileType.Rectangular, d1.GetShape());
         var joint = ((Element)d1).GetConnectors();
         Assert.Equal(2, joint.Count);
