@@ -542,8 +542,8 @@ namespace Quavevia.Revit.DB
             }
             var firstSegmentLine = Line.CreateBound(segments[0].Origin, segments[1].Origin);
 
-            var startOffset = (double)segments[0].Value;
-            var endOffset = (double)segments[segments.Count - 1].Value;
+            var startOffset = (double)segments[0].Value / 2;
+            var endOffset = (double)segments[segments.Count - 1].Value / 2;
             return Offset(Line.CreateBound(dimension.Segments[0].Origin,
                 dimension.Segments[dimension.NumberOfSegments - 1].Origin), startOffset, endOffset);
         }

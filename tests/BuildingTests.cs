@@ -250,6 +250,9 @@ public class BuildingTests
         Assert.Equal(6, p.Value.Value, 9);
         Assert.Equal(6 - 200 / 304.8, o.Value.Value, 9);
         Assert.True(o.TextPosition.Y < o.Origin.Y - 1 && p.TextPosition.IsAlmostEqualTo(p.Origin));
+        var ends = new[] { 0, 1 }.Select(i => joined.GetCurve().GetEndPoint(i).Y).OrderBy(y => y).ToList();
+        Assert.Equal(100 / 304.8, ends[0], 9);
+        Assert.Equal(12 - 100 / 304.8, ends[1], 9);
     }
 
     // J26 rules: a middle segment of a vertical chain whose text is too wide moves its text aside, across the chain.
