@@ -150,7 +150,7 @@ public class ModelFeatureTests
     {
         var doc = Host.NewDocument();
         File.WriteAllText(Path.Combine(Path.GetTempPath(), "McRf_Point.rfa"), "Category: OST_GenericModel");
-        var ds = Host.Run(doc, () => {
+        var (ds, corner) = Host.Run(doc, () => {
             doc.LoadFamily(Path.Combine(Path.GetTempPath(), "McRf_Point.rfa"), out Family family);
             var symbol = (FamilySymbol)doc.GetElement(family.GetFamilySymbolIds().First());
             var points = new[] { XYZ.Zero, new XYZ(4, 0, 0), new XYZ(0, 3, 0) }.Select(p => {
@@ -160,7 +160,7 @@ public class ModelFeatureTests
             }).ToList();
             var shape = McDocument.Create.ToDirectShape(Box(20, 1), BuiltInCategory.OST_GenericModel, false);
             shape.SetHubId(points);
-            return shape;
+            return (shape, points[1]);
         });
         var props = CaltatraHub.GetProperties();
         Host.Run(doc, () => {
@@ -172,5 +172,16 @@ public class ModelFeatureTests
         var box = ds.GetSolid().GetBoundingBox();
         Assert.Equal(3, ds.GetSolid().Volume, 6);
         Assert.Equal(2, box.Transform.OfPoint(box.Min).Z, 6);
+        // A structural column hubbed on a point moves to it and keeps its height over its level.
+        File.WriteAllText(Path.Combine(Path.GetTempPath(), "Column.rfa"), "Category: OST_StructuralColumns\nBox: 1 1 10");
+        var column = Host.Run(doc, () => {
+            doc.LoadFamily(Path.Combine(Path.GetTempPath(), "Column.rfa"), out Family family);
+            var c = doc.Create.NewFamilyInstance(new XYZ(0, 0, 5), (FamilySymbol)doc.GetElement(family.GetFamilySymbolIds().First()), Level.Create(doc, 1), Autodesk.Revit.DB.Structure.StructuralType.Column);
+            c.SetHubId(corner);
+            c.UpdateHub();
+            return c;
+        });
+        Assert.True(((LocationPoint)column.Location).Point.IsAlmostEqualTo(new XYZ(4, 0, 0)));
+        Assert.Equal(new[] { -1.0, 9 }, new[] { BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM, BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM }.Select(p => column.get_Parameter(p).AsDouble()));
     }
 }
