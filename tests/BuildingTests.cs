@@ -110,7 +110,7 @@ public class BuildingTests
     public void OpeningNormalWidthAndWallOffsetPoints()
     {
         var doc = Host.NewDocument();
-        var (_, middle, _, _, door) = TwoRooms(doc);
+        var (_, middle, _, b, door) = TwoRooms(doc);
         var normal = door.GetLineNormal(null, 2);
         Assert.True(normal.Direction.IsAlmostEqualTo(XYZ.BasisY) || normal.Direction.IsAlmostEqualTo(-XYZ.BasisY));
         Assert.True(normal.Evaluate(0.5, true).IsAlmostEqualTo(new XYZ(5, 10, 3.5)));
@@ -120,6 +120,8 @@ public class BuildingTests
         var opening = Host.Run(doc, () => doc.Create.NewOpening(middle, new XYZ(1, 10, 1), new XYZ(3, 10, 4)));
         Assert.Equal(2, opening.Width(), 9);
         Assert.Equal(6, opening.Area(), 9);
+        Assert.True(opening.GetLineNormal(null, 2).Evaluate(0.5, true).IsAlmostEqualTo(new XYZ(2, 10, 2.5)));
+        Assert.Equal(new[] { door.Id, opening.Id }, b.GetBoundaryOpenings().Select(x => x.Element.Id).OrderBy(x => x.IntegerValue));
     }
 
     // J24 rules: a part's host is the element it was made from; a revision's clouds.
@@ -164,6 +166,8 @@ public class BuildingTests
         Assert.Null(d1.Lining());
         Assert.Equal(0.1, d1.InsulationThickness());
         Assert.Equal(0, d2.InsulationThickness());
+        var lining = Host.Run(doc, () => DuctLining.Create(doc, d2.Id, First<DuctLiningType>(doc).Id, 0.05));
+        Assert.Equal(lining.Id, d2.Lining().Id);
         Assert.Equal(ConnectorProfileType.Rectangular, d1.GetShape());
         var joint = ((Element)d1).GetConnectors();
         Assert.Equal(2, joint.Count);
@@ -194,6 +198,9 @@ public class BuildingTests
         Assert.True(loops[4].First().GetEndPoint(0).IsAlmostEqualTo(new XYZ(9, 0, 1)));
         Host.Run(doc, () => rebar.Offset(XYZType.EndPoint, 1));
         Assert.Equal(8, rebar.GetCenterlineCurves(true, true, true)[0].Length, 9);
+        Host.Run(doc, () => rebar.Offset(XYZType.StartPoint, 1));
+        var bar = rebar.GetCenterlineCurves(true, true, true)[0];
+        Assert.True(bar.GetEndPoint(0).IsAlmostEqualTo(new XYZ(1, 0, 0)) && bar.GetEndPoint(1).IsAlmostEqualTo(new XYZ(1, 0, 9)));
     }
 
     static (Document doc, View view, Wall[] walls) ParallelWalls(params double[] ys)
@@ -243,6 +250,9 @@ public class BuildingTests
         Assert.Equal(6, p.Value.Value, 9);
         Assert.Equal(6 - 200 / 304.8, o.Value.Value, 9);
         Assert.True(o.TextPosition.Y < o.Origin.Y - 1 && p.TextPosition.IsAlmostEqualTo(p.Origin));
+        var ends = new[] { 0, 1 }.Select(i => joined.GetCurve().GetEndPoint(i).Y).OrderBy(y => y).ToList();
+        Assert.Equal(100 / 304.8, ends[0], 9);
+        Assert.Equal(12 - 100 / 304.8, ends[1], 9);
     }
 
     // J26 rules: a middle segment of a vertical chain whose text is too wide moves its text aside, across the chain.

@@ -27,8 +27,9 @@ public class ModelFeatureTests
         Assert.Equal("Ann", comments[1].UserOrYou);
         Assert.NotEqual(doc.Application.Username, comments[0].UserOrYou);
         Assert.Equal(CommentTagType.Resolved, wall.GetLastCommentStatus());
+        // The icons lie beside the library, whatever the working directory (the runner's is the build folder, the host's is not).
         var cwd = Directory.GetCurrentDirectory();
-        Directory.SetCurrentDirectory(Path.GetDirectoryName(new System.Uri(typeof(CaltatraComments).Assembly.CodeBase).LocalPath));
+        Directory.SetCurrentDirectory(Path.GetTempPath());
         try { Assert.Equal(16, CommentTagType.Resolved.GetBitmap(false).Width); }
         finally { Directory.SetCurrentDirectory(cwd); }
     }
@@ -48,6 +49,9 @@ public class ModelFeatureTests
         var comments = wall.GetComments().ToList();
         Assert.Equal(new[] { "a|b", "old form" }, comments.Select(c => c.Comment));
         Assert.Equal(CommentTagType.Request, comments[1].CommentStatus);
+        Host.Run(doc, () => param.Set("typed by hand"));
+        Assert.Empty(wall.GetComments());
+        Assert.Equal(CommentTagType.Missing, wall.GetLastCommentStatus());
     }
 
     static Solid Box(double x, double h) => GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CaltatraBoundingBox.CurveLoop(new BoundingBoxXYZ { Min = new XYZ(x, 0, 0), Max = new XYZ(x + 2, 3, h) }) }, XYZ.BasisZ, h);
@@ -67,8 +71,7 @@ public class ModelFeatureTests
         var volume = ds.get_Parameter(CaltatraHub.GetProperties().First(p => p.Name == "Volume")._Guid);
         Assert.Equal(wall.GetSolid().Volume, volume.AsDouble(), 6);
         var hubs = CaltatraHub.GetHubElements();
-        Assert.Contains(ds, hubs);
-        Assert.DoesNotContain(wall, hubs);
+        Assert.Equal(new Element[] { ds }, hubs);
     }
 
     // J23: a direct shape made from a solid takes new solids and is painted on every face; a tessellated pyramid; a mass shape is found with its solid.
@@ -95,6 +98,7 @@ public class ModelFeatureTests
         var red = McMaterial.Create("Red", new Color(255, 0, 0), 40, true);
         Assert.Same(red, McMaterial.Create("Red", new Color(0, 0, 255), true));
         Assert.Equal(new[] { 255, 40 }, new[] { (int)red.Color.Red, red.Transparency });
+        Assert.Equal(60, Host.Run(doc, () => McMaterial.Create("Glass", new Color(0, 0, 255), 60, false)).Transparency);
         Assert.Contains(red, doc.GetMaterials());
         var wall = NewWall(doc);
         Host.Run(doc, () => doc.Settings.Categories[BuiltInCategory.OST_Walls].Material = red);
@@ -146,7 +150,7 @@ public class ModelFeatureTests
     {
         var doc = Host.NewDocument();
         File.WriteAllText(Path.Combine(Path.GetTempPath(), "McRf_Point.rfa"), "Category: OST_GenericModel");
-        var ds = Host.Run(doc, () => {
+        var (ds, corner) = Host.Run(doc, () => {
             doc.LoadFamily(Path.Combine(Path.GetTempPath(), "McRf_Point.rfa"), out Family family);
             var symbol = (FamilySymbol)doc.GetElement(family.GetFamilySymbolIds().First());
             var points = new[] { XYZ.Zero, new XYZ(4, 0, 0), new XYZ(0, 3, 0) }.Select(p => {
@@ -156,7 +160,7 @@ public class ModelFeatureTests
             }).ToList();
             var shape = McDocument.Create.ToDirectShape(Box(20, 1), BuiltInCategory.OST_GenericModel, false);
             shape.SetHubId(points);
-            return shape;
+            return (shape, points[1]);
         });
         var props = CaltatraHub.GetProperties();
         Host.Run(doc, () => {
@@ -168,5 +172,16 @@ public class ModelFeatureTests
         var box = ds.GetSolid().GetBoundingBox();
         Assert.Equal(3, ds.GetSolid().Volume, 6);
         Assert.Equal(2, box.Transform.OfPoint(box.Min).Z, 6);
+        // A structural column hubbed on a point moves to it and keeps its height over its level.
+        File.WriteAllText(Path.Combine(Path.GetTempPath(), "Column.rfa"), "Category: OST_StructuralColumns\nBox: 1 1 10");
+        var column = Host.Run(doc, () => {
+            doc.LoadFamily(Path.Combine(Path.GetTempPath(), "Column.rfa"), out Family family);
+            var c = doc.Create.NewFamilyInstance(new XYZ(0, 0, 5), (FamilySymbol)doc.GetElement(family.GetFamilySymbolIds().First()), Level.Create(doc, 1), Autodesk.Revit.DB.Structure.StructuralType.Column);
+            c.SetHubId(corner);
+            c.UpdateHub();
+            return c;
+        });
+        Assert.True(((LocationPoint)column.Location).Point.IsAlmostEqualTo(new XYZ(4, 0, 0)));
+        Assert.Equal(new[] { -1.0, 9 }, new[] { BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM, BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM }.Select(p => column.get_Parameter(p).AsDouble()));
     }
 }
