@@ -511,11 +511,12 @@ namespace Quavevia.Revit.DB
 				var pt2 = pt.TransformXY(AnglePlus.Ang0, Math.PI, 100000);
 				var l1 = Line.CreateBound(pt, pt1);
 				var ints = solid.IntersectWithCurve(l1, new SolidCurveIntersectionOptions());
-				if (ints.Count() % 2 != 0)
+				// The point is inside when an inside segment of each ray starts at it.
+				if (ints.Any(c => c.GetEndPoint(0).IsAlmostEqualTo(pt)))
 				{
 					var l2 = Line.CreateBound(pt, pt2);
 					var ints1 = solid.IntersectWithCurve(l2, new SolidCurveIntersectionOptions());
-					if (ints1.Count() % 2 != 0)
+					if (ints1.Any(c => c.GetEndPoint(0).IsAlmostEqualTo(pt)))
 						return true;
 				}
 				return false;

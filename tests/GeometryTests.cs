@@ -51,7 +51,7 @@ public class GeometryTests
         Assert.Equal(new[] { 5, 0.0 }, new List<XYZ> { new XYZ(2, 0, 0), XYZ.Zero, new XYZ(5, 0, 0), new XYZ(3, 0, 0) }.GetPointsExtents().Select(p => p.X));
     }
 
-    // J7 rule: a point is in a solid by ray parity, on both sides along the ray.
+    // J7 rule: a point is in a solid when an inside segment of the ray starts at it, on both sides, convex or not.
     [Fact]
     public void PointInSolidByRayParity()
     {
@@ -60,6 +60,9 @@ public class GeometryTests
         Assert.True(new XYZ(2, 2, 1).InSolid(box));
         Assert.False(new XYZ(2, 6, 1).InSolid(box));
         Assert.False(new XYZ(2, 2, 5).InSolid(box));
+        var u = new List<XYZ> { XYZ.Zero, new XYZ(6, 0, 0), new XYZ(6, 4, 0), new XYZ(4, 4, 0), new XYZ(4, 1, 0), new XYZ(2, 1, 0), new XYZ(2, 4, 0), new XYZ(0, 4, 0) }.ToCurveloop().ToSolid(3);
+        Assert.True(new XYZ(1, 3, 1).InSolid(u) && new XYZ(5, 3, 1).InSolid(u));
+        Assert.False(new XYZ(3, 3, 1).InSolid(u));
     }
 
     // J8: a line is divided and tessellated by step and count; an L-shaped loop gives area, triangles and a solid.
