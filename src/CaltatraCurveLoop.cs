@@ -1506,9 +1506,9 @@ namespace Quavevia.Revit.DB
             {
                 if (curveloop.Normal().IsAlmostEqualTo(loop2.Normal(), 1e-4))
                 {
-                    // Same normals: both are extruded CaltatraConverter.ToFt(0.1) the same way,
+                    // Same normals: both are extruded CaltatraConverter.ToFt(1) the same way,
                     // unioned, and the largest face becomes the result loop.
-                    return curveloop.ToSolid(CaltatraConverter.ToFt(0.1)).Union(loop2.ToSolid(CaltatraConverter.ToFt(0.1))).
+                    return curveloop.ToSolid(CaltatraConverter.ToFt(1)).Union(loop2.ToSolid(CaltatraConverter.ToFt(1))).
                                GetFaces().OrderByDescending((x) => x.Area).
                                First().CurveloopBase();
                 }
@@ -1516,7 +1516,7 @@ namespace Quavevia.Revit.DB
                 {
                     // Opposite normals: the negative height makes ToSolid extrude the first loop
                     // along its negated normal, so both solids go the same way before the union.
-                    return curveloop.ToSolid(CaltatraConverter.ToFt(-0.1)).Union(loop2.ToSolid(CaltatraConverter.ToFt(0.1))).
+                    return curveloop.ToSolid(CaltatraConverter.ToFt(-1)).Union(loop2.ToSolid(CaltatraConverter.ToFt(1))).
                                GetFaces().OrderByDescending((x) => x.Area).
                                First().CurveloopBase();
                 }
@@ -1561,7 +1561,7 @@ namespace Quavevia.Revit.DB
             {
                 if (curveloop.Normal().IsAlmostEqualTo(loop2.Normal(), 1e-4))
                 {
-                    return curveloop.ToSolid(CaltatraConverter.ToFt(0.1)).Difference(loop2.ToSolid(CaltatraConverter.ToFt(0.1))).
+                    return curveloop.ToSolid(CaltatraConverter.ToFt(1)).Difference(loop2.ToSolid(CaltatraConverter.ToFt(1))).
                         GetFaces().OrderByDescending((x) => x.Area).
                         First().CurveloopBase();
                 }

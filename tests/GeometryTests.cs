@@ -113,7 +113,7 @@ public class GeometryTests
         Assert.Equal(4, CurveLoop.Create(arcLoop).Approximation(0.01).Count());
     }
 
-    // J8: loops are intersected and split by a level through solids; grid points fall inside the loop; meshes give triangles.
+    // J8: loops are intersected, united, subtracted and split by a level through solids; grid points fall inside the loop; meshes give triangles.
     [Fact]
     public void LoopBooleansGridPointsAndMeshes()
     {
@@ -121,6 +121,8 @@ public class GeometryTests
         var a = Rect(4, 2).ToCurveloop();
         var b = Rect(4, 2).Select(p => p + new XYZ(2, 0, 0)).ToList().ToCurveloop();
         Assert.Equal(4, a.Intersect(b).Area(), 6);
+        Assert.Equal(8, a.Union(Rect(2, 1).Select(p => p + new XYZ(1, 0.5, 0)).ToList().ToCurveloop()).Area(), 6);
+        Assert.Equal(4, a.Difference(b).Area(), 6);
         var nodes = LShape().ToCurveloop().Tessellate(0.5, 0.5);
         Assert.Equal(7, nodes.Count(p => Math.Abs(p.Y - 0.5) < 1e-9));
         Assert.All(nodes, p => Assert.False(p.X > 1.01 && p.Y > 1.01));
