@@ -216,12 +216,11 @@ namespace Quavevia.Revit.DB
             if (_lst_mc_str.Contains(m_currentElem))
             {
                 IList<XYZ> vertices = segments.GetVertices();
-                // Only two-vertex polylines are kept, each as a single line; polylines with three
-                // or more vertices add nothing.
-                if (vertices.Count == 2)
+                // Each pair of neighbouring vertices is kept as a line, so arcs and splines come out as chords.
+                for (int i = 0; i + 1 < vertices.Count; i++)
                 {
-                    XYZ first = vertices[0];
-                    XYZ second = vertices[1];
+                    XYZ first = vertices[i];
+                    XYZ second = vertices[i + 1];
                     if (first.DistanceTo(second) > McDocument.ActiveDocument.Application.ShortCurveTolerance)
                     {
                         if (m_curves.Select(x => x.Element.Id).Contains(m_currentElem))

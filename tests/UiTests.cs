@@ -30,6 +30,10 @@ public class UiTests
         Assert.Equal(a.ToMc().Id, Assert.Single(found).Element.Id);
         Assert.Equal(12, found[0].Curves.Count);
         Assert.All(b.GetCurves(plan, DisplayStyle.Wireframe), c => Assert.Equal(5, c.GetEndPoint(0).Y, 0));
+        var arc = Host.Run(doc, () => doc.Create.NewDetailCurve(plan, Arc.Create(new XYZ(0, 10, 0), new XYZ(10, 10, 0), new XYZ(5, 15, 0))));
+        var pieces = arc.GetCurves(plan, DisplayStyle.Wireframe);
+        Assert.True(pieces.Count > 2);
+        Assert.InRange(pieces.Sum(c => c.Length), 15.5, 5 * Math.PI);
     }
 
     // J27: a crop box leaving pieces shorter than the short-curve tolerance: those pieces are dropped, the rest kept.
