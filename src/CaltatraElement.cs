@@ -2606,7 +2606,7 @@ namespace Quavevia.Revit.DB
             exporter.IncludeGeometricObjects = false;
             exporter.ShouldStopOnError = false;
             exporter.Export(McDocument.ActiveDocument.ActiveView);
-            return modelExportContext.ElementVisible(McDocument.ActiveDocument, el.Id);
+            return modelExportContext.ElementVisible(el.Document, el.Id);
         }
         // GetCurves
         public static IList<Autodesk.Revit.DB.Curve> GetCurves(this Autodesk.Revit.DB.Element el, Autodesk.Revit.DB.View view, Autodesk.Revit.DB.DisplayStyle style)

@@ -76,6 +76,14 @@ public class UiTests
         doc.ActiveView = view;
         Assert.True(a.IsVisibleInView());
         Assert.False(b.IsVisibleInView());
+        var linked = doc.Application.NewProjectDocument(UnitSystem.Metric);
+        var (_, lb, _) = TwoWallsInPlan(linked);
+        Assert.Equal(b.Id, lb.Id);
+        linked.SaveAs(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".rvt"));
+        var link = Host.Run(doc, () => RevitLinkInstance.Create(doc, RevitLinkType.Create(doc, ModelPathUtils.ConvertUserVisiblePathToModelPath(linked.PathName), new RevitLinkOptions(false)).ElementId));
+        Assert.True(lb.IsVisibleInView());
+        Host.Run(doc, () => view.HideElements(new List<ElementId> { link.Id }));
+        Assert.False(lb.IsVisibleInView());
     }
 
     // J28: ribbon texts are read by tab, panel and index, re-wrapped onto two lines.
