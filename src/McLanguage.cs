@@ -319,8 +319,8 @@ namespace Quavevia.Revit.DB
             if (resl == "Base.Basic_Info") { return Get(ResLApp.Основные_сведения); }
             if (resl == "Base.Общая_информация") { return Get(ResLApp.Общая_информация); }
             if (resl == "App.Информация_о_разработчике") { return Get(ResLApp.Информация_о_разработчике); }
-            if (resl == "App.Дата_изменения") { return Get(ResLShared.Дата); }
-            if (resl == "App.Дата") { return Get(ResLApp.Дата_изменения); }
+            if (resl == "App.Дата_изменения") { return Get(ResLApp.Дата_изменения); }
+            if (resl == "App.Дата") { return Get(ResLShared.Дата); }
             if (resl == "App.Информация_о_версии") { return Get(ResLApp.Информация_о_версии); }
             if (resl == "App.Веб_сайт") { return Get(ResLApp.Веб_сайт); }
             if (resl == "App.Поддержка_клиентов") { return Get(ResLApp.Поддержка_клиентов); }

@@ -51,5 +51,7 @@ public class StartTests
         Assert.Equal("Wall", McLanguage.Get("Wall¦Стена¦Wall¦Wand"));
         Assert.Equal("Activation", McLanguage.Get(ResLApp.Activation));
         Assert.Equal("Пространства", Resources.McFilters.Analytical_Spaces);
+        Assert.Equal(McLanguage.Get(ResLApp.Дата_изменения), McLanguage.GetResl("App.Дата_изменения"));
+        Assert.Equal(McLanguage.Get(ResLShared.Дата), McLanguage.GetResl("App.Дата"));
     }
 }
