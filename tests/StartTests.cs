@@ -53,5 +53,8 @@ public class StartTests
         Assert.Equal("Пространства", Resources.McFilters.Analytical_Spaces);
         Assert.Equal(McLanguage.Get(ResLApp.Дата_изменения), McLanguage.GetResl("App.Дата_изменения"));
         Assert.Equal(McLanguage.Get(ResLShared.Дата), McLanguage.GetResl("App.Дата"));
+        var icons = typeof(Resources.McFilters).GetProperties(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Where(p => p.PropertyType == typeof(System.Drawing.Icon)).ToList();
+        Assert.Equal(25, icons.Count);
+        Assert.All(icons, p => Assert.Equal(16, ((System.Drawing.Icon)p.GetValue(null)).Width));
     }
 }
