@@ -128,13 +128,13 @@ namespace Quavevia.Revit.DB
             var uri = new BitmapImage();
             using (var memory = new MemoryStream())
             {
-                // ToBitmap takes the icon's current image, and no decode size is set, so the
-                // result keeps the icon's own pixel size.
+                // ToBitmap takes the icon's current image, decoded at the size asked for.
                 img.ToBitmap().Save(memory, System.Drawing.Imaging.ImageFormat.Png);
                 memory.Position = 0;
                 uri.BeginInit();
                 uri.StreamSource = memory;
                 uri.CacheOption = BitmapCacheOption.OnLoad;
+                uri.DecodePixelHeight = uri.DecodePixelWidth = pixels;
                 uri.EndInit();
             }
             return uri;
