@@ -24,27 +24,21 @@ namespace Quavevia.Revit.DB
         public static System.Windows.Media.Color Interpolate(double percent, params System.Windows.Media.Color[] colors)
         {
             //Сколько сегментов
-            var colorIndex = (int)Math.Ceiling(colors.Length * percent);
+            var colorIndex = Math.Max(1, (int)Math.Ceiling((colors.Length - 1) * percent));
 
             //Потолок процентов
-            var lowerCap = Math.Ceiling(1.0 * colorIndex / colors.Length);
+            var lowerCap = 1.0 * colorIndex / (colors.Length - 1);
 
-            //Делаем значения процентов отрицательными, чтобы они обрабатывались в обратном направлении от любого заранее определенного конечного цвета.
-            colorIndex = (colorIndex == 0) ? -colors.Length : colorIndex;
-
-            // The blended pair is colors[|colorIndex| - 1] and colors[|colorIndex|], so the
-            // palette needs an entry after the one picked by the ceiling. Example with two colours
-            // and percent 0.5: colorIndex is 1, so the left colour is colors[0] and the right
-            // colour is colors[1].
+            // The blended pair is colors[colorIndex - 1] and colors[colorIndex]. Example with two
+            // colours and percent 0.5: colorIndex is 1, so the left colour is colors[0] and the
+            // right colour is colors[1].
             var leftColor = colors[Math.Abs(colorIndex) - 1];
             var rightColor = colors[Math.Abs(colorIndex)];
 
             //Определить смещение 
-            var offsetL = 1.0 - (lowerCap - percent) * colors.Length;
-            // While colorIndex lies between 1 and colors.Length, lowerCap is 1. offsetL then
-            // equals 1 - (1 - percent) * colors.Length, and the two weights always add up to 1.
-            // For two colours at 0.5 this gives offsetL 0 and offsetR 1, so the result is exactly
-            // colors[1].
+            var offsetL = (lowerCap - percent) * (colors.Length - 1);
+            // offsetL is the left colour's weight: 1 where the segment starts, 0 where it ends,
+            // and the two weights add up to 1. For two colours at 0.5 both are 0.5.
             var offsetR = 1.0 - offsetL;
 
             //Применить смещения цвета
