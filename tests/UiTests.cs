@@ -30,6 +30,10 @@ public class UiTests
         Assert.Equal(a.ToMc().Id, Assert.Single(found).Element.Id);
         Assert.Equal(12, found[0].Curves.Count);
         Assert.All(b.GetCurves(plan, DisplayStyle.Wireframe), c => Assert.Equal(5, c.GetEndPoint(0).Y, 0));
+        var arc = Host.Run(doc, () => doc.Create.NewDetailCurve(plan, Arc.Create(new XYZ(0, 10, 0), new XYZ(10, 10, 0), new XYZ(5, 15, 0))));
+        var pieces = arc.GetCurves(plan, DisplayStyle.Wireframe);
+        Assert.True(pieces.Count > 2);
+        Assert.InRange(pieces.Sum(c => c.Length), 15.5, 5 * Math.PI);
     }
 
     // J27: a crop box leaving pieces shorter than the short-curve tolerance: those pieces are dropped, the rest kept.
@@ -72,6 +76,14 @@ public class UiTests
         doc.ActiveView = view;
         Assert.True(a.IsVisibleInView());
         Assert.False(b.IsVisibleInView());
+        var linked = doc.Application.NewProjectDocument(UnitSystem.Metric);
+        var (_, lb, _) = TwoWallsInPlan(linked);
+        Assert.Equal(b.Id, lb.Id);
+        linked.SaveAs(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".rvt"));
+        var link = Host.Run(doc, () => RevitLinkInstance.Create(doc, RevitLinkType.Create(doc, ModelPathUtils.ConvertUserVisiblePathToModelPath(linked.PathName), new RevitLinkOptions(false)).ElementId));
+        Assert.True(lb.IsVisibleInView());
+        Host.Run(doc, () => view.HideElements(new List<ElementId> { link.Id }));
+        Assert.False(lb.IsVisibleInView());
     }
 
     // J28: ribbon texts are read by tab, panel and index, re-wrapped onto two lines.
