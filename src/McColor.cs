@@ -32,8 +32,8 @@ namespace Quavevia.Revit.DB
             // The blended pair is colors[colorIndex - 1] and colors[colorIndex]. Example with two
             // colours and percent 0.5: colorIndex is 1, so the left colour is colors[0] and the
             // right colour is colors[1].
-            var leftColor = colors[Math.Abs(colorIndex) - 1];
-            var rightColor = colors[Math.Abs(colorIndex)];
+            var leftColor = colors[colorIndex - 1];
+            var rightColor = colors[colorIndex];
 
             //Определить смещение 
             var offsetL = (lowerCap - percent) * (colors.Length - 1);
