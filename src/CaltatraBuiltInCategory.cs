@@ -109,7 +109,7 @@ namespace Quavevia.Revit.DB
         public static CategoryType GetCategoryType(this BuiltInCategory bic)       // JalmeLix
         {
             // IsBuiltInCategoryValid - Определяет, является ли указанный BuiltInCategory допустимым идентификатором категории.
-            if (Category.IsBuiltInCategoryValid(bic)) return bic.ToCategory().CategoryType;
+            if (Category.IsBuiltInCategoryValid(bic)) return bic.ToCategory()?.CategoryType ?? CategoryType.Invalid;
             else return CategoryType.Invalid;
         }
         public static CategoryType GetCategoryType(this Element elem)      // JalmeLix
