@@ -1127,6 +1127,10 @@ namespace Quavevia.Revit.DB
 
                 // The lower part is taken the same way as the upper part.
                 Face facedown = loopDown.GetFaces().Where((x) => x.Normal().IsAlmostEqualTo(normal, 1e-4)).OrderByDescending((x) => x.Area).FirstOrDefault();
+                if (null == facedown)
+                {
+                    return curveloops;
+                }
 
                 if (facedown.Tessellate().Count > 3)
                 {
