@@ -13,7 +13,7 @@ public static class CaltatraDocument
 		List<ParameterFilterElement> parameterFilterElements = CaltatraParameterFilterElement.GetParameterFilterElements(doc, FilterName);
 		if (IsUseTransaction)
 		{
-			using Transaction transaction = new Transaction(McDocument.ActiveDocument, "Delete ViewFilter");
+			using Transaction transaction = new Transaction(doc, "Delete ViewFilter");
 			transaction.Start();
 			foreach (Element item in parameterFilterElements)
 			{
@@ -188,7 +188,7 @@ public static class CaltatraDocument
 			{
 				flag = elementBinding.GetType() == typeof(TypeBinding);
 			}
-			if (name.Equals(key.Name) && flag && !elementBinding.Categories.Contains(CaltatraBuiltInCategory.ToCategory(bic)))
+			if (name.Equals(key.Name) && flag && elementBinding.Categories.Contains(CaltatraBuiltInCategory.ToCategory(bic)))
 			{
 				return key;
 			}

@@ -92,6 +92,7 @@ public class ParameterTests
         var cats = new List<string>();
         while (it.MoveNext()) if (it.Key.Name == "Zone") cats.AddRange(((InstanceBinding)it.Current).Categories.Cast<Category>().Select(c => c.Name));
         Assert.Equal(2, cats.Count);
+        Assert.Equal("Zone", doc.GetParameterBy(BuiltInCategory.OST_Walls, "Zone", true)?.Name);
         McParameter.Delete(pars, true);
         Assert.Null(wall.get_Parameter(zone._Guid));
         var id = new McParameter("Id", BuiltInCategory.OST_Walls, ParameterType.Text, true, BuiltInParameterGroup.PG_DATA, false);
