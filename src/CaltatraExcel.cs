@@ -55,13 +55,7 @@ namespace Quavevia.Revit.DB
         {
             if (mc_excel.SheetName != "NoName")
             {
-                try
-                {
-                    return GetExcelSheetRows(mc_excel.PathFile, mc_excel.SheetName);
-                }
-                catch
-                {
-                }
+                return GetExcelSheetRows(mc_excel.PathFile, mc_excel.SheetName);
             }
             return new List<McRow>();
         }
