@@ -594,7 +594,7 @@ namespace Quavevia.Revit.DB
                 else if (geomObj is GeometryInstance)
                 {
                     GeometryInstance inst = (GeometryInstance)geomObj;
-                    foreach (Autodesk.Revit.DB.Mesh me in inst.SymbolGeometry.GetTransformed(inst.Transform).GetMeshes())
+                    foreach (Autodesk.Revit.DB.Mesh me in inst.SymbolGeometry.GetTransformed(inst.Transform).GetMeshes(levelOfDetail))
                     {
                         meshes.Add(me);
                     }
@@ -661,7 +661,7 @@ namespace Quavevia.Revit.DB
                 totalTransform = rlink.GetTotalTransform();
                 geomE = geomE.GetTransformed(totalTransform);
             }
-            var meshes = geomE.GetMeshes();
+            var meshes = geomE.GetMeshes(levelOfDetail);
 
             if (meshes.Count == 0)
             {
