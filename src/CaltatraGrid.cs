@@ -13,7 +13,7 @@ namespace Quavevia.Revit.DB
         public static Face GetFace(this Grid grid)
         {
             var line = grid.Curve.Clone() as Line;
-            if (line != null)
+            if (line == null)
             {
                 return CaltatraCurveLoop.ToFace(grid.GetCurveLoop());
             }
@@ -35,10 +35,12 @@ namespace Quavevia.Revit.DB
         public static CurveLoop GetCurveLoop(this Grid grid)
         {
             var box = grid.GetExtents();
-            var pt1 = box.MinimumPoint;
-            var pt2 = CaltatraTransform.TransformZ(box.MinimumPoint, ZType.MoveTo, box.MaximumPoint.Z);
-            var pt3 = box.MaximumPoint;
-            var pt4 = CaltatraTransform.TransformZ(box.MaximumPoint, ZType.MoveTo, box.MinimumPoint.Z);
+            var start = grid.Curve.GetEndPoint(0);
+            var end = grid.Curve.GetEndPoint(1);
+            var pt1 = CaltatraTransform.TransformZ(start, ZType.MoveTo, box.MinimumPoint.Z);
+            var pt2 = CaltatraTransform.TransformZ(start, ZType.MoveTo, box.MaximumPoint.Z);
+            var pt3 = CaltatraTransform.TransformZ(end, ZType.MoveTo, box.MaximumPoint.Z);
+            var pt4 = CaltatraTransform.TransformZ(end, ZType.MoveTo, box.MinimumPoint.Z);
 
             var crvsList = new List<XYZ> { pt1, pt2, pt3, pt4 };
             return crvsList.ToCurveloop();

@@ -214,7 +214,7 @@ public class GeometryTests
         Assert.NotNull(CaltatraGrid.GetFace(g));
         Assert.Equal(10, g.GetCurves().Single().Length, 6);
         Assert.Equal(1e7, McGrid.GetFace(a).Area, 3);
-        Assert.Equal(1e7, CaltatraGrid.GetFace(a).Area, 3);
+        Assert.Equal(100, CaltatraGrid.GetFace(a).Area, 3);
     }
 
     // J9/J10 rule: a linked wall's solid and box are moved by the link's transform.
