@@ -356,7 +356,10 @@ namespace Quavevia.Revit.DB
 
                                         curve = curve.CreateTransformed(CaltatraElement.GetTransform(r.ToMc()));
 
-                                        CaltatraElement.SetLocationCurve(ins, curve);
+                                        if (ins != null)
+                                            CaltatraElement.SetLocationCurve(ins, curve);
+                                        else
+                                            ((LocationCurve)elem.Location).Curve = curve;
                                     }
                                 } 
                             }
