@@ -39,8 +39,8 @@ namespace Quavevia.Revit.DB
 			var _lev = CaltatraElement.GetLevel(elx).Elevation;
 			if (elx.get_Parameter(BuiltInParameter.STRUCTURAL_ELEVATION_AT_BOTTOM) != null && elx.get_Parameter(BuiltInParameter.STRUCTURAL_ELEVATION_AT_TOP) != null)
 			{
-				elx.get_Parameter(BuiltInParameter.STRUCTURAL_ELEVATION_AT_BOTTOM).Set(Z_move - _lev);
-				elx.get_Parameter(BuiltInParameter.STRUCTURAL_ELEVATION_AT_TOP).Set(Z_move - _lev);
+				elx.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION).Set(Z_move - _lev);
+				elx.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION).Set(Z_move - _lev);
 			}
 		}
 

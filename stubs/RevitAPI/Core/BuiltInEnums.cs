@@ -330,6 +330,8 @@ public enum BuiltInParameter
     WINDOW_HEIGHT = -1100158,
     WINDOW_TYPE_ID = -1100159,
     WINDOW_WIDTH = -1100160,
+    STRUCTURAL_BEAM_END0_ELEVATION = -1100161,
+    STRUCTURAL_BEAM_END1_ELEVATION = -1100162,
 }
 
 public enum BuiltInParameterGroup

@@ -29,14 +29,20 @@ public partial class Document
         fi.Name = symbol.Name;
         if (level != null) fi.LevelId = level.Id;
         // A structural column's base and top offsets over its level (its base and top level), a framing's elevations
-        // of its bottom and top over its level: from where its symbol's box stands, then as set.
+        // of its bottom and top over its level (reported, read-only) and the level offsets of its two ends (its top):
+        // from where its symbol's box stands, then as set.
         var bic = symbol.Category.BuiltInCategory;
         if (bic != BuiltInCategory.OST_StructuralColumns && bic != BuiltInCategory.OST_StructuralFraming) return fi;
         var box = fi.get_BoundingBox(null);
         double bottom = (box?.Min.Z ?? location.Z) - (level?.Elevation ?? 0), top = bottom + (box == null ? 0 : box.Max.Z - box.Min.Z);
         bool column = bic == BuiltInCategory.OST_StructuralColumns;
-        fi.AddParameter(column ? BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM : BuiltInParameter.STRUCTURAL_ELEVATION_AT_BOTTOM, StorageType.Double, bottom);
-        fi.AddParameter(column ? BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM : BuiltInParameter.STRUCTURAL_ELEVATION_AT_TOP, StorageType.Double, top);
+        fi.AddParameter(column ? BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM : BuiltInParameter.STRUCTURAL_ELEVATION_AT_BOTTOM, StorageType.Double, bottom, !column);
+        fi.AddParameter(column ? BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM : BuiltInParameter.STRUCTURAL_ELEVATION_AT_TOP, StorageType.Double, top, !column);
+        if (!column)
+        {
+            fi.AddParameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION, StorageType.Double, top);
+            fi.AddParameter(BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION, StorageType.Double, top);
+        }
         return fi;
     }
 }
