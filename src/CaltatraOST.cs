@@ -48,6 +48,12 @@ namespace Quavevia.Revit.DB
 
         public static bool OfClass_CurtainPanel(this Element e)
         {
+            if (e == null)
+                return false;
+
+            if (e.Category == null)
+                return false;
+
             var categoryId = e.Category.Id.IntegerValue;
 
             if (categoryId.Equals((int)BuiltInCategory.OST_CurtainWallPanels))
