@@ -446,8 +446,8 @@ namespace Quavevia.Revit.DB
                 }
                 else if (host is Floor)
                 {
-                    double w = p[0].TransformZ(ZType.MoveTo, 0).DistanceTo(p[1].TransformZ(ZType.MoveTo, 0));
-                    double h = p[1].Z - p[0].Z;
+                    double w = Math.Abs(p[1].X - p[0].X);
+                    double h = Math.Abs(p[1].Y - p[0].Y);
                     return w * h;
                 }
             }
