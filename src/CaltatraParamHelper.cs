@@ -19,9 +19,9 @@ namespace Quavevia.Revit.DB
                     listparam.Add(par);
                 }
             }
-            if (InsOrType == ParType.Type)
+            if (InsOrType == ParType.Type || InsOrType == ParType.InstanceOrType)
             {
-                if (e.GetTypeId() != ElementId.InvalidElementId || InsOrType == ParType.InstanceOrType)
+                if (e.GetTypeId() != ElementId.InvalidElementId)
                 {
                     foreach (Parameter par in CaltatraElementType.GetTypeElement(e).Parameters)
                     {
@@ -422,7 +422,10 @@ namespace Quavevia.Revit.DB
                         }
                         else
                         {
-                            doc.ParameterBindings.Insert(definition, binding, parGroup);
+                            if (!doc.ParameterBindings.Insert(definition, binding, parGroup))
+                            {
+                                throw new InvalidOperationException("Binding was not inserted: " + definition.Name);
+                            }
                         }
 
                         if (test_Script)
@@ -434,12 +437,14 @@ namespace Quavevia.Revit.DB
                 }
                 //обратное возвращение ту которая была для проекта
                 app.SharedParametersFilename = originalSharedParametersFileName;
+                DeleteTempFile(SharedParametersFileName);
                 return BindSharedParamResult.eSuccessfullyBound;
             }
             catch (Exception e)
             {
                 //обратное возвращение ту которая была для проекта
                 app.SharedParametersFilename = originalSharedParametersFileName;
+                DeleteTempFile(SharedParametersFileName);
 
                 _string_error_create_parameter = (e.Message + ":::" + parname_string + ":::" + error_in_proc);
                 return BindSharedParamResult.eFailed;
@@ -571,7 +576,10 @@ namespace Quavevia.Revit.DB
                         }
                         else
                         {
-                            doc.ParameterBindings.Insert(definition, binding, parGroup);
+                            if (!doc.ParameterBindings.Insert(definition, binding, parGroup))
+                            {
+                                throw new InvalidOperationException("Binding was not inserted: " + definition.Name);
+                            }
                         }
 
                         if (test_Script)
@@ -582,12 +590,14 @@ namespace Quavevia.Revit.DB
                 }
                 //обратное возвращение ту которая была для проекта
                 app.SharedParametersFilename = originalSharedParametersFileName;
+                DeleteTempFile(SharedParametersFileName);
                 return BindSharedParamResult.eSuccessfullyBound;
             }
             catch (Exception e)
             {
                 //обратное возвращение ту которая была для проекта
                 app.SharedParametersFilename = originalSharedParametersFileName;
+                DeleteTempFile(SharedParametersFileName);
 
                 _string_error_create_parameter = (e.Message + ":::" + parname_string + ":::" + error_in_proc);
                 return BindSharedParamResult.eFailed;
@@ -629,11 +639,23 @@ namespace Quavevia.Revit.DB
         public static DefinitionFile GetOrCreateSharedParamsFile(Autodesk.Revit.ApplicationServices.Application app, out string fileName)
         {
             // чтобы не менять исходный файл shared params, который был прикреплен к проекту
-            fileName = Path.GetTempFileName() + ".txt";
+            fileName = Path.GetTempFileName();
+            System.IO.File.Delete(fileName);
+            fileName += ".txt";
             using (System.IO.File.Create(fileName)) { }
 
             app.SharedParametersFilename = fileName;
             return app.OpenSharedParameterFile();
+        }
+
+        private static void DeleteTempFile(string fileName)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(fileName)) System.IO.File.Delete(fileName);
+            }
+            catch
+            { }
         }
 
         /// <summary>
@@ -734,7 +756,10 @@ namespace Quavevia.Revit.DB
                         }
                         else
                         {
-                            doc.ParameterBindings.Insert(definition, binding, parGroup);
+                            if (!doc.ParameterBindings.Insert(definition, binding, parGroup))
+                            {
+                                throw new InvalidOperationException("Binding was not inserted: " + definition.Name);
+                            }
                         }
                     }
                 }
@@ -742,12 +767,14 @@ namespace Quavevia.Revit.DB
 
 
                 app.SharedParametersFilename = originalSharedParametersFileName;
+                DeleteTempFile(tempSharedParametersFilename);
                 return BindSharedParamResult.eSuccessfullyBound;
             }
             catch
             {
                 //обратное возвращение ту которая была для проекта
                 app.SharedParametersFilename = originalSharedParametersFileName;
+                DeleteTempFile(tempSharedParametersFilename);
                 MessageBox.Show(McLanguage.Get(ResLApp.Ошибка_при_попытке_создать_общий_параметр));
                 return BindSharedParamResult.eFailed;
             }

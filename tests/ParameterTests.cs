@@ -51,6 +51,7 @@ public class ParameterTests
         Assert.Equal(l0.Id, b.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT).AsElementId());
         Assert.Equal("3048", a.get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH).AsValueStringUnitNo().Trim());
         Assert.Equal(l0.Name, b.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT).GetAsValueString());
+        Assert.Contains(a.GetParameters(ParType.InstanceOrType), p => p.Definition.Name == "Type Mark");
     }
 
     // J11 rule: a parameter's GUID is the MD5 of "MIRAcleCad" + name (+ type unless text, + "TYPE" for type parameters).
