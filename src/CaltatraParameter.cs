@@ -151,7 +151,7 @@ namespace Quavevia.Revit.DB {
 					return str;
 				try
 				{
-					return str.Replace(LabelUtils.GetLabelForUnit(formatOptions.GetUnitTypeId()), "");
+					return str.Replace(LabelUtils.GetLabelForSymbol(formatOptions.GetSymbolTypeId()), "");
 				}
 				catch
 				{

@@ -155,6 +155,7 @@ public static partial class LabelUtils
         labels.TryGetValue(bip, out var l) ? l : CultureInfo.InvariantCulture.TextInfo.ToTitleCase(bip.ToString().ToLowerInvariant().Replace('_', ' '));
     public static string GetLabelFor(BuiltInCategory bic) => bic.ToString().Substring(4);
     public static string GetLabelForUnit(ForgeTypeId unit) => unit.TypeId.Split(':').Last().Split('-')[0];
+    public static string GetLabelForSymbol(ForgeTypeId symbol) => symbol.TypeId.Split(':').Last().Split('-')[0];
     public static string GetLabelForSpec(ForgeTypeId spec) => spec.TypeId.Split(':').Last().Split('-')[0];
     public static string GetLabelFor(BuiltInParameterGroup group) => group.ToString().Replace("PG_", "").Replace('_', ' ');
 }

@@ -137,6 +137,8 @@ public partial class FormatOptions
     public bool UseDefault { get; set; }
     public ForgeTypeId GetUnitTypeId() => unit;
     public void SetUnitTypeId(ForgeTypeId unitTypeId) => unit = unitTypeId;
+    // The stand-in shows values without a unit symbol.
+    public ForgeTypeId GetSymbolTypeId() => new ForgeTypeId();
 }
 
 public static partial class UnitUtils
