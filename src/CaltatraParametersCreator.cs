@@ -28,6 +28,7 @@ namespace Quavevia.Revit.DB
             if (definition != null)
             {
                 _Bmap.Remove(definition);
+                return true;
             }
             return false;
         }
