@@ -14,7 +14,7 @@ namespace Quavevia.Revit.DB
                     return part.Document.GetElement(x.HostElementId).ToMc();
                 else
                 {
-                    RevitLinkInstance lnkinst = McDocument.ActiveDocument.GetElement(x.LinkInstanceId) as RevitLinkInstance;
+                    RevitLinkInstance lnkinst = part.Document.GetElement(x.LinkInstanceId) as RevitLinkInstance;
                     return McElement.Create(lnkinst.GetLinkDocument().GetElement(x.LinkedElementId), lnkinst);
                 };
             }
