@@ -177,6 +177,10 @@ namespace Quavevia.Revit.DB
         public static Line BaseLine(this Rebar rebar, RevitLinkInstance rlink)
         {
             var Cl = rebar.GetShapeDrivenAccessor().GetDistributionPath();
+            if (rlink != null)
+            {
+                Cl = ((Curve)Cl).CreateTransformed(rlink.GetTotalTransform()).ToLine();
+            }
             var bb = rebar.GetBoundingBoxXYZ(rlink);
             var minZ = bb.Min.Z;
             var tp = bb.MidPoint().TransformZ(ZType.MoveTo, minZ);
