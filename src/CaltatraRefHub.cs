@@ -79,7 +79,8 @@ namespace Quavevia.Revit.DB
 						param.Set(OffsetZ);
 					}
 					catch
-					{ /* ignored */
+					{
+						OffsetZ = param.AsDouble();
 					}
 				}
 				else
