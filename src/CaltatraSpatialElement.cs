@@ -385,7 +385,7 @@ namespace Quavevia.Revit.DB
                             string id = el.Id.IntegerValue.ToString();
                             if (link != null)
                             {
-                                id += link.Id.IntegerValue.ToString();
+                                id += ":" + link.Id.IntegerValue.ToString();
                             }
                             if (!ids.Contains(id))
                             {
