@@ -35,9 +35,11 @@ namespace Quavevia.Revit.DB
             {
                 myfs = myfs | System.Drawing.FontStyle.Underline;
             }
-            System.Drawing.Font myfont = new System.Drawing.Font(font, Convert.ToInt32(CaltatraConverter.ToMm(height)), myfs);
-            System.Drawing.Size textsize = System.Windows.Forms.TextRenderer.MeasureText(text, myfont);
-            return CaltatraConverter.ToFt(Convert.ToDouble(textsize.Height));
+            using (System.Drawing.Font myfont = new System.Drawing.Font(font, Convert.ToInt32(CaltatraConverter.ToMm(height)), myfs))
+            {
+                System.Drawing.Size textsize = System.Windows.Forms.TextRenderer.MeasureText(text, myfont);
+                return CaltatraConverter.ToFt(Convert.ToDouble(textsize.Height));
+            }
         }
         public static double GetHeight(this string text, DimensionType textType)
         {
@@ -66,9 +68,11 @@ namespace Quavevia.Revit.DB
             {
                 myfs = myfs | System.Drawing.FontStyle.Underline;
             }
-            System.Drawing.Font myfont = new System.Drawing.Font(font, Convert.ToInt32(CaltatraConverter.ToMm(height)), myfs);
-            System.Drawing.Size textsize = System.Windows.Forms.TextRenderer.MeasureText(text, myfont);
-            return CaltatraConverter.ToFt(Convert.ToDouble(textsize.Height));
+            using (System.Drawing.Font myfont = new System.Drawing.Font(font, Convert.ToInt32(CaltatraConverter.ToMm(height)), myfs))
+            {
+                System.Drawing.Size textsize = System.Windows.Forms.TextRenderer.MeasureText(text, myfont);
+                return CaltatraConverter.ToFt(Convert.ToDouble(textsize.Height));
+            }
         }
         public static double GetWidth(this string text,TextNoteType textType)
         {
@@ -97,9 +101,11 @@ namespace Quavevia.Revit.DB
             {
                 myfs = myfs | System.Drawing.FontStyle.Underline;
             }
-            System.Drawing.Font myfont = new System.Drawing.Font(font, Convert.ToInt32(CaltatraConverter.ToMm(height)), myfs);
-            System.Drawing.Size textsize = System.Windows.Forms.TextRenderer.MeasureText(text, myfont);
-            return CaltatraConverter.ToFt(Convert.ToDouble(textsize.Width));
+            using (System.Drawing.Font myfont = new System.Drawing.Font(font, Convert.ToInt32(CaltatraConverter.ToMm(height)), myfs))
+            {
+                System.Drawing.Size textsize = System.Windows.Forms.TextRenderer.MeasureText(text, myfont);
+                return CaltatraConverter.ToFt(Convert.ToDouble(textsize.Width));
+            }
         }
         public static double GetWidth(this string text, DimensionType textType)
         {
@@ -128,9 +134,11 @@ namespace Quavevia.Revit.DB
             {
                 myfs = myfs | System.Drawing.FontStyle.Underline;
             }
-            System.Drawing.Font myfont = new System.Drawing.Font(font, Convert.ToInt32(CaltatraConverter.ToMm(height)), myfs);
-            System.Drawing.Size textsize = System.Windows.Forms.TextRenderer.MeasureText(text, myfont);
-            return CaltatraConverter.ToFt(Convert.ToDouble(textsize.Width));
+            using (System.Drawing.Font myfont = new System.Drawing.Font(font, Convert.ToInt32(CaltatraConverter.ToMm(height)), myfs))
+            {
+                System.Drawing.Size textsize = System.Windows.Forms.TextRenderer.MeasureText(text, myfont);
+                return CaltatraConverter.ToFt(Convert.ToDouble(textsize.Width));
+            }
         }
 
     }
