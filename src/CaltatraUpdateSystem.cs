@@ -160,7 +160,7 @@ namespace Quavevia.Revit.DB
             var categories = new List<BuiltInCategory>();
             categories.Add(BuiltInCategory.OST_Rooms);
             var type = ParameterType.Text;
-            var guid_host = McString.GetGuid("Floors", type);
+            var guid_host = McString.GetGuid("Walls", type);
 
             var parameter_names = new List<string> { "Walls" };
             if (!guid_host.IsSharedParameter())
@@ -496,6 +496,7 @@ namespace Quavevia.Revit.DB
             {
                 foreach (var el in lst_elems)
                 {
+                    if (lst_exclude != null && lst_exclude.Contains(el.BuiltCategory())) continue;
                     el.SetIdUniqueId(guid_id, guid_uniqueId, guid_level, guid_topElevation, guid_botElevation);
                 }
             }
