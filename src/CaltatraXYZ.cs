@@ -378,6 +378,7 @@ namespace Quavevia.Revit.DB
 		/// </summary>
 		public static List<XYZ> SortByDistance(this List<XYZ> lst)
 		{
+			lst = new List<XYZ>(lst);
 			var result = new List<XYZ>();
 			result.Add(lst[NearestPoint(new XYZ(0, 0, 0), lst)]);
 			lst.Remove(result[0]);

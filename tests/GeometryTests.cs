@@ -47,7 +47,8 @@ public class GeometryTests
         Assert.Equal(3, pts.Distinct(0.1).Count);
         Assert.Equal(4, pts.Distinct(0.01).Count);
         Assert.Equal(new[] { 1, 2, 3, 3.05 }, pts.Sorting().Select(p => p.X));
-        Assert.Equal(new[] { 1, 2, 3, 3.05 }, pts.ToList().SortByDistance().Select(p => p.X));
+        Assert.Equal(new[] { 1, 2, 3, 3.05 }, pts.SortByDistance().Select(p => p.X));
+        Assert.Equal(4, pts.Count);
         Assert.Equal(new[] { 5, 0.0 }, new List<XYZ> { new XYZ(2, 0, 0), XYZ.Zero, new XYZ(5, 0, 0), new XYZ(3, 0, 0) }.GetPointsExtents().Select(p => p.X));
     }
 
