@@ -53,6 +53,7 @@ namespace Quavevia.Revit.DB
         public JsElement(McElement mcelem)
         {
             Element elem = mcelem.RevitLinkInstance != null ? mcelem.RevitLinkRef : mcelem.RevitElement;
+            revitLinkInstance = mcelem.RevitLinkInstance != null ? mcelem.RevitLinkInstance.Id : null;
             Type = elem.GetType().Name;
             Id = elem.Id.IntegerValue;
             Name = elem.Name;
