@@ -26,7 +26,6 @@ namespace Quavevia.Revit.DB
     public class JsParameter
     {
         public string Name { get; set; }
-        [JsonConverter(typeof(StringEnumConverter))]
         public ForgeTypeId ParameterType { get; set; }
         public object Value { get; set; }
         [JsonConverter(typeof(StringEnumConverter))]
@@ -38,7 +37,7 @@ namespace Quavevia.Revit.DB
             ParameterType = par.Definition.GetDataType();
             // A definition id at or above startJSBuiltinIdx is cast directly to BuiltInParameter.
             // Any lower id falls back to the definition's own BuiltInParameter.
-            BuiltInParameter = par.Definition.Id.IntegerValue>=startJSBuiltinIdx ? (BuiltInParameter)par.Definition.Id.IntegerValue : par.Definition.BuiltInParameter;
+            BuiltInParameter = par.Definition.Id.IntegerValue>=startJSBuiltinIdx ? (BuiltInParameter)par.Definition.Id.IntegerValue : ((InternalDefinition)par.Definition).BuiltInParameter;
             // Doubles and integers are stored as AsValueString display text, element ids as their
             // integer, and strings as AsString. StorageType.None leaves Value null, so the JSON
             // shows null for it.
