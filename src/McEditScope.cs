@@ -22,7 +22,8 @@ var sketch_editsession = sketch_elementid.GetTransactableDocument();
 
 using (var transaction = new Transaction(sketch_editsession, "McEditScope_Edit"))
 {
-    var editscope = new EditScope(sketch_editsession);
+    using (var editscope = new EditScope(sketch_editsession))
+    {
     editscope.Start(sketch_elementid);
     TransactionStatus status = transaction.Start();
     var fo = transaction.GetFailureHandlingOptions();
@@ -53,7 +54,9 @@ using (var transaction = new Transaction(sketch_editsession, "McEditScope_Edit")
     catch (Exception ex)
     {
         editscope.Cancel();
-        transaction.RollBack();
+        if (transaction.GetStatus() == TransactionStatus.Started)
+            transaction.RollBack();
+    }
     }
 }
         }
