@@ -58,7 +58,7 @@ namespace Quavevia.Revit.DB
         private double GetArraySpacing(ReferencePoint pt)
         {
             var array = GetArray(pt).ToList();
-            if (array.Count() == 1)
+            if (array.Count() <= 1)
                 return 0;
             if (array.Count() == 2)
                 return array[1].GetOffset() - array[0].GetOffset();
@@ -70,7 +70,7 @@ namespace Quavevia.Revit.DB
         private double GetArrayOffset(ReferencePoint pt, ReferencePointArrayOffsetType type)
         {
             var array = GetArray(pt).ToList();
-            if (array.Count() == 1)
+            if (array.Count() <= 1)
                 return 0;
             if (array.Count() == 2)
                 return 0;
