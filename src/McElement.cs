@@ -110,6 +110,7 @@ namespace Quavevia.Revit.DB
                 BuiltInCategory = CaltatraElement.BuiltCategory(Element);
                 LinkElement = rlink;
                 Id = CaltatraConverter.ToIdLink(Element, LinkElement);
+                IsFamilyInstance = Element is FamilyInstance;
 
 
             }
