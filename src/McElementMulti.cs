@@ -147,6 +147,7 @@ namespace Quavevia.Revit.DB
                 sketch = (hostobject as Ceiling).SketchId.ToElement() as Sketch;
             else if (hostobject is Wall)
                 sketch = (hostobject as Wall).SketchId.ToElement() as Sketch;
+            if (sketch == null) return new List<ModelCurve>();
             // Sketch members that are not model curves are dropped before the cast, so
             // Cast<ModelCurve> only sees items that passed the type test.
             return sketch.GetAllElements().Select(x => x.ToElement()).Where(x => x is ModelCurve).Cast<ModelCurve>()
@@ -260,7 +261,8 @@ namespace Quavevia.Revit.DB
             // GetOffsetForLocationLine measures from the center of the structure of the wall's
             // type to the line wl. The structure comes from wall.WallType and not from the
             // instance.
-            var offset = wall.WallType.GetCompoundStructure().GetOffsetForLocationLine(wl);
+            var structure = wall.WallType.GetCompoundStructure();
+            var offset = structure != null ? structure.GetOffsetForLocationLine(wl) : 0.0;
             var loc = (LocationCurve)wall.Location;
             // The points come from the curve that BaseCurve gives for rlink, not from the wall's
             // location curve.
