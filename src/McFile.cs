@@ -42,6 +42,7 @@ namespace Quavevia.Revit.DB
             {
                 path = dlg.FileName;
             }
+            dlg.Dispose();
             if (path == "")
             {
                 return "";
@@ -60,6 +61,7 @@ namespace Quavevia.Revit.DB
             {
                 path = dlg.FileName;
             }
+            dlg.Dispose();
             if (path == "")
             {
                 return "";
