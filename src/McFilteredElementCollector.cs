@@ -340,8 +340,8 @@ namespace Quavevia.Revit.DB
         /// <summary>
         /// Runs lazily: nothing is filtered until the caller enumerates, and the collector is read
         /// at that time. Only model items are considered here, after the same document-and-id
-        /// exclusion that GetElements uses. Results come from a parallel query, so their order is
-        /// not fixed.
+        /// exclusion that GetElements uses. Results are yielded one at a time on the calling
+        /// thread.
         /// </summary>
         public IEnumerable<McElement> IntersectWithIterator(Solid solid)
         {
@@ -353,9 +353,9 @@ namespace Quavevia.Revit.DB
                 if (!excluded.AsParallel().Any(a => a.doc.Equals(item.doc) && a.elementId.Equals(item.elementId)))
                     included.Add(item);
             }
-            // Each remaining candidate's element geometry is tested against the solid in parallel,
+            // Each remaining candidate's element geometry is tested against the solid in turn,
             // and only candidates whose geometry intersects it are yielded.
-            foreach (var item in included.Distinct(new McElementComparer()).AsParallel().Where(a => a.Element.Geometry().Intersect(solid)))
+            foreach (var item in included.Distinct(new McElementComparer()).Where(a => a.Element.Geometry().Intersect(solid)))
                 yield return item;
         }
         #endregion
