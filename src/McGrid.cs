@@ -17,7 +17,7 @@ namespace Quavevia.Revit.DB
         {
             var line = grid.Curve.Clone() as Line;
 
-            if (line != null)
+            if (line == null)
             {
                 return CaltatraGrid.GetCurveLoop(grid).ToFace();
             }
@@ -45,10 +45,10 @@ namespace Quavevia.Revit.DB
         {
             var bb = grid.GetExtents();
 
-            XYZ p1 = bb.MinimumPoint;
-            var p2 = CaltatraTransform.TransformZ(bb.MinimumPoint, ZType.MoveTo, bb.MaximumPoint.Z);
-            XYZ p3 = bb.MaximumPoint;
-            var p4 = CaltatraTransform.TransformZ(bb.MaximumPoint, ZType.MoveTo, bb.MinimumPoint.Z);
+            XYZ p1 = CaltatraTransform.TransformZ(grid.Curve.GetEndPoint(0), ZType.MoveTo, bb.MinimumPoint.Z);
+            var p2 = CaltatraTransform.TransformZ(grid.Curve.GetEndPoint(0), ZType.MoveTo, bb.MaximumPoint.Z);
+            XYZ p3 = CaltatraTransform.TransformZ(grid.Curve.GetEndPoint(1), ZType.MoveTo, bb.MaximumPoint.Z);
+            var p4 = CaltatraTransform.TransformZ(grid.Curve.GetEndPoint(1), ZType.MoveTo, bb.MinimumPoint.Z);
 
             return CaltatraXYZ.ToCurveloop(new List<XYZ>() { p1, p2, p3, p4 });
         }

@@ -214,7 +214,7 @@ public class GeometryTests
         Assert.True(fi.GetSolid().GetEdges().All(e => e.IsHorizontal() || e.IsVertical()));
         Assert.NotNull(CaltatraGrid.GetFace(g));
         Assert.Equal(10, g.GetCurves().Single().Length, 6);
-        Assert.Equal(1e7, McGrid.GetFace(a).Area, 3);
+        Assert.Equal(100, McGrid.GetFace(a).Area, 3);
         Assert.Equal(100, CaltatraGrid.GetFace(a).Area, 3);
     }
 
