@@ -115,7 +115,10 @@ namespace Quavevia.Revit.DB
         #region Get
         public static List<McRow> GetRows(string path_html_file)
         {
-            WebClient client = new WebClient();
+            WebClient client = new WebClient()
+            {
+                Encoding = Encoding.UTF8,
+            };
             string html = client.DownloadString(path_html_file);
             HtmlDocument htmlDocument = new HtmlDocument();
             htmlDocument.LoadHtml(html);
