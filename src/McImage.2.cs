@@ -32,6 +32,7 @@ namespace Quavevia.Revit.DB
         {
             MemoryStream ms = new MemoryStream();
             img.Save(ms);
+            ms.Position = 0;
 
             BitmapImage bi = new BitmapImage();
             bi.BeginInit();
@@ -47,6 +48,7 @@ namespace Quavevia.Revit.DB
             MemoryStream ms = new MemoryStream();
             // Saving as PNG keeps transparency through the stream.
             img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            ms.Position = 0;
 
             BitmapImage bi = new BitmapImage();
             bi.BeginInit();
@@ -57,16 +59,27 @@ namespace Quavevia.Revit.DB
             return bi;
         }
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         internal static System.Windows.Media.Imaging.BitmapSource ConvertBitmapToBitmapSource(System.Drawing.Bitmap bmp)
         {
             // Copies the image through a GDI bitmap handle of bmp, over the whole image with no
             // resizing.
-            System.Windows.Media.Imaging.BitmapSource returnSource =
-                System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(),
-                  IntPtr.Zero,
-                  System.Windows.Int32Rect.Empty,
-                  System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-            return returnSource;
+            IntPtr hBitmap = bmp.GetHbitmap();
+            try
+            {
+                System.Windows.Media.Imaging.BitmapSource returnSource =
+                    System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
+                      IntPtr.Zero,
+                      System.Windows.Int32Rect.Empty,
+                      System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                return returnSource;
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
     }
 }
