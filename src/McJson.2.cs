@@ -49,7 +49,7 @@ namespace Quavevia.Revit.DB {
       settings.NullValueHandling = NullValueHandling.Ignore;
       settings.ContractResolver = new CamelCasePropertyNamesContractResolver();
       settings.Converters.Add(new JsExtensions.IgnoreUnexpectedArraysConverter(contractResolver));
-      var json = JsonConvert.SerializeObject(lst_rows);
+      var json = JsonConvert.SerializeObject(lst_rows, settings);
       File.WriteAllText(path_file, json);
     }
 
