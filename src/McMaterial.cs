@@ -60,7 +60,7 @@ namespace Quavevia.Revit.DB
                 {
                     //  Получаем из категории
                     material = doc.Settings.Categories[_element.BuiltCategory()].Material;
-                    if (material == null) { isByCategoryMaterial = true; }
+                    if (material != null) { isByCategoryMaterial = true; }
                 }
             }
             else
@@ -73,7 +73,7 @@ namespace Quavevia.Revit.DB
                 {
                     //  Получаем из категории
                     material = doc.Settings.Categories[_element.BuiltCategory()].Material;
-                    if (material == null) { isByCategoryMaterial = true; }
+                    if (material != null) { isByCategoryMaterial = true; }
                 }
             }
             return material;
