@@ -406,9 +406,8 @@ namespace Quavevia.Revit.DB
                 {
                     t.Start();
 
-                    // Any exception from binding or from the group flag is swallowed and the
-                    // transaction is still committed, so whatever succeeded before the failure
-                    // stays in the document.
+                    // Any exception from binding or from the group flag rolls the transaction
+                    // back and is passed on to the caller.
                     try
                     {
                         CaltatraParamHelper.BindSharedParam(lst_pars);
@@ -419,6 +418,8 @@ namespace Quavevia.Revit.DB
                     }
                     catch
                     {
+                        t.RollBack();
+                        throw;
                     }
 
 
@@ -452,6 +453,8 @@ namespace Quavevia.Revit.DB
                     }
                     catch
                     {
+                        t.RollBack();
+                        throw;
                     }
 
                     t.Commit();
