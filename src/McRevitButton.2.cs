@@ -128,14 +128,15 @@ namespace Quavevia.Revit.DB
                 }
 
 
-                // Name is assigned only after the images here, so a failed image lookup leaves
-                // Name null as well.
+                // Name is assigned after the images here; a failed image lookup still sets Name
+                // in the catch block.
                 LargeImage = images[0];
                 Image = images[1];
                 Name = _Name;
             }
             catch
             {
+                Name = _Name;
             }
         }
         public McRevitButton(String _Bic, String _Name, System.Drawing.Icon _icon, Type _Type, McDiscipline _Discipline)
