@@ -121,7 +121,7 @@ public class McRevitButton
         var bic_c = (Autodesk.Revit.DB.BuiltInCategory[])System.Enum.GetValues(typeof(Autodesk.Revit.DB.BuiltInCategory));
 
         // если упарвляющая штука
-        var module_names = this.discipline?.Dll_path;
+        var module_names = _Discipline?.Dll_path;
         if (module_names == "")
             bic = "OST_Generic_Annotation";
 
@@ -138,7 +138,7 @@ public class McRevitButton
         // appended as a decimal int, which can be negative, e.g. "Cmd-1234". Without any '.',
         // LastIndexOf returns -1 and the whole string is kept.
         name = cln.Substring(cln.LastIndexOf('.') + 1) + cln.GetHashCode();
-        type = $"{_Type.Namespace}.{cln}";
+        type = cln;
         discipline = _Discipline;
 
         // GetBackColor reads a.Color, so _Discipline must not be null; the brush copies the
@@ -170,7 +170,7 @@ public class McRevitButton
         var bic_c = (Autodesk.Revit.DB.BuiltInCategory[])System.Enum.GetValues(typeof(Autodesk.Revit.DB.BuiltInCategory));
 
         // если упарвляющая штука
-        var module_names = this.discipline?.Dll_path;
+        var module_names = _Discipline?.Dll_path;
         if (module_names == "")
             bic = "OST_Generic_Annotation";
 
@@ -180,7 +180,7 @@ public class McRevitButton
         // The caller supplies the name here, so no hash suffix is added; registration still
         // follows at the end of this body.
         name = _Name;
-        type = $"{_Type.Namespace}.{_Type.ToString()}";
+        type = _Type.ToString();
         discipline = _Discipline;
 
         backColor = GetBackColor(discipline);
@@ -204,7 +204,7 @@ public class McRevitButton
         var bic_c = (Autodesk.Revit.DB.BuiltInCategory[])System.Enum.GetValues(typeof(Autodesk.Revit.DB.BuiltInCategory));
 
         // если упарвляющая штука
-        var module_names = this.discipline?.Dll_path;
+        var module_names = _Discipline?.Dll_path;
         if (module_names == "")
             bic = "OST_Generic_Annotation";
 
@@ -212,7 +212,7 @@ public class McRevitButton
                 bic_c.Where(bic => bic.ToString().Equals(_Bic)).FirstOrDefault();
 
         name = _Name;
-        type = $"{_Type.Namespace}.{_Type.ToString()}";
+        type = _Type.ToString();
         discipline = _Discipline;
 
         // This constructor stops after the brush and does not register the button on the ribbon.
@@ -238,7 +238,7 @@ public class McRevitButton
         var bic_c = (Autodesk.Revit.DB.BuiltInCategory[])System.Enum.GetValues(typeof(Autodesk.Revit.DB.BuiltInCategory));
 
         // если упарвляющая штука
-        var module_names = this.discipline?.Dll_path;
+        var module_names = Storage.QuaveviaApiModel._discipline_for_buttons.Where(s => s.Id == ss[3]).FirstOrDefault()?.Dll_path;
         if (module_names == "")
             bic = "OST_Generic_Annotation";
 
