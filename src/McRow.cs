@@ -103,6 +103,11 @@ namespace Quavevia.Revit.DB
             catch (Exception ex)
             {
                 NLogU.SetLogger(ex.Message + ": " + NLogU.Get());
+                if (IsUseTransaction)
+                {
+                    transaction.RollBack();
+                }
+                return null;
             }
             if (IsUseTransaction)
             {
