@@ -85,9 +85,10 @@ namespace Quavevia.NawisWorks.DB
             if (ele1 == null) return;
             var DocDisciplines = Globals.DocDisciplines[Globals.CurrentDocDiscipline];
             var LinkedModelsPaths = DocDisciplines.LinkedModelsPath.Split(',');
-            // Default link path built from the whole LinkedModelsPath setting; the "//:" branch
+            // Default link path built from the link directory found in the href, or from the whole
+            // LinkedModelsPath setting when none matches; the "//:" branch
             // below replaces it with the model named in the cell text.
-            var LinkedRvtModelPath = $@"{Globals.CurrentModelPath}\{DocDisciplines.LinkedModelsPath}\{DocDisciplines.LinkedModelName}";
+            var LinkedRvtModelPath = LinkedModelsPaths.Select(d => $@"{Globals.CurrentModelPath}\{d}\{DocDisciplines.LinkedModelName}").FirstOrDefault(p => ele1.GetAttributeValue("href", "").ToUpper().Contains(p.ToUpper())) ?? $@"{Globals.CurrentModelPath}\{DocDisciplines.LinkedModelsPath}\{DocDisciplines.LinkedModelName}";
             var el1Path = ele1.GetAttributeValue("href", "");
             var isLinked = false;
             var IsP1_Hosting = true;
@@ -164,7 +165,7 @@ namespace Quavevia.NawisWorks.DB
                 // element, but independently, so the two may live in different link directories.
                 var DocDisciplines2 = Globals.DocDisciplines[Globals.CurrentDocDiscipline];
                 var LinkedModelsPaths2 = DocDisciplines2.LinkedModelsPath.Split(',');
-                var LinkedRvtModelPath2 = $@"{Globals.CurrentModelPath}\{DocDisciplines2.LinkedModelsPath}\{DocDisciplines2.LinkedModelName}";
+                var LinkedRvtModelPath2 = LinkedModelsPaths2.Select(d => $@"{Globals.CurrentModelPath}\{d}\{DocDisciplines2.LinkedModelName}").FirstOrDefault(p => ele2.GetAttributeValue("href", "").ToUpper().Contains(p.ToUpper())) ?? $@"{Globals.CurrentModelPath}\{DocDisciplines2.LinkedModelsPath}\{DocDisciplines2.LinkedModelName}";
                 var el2Path = ele2.GetAttributeValue("href", "");
                 var FileNameElement2 = (from directory in LinkedModelsPaths2 let LinkedRvtModelPath21 = $@"{Globals.CurrentModelPath}\{directory}\{DocDisciplines2.LinkedModelName}" where el2Path.ToUpper().Contains(LinkedRvtModelPath21.ToUpper()) select LinkedRvtModelPath21 into tempPath select Globals.ConvertPathCommonToWindows(tempPath)).FirstOrDefault() ??
                     Globals.ConvertPathCommonToWindows(Globals.CurrentModelPath);
@@ -279,9 +280,9 @@ namespace Quavevia.NawisWorks.DB
                                     Element2 = ModelNotFoundElement(element2Name, e2Id, FileNameElement2, e2UniqueId);
                                 }
                             }
-                            // This overrides the categories built from aux1. Both elements always
-                            // get the joined form, so two "Walls" cells become "Walls & Walls".
-                            Element1.CategoryName = Element2.CategoryName = string.Concat(parser.InnerText, " & ", parser1.InnerText);
+                            // Both elements get aux1 as their category, so two "Walls" cells give
+                            // "Walls".
+                            Element1.CategoryName = Element2.CategoryName = aux1;
                             break;
                         }
                     // Levels and spaces share one path: only element 1 is resolved, and Element2
@@ -373,8 +374,8 @@ namespace Quavevia.NawisWorks.DB
             // location parsing, leaving Date and Status at their defaults.
             if (Element1.Name == null || Element2.Name == null) { IsValid = false; return; };
             // Parsed with DefaultDateFormat as the format provider; the "No Disponible" fallback
-            // does not parse and throws.
-            Date = Convert.ToDateTime(date, Globals.DefaultDateFormat);
+            // leaves the default date.
+            Date = date == "No Disponible" ? default(DateTime) : Convert.ToDateTime(date, Globals.DefaultDateFormat);
             // The status is matched by exact text; an unmatched text yields the Value of a default
             // key/value pair.
             Status = Globals.ClashResultStatus.FirstOrDefault(x => x.Key == status).Value;
@@ -404,7 +405,7 @@ namespace Quavevia.NawisWorks.DB
             if (ele1 == null) return;
             var DocDisciplines = Globals.DocDisciplines[Globals.CurrentDocDiscipline];
             var LinkedModelsPaths = DocDisciplines.LinkedModelsPath.Split(',');
-            var LinkedRvtModelPath = $@"{Globals.CurrentModelPath}\{DocDisciplines.LinkedModelsPath}\{DocDisciplines.LinkedModelName}";
+            var LinkedRvtModelPath = LinkedModelsPaths.Select(d => $@"{Globals.CurrentModelPath}\{d}\{DocDisciplines.LinkedModelName}").FirstOrDefault(p => ele1.GetAttributeValue("href", "").ToUpper().Contains(p.ToUpper())) ?? $@"{Globals.CurrentModelPath}\{DocDisciplines.LinkedModelsPath}\{DocDisciplines.LinkedModelName}";
             var el1Path = ele1.GetAttributeValue("href", "");
             var isLinked = false;
             var IsP1_Hosting = true;
@@ -457,20 +458,19 @@ namespace Quavevia.NawisWorks.DB
             if (ele2 == null) return;
 
             #region Seleccion objetos hosting
+            var DocDisciplines2 = Globals.DocDisciplines[Globals.CurrentDocDiscipline];
+            var LinkedModelsPaths2 = DocDisciplines2.LinkedModelsPath.Split(',');
+            var LinkedRvtModelPath2 = LinkedModelsPaths2.Select(d => $@"{Globals.CurrentModelPath}\{d}\{DocDisciplines2.LinkedModelName}").FirstOrDefault(p => ele2.GetAttributeValue("href", "").ToUpper().Contains(p.ToUpper())) ?? $@"{Globals.CurrentModelPath}\{DocDisciplines2.LinkedModelsPath}\{DocDisciplines2.LinkedModelName}";
             if (ele2.InnerText.Contains("//:"))
             {
                 var ele2_hosting = ele2.InnerText.Split(':');
-                // Here the second cell's model replaces LinkedRvtModelPath, which is the path used
-                // for element 1. LinkedRvtModelPath2 is always the configured default built just
-                // below.
+                // Here the second cell's model replaces LinkedRvtModelPath2, which is the path
+                // used for element 2.
                 if (type == ClashType.ELEMENT_VS_ELEMENT && ele1.InnerText.Contains("//:"))
                 {
-                    LinkedRvtModelPath = $@"{Globals.CurrentModelPath}\{ele2_hosting[0]}";
+                    LinkedRvtModelPath2 = $@"{Globals.CurrentModelPath}\{ele2_hosting[0]}";
                 }
             }
-            var DocDisciplines2 = Globals.DocDisciplines[Globals.CurrentDocDiscipline];
-            var LinkedModelsPaths2 = DocDisciplines2.LinkedModelsPath.Split(',');
-            var LinkedRvtModelPath2 = $@"{Globals.CurrentModelPath}\{DocDisciplines2.LinkedModelsPath}\{DocDisciplines2.LinkedModelName}";
 
             #endregion Seleccion objetos hosting
 
@@ -547,7 +547,7 @@ namespace Quavevia.NawisWorks.DB
                                 Element2 = ModelNotFoundElement(element2Name, e2Id, FileNameElement2, e2UniqueId);
                             }
                         }
-                        Element1.CategoryName = Element2.CategoryName = string.Concat(parser.InnerText, " & ", parser1.InnerText);
+                        Element1.CategoryName = Element2.CategoryName = aux1;
                         break;
                     }
                 case ClashType.ELEMENT_VS_LEVELS:
@@ -601,7 +601,7 @@ namespace Quavevia.NawisWorks.DB
             XYZ = Globals.DefaultXYZ;
             // Here validity depends on the elements themselves being non-null, not on their names.
             if (Element1 == null || Element2 == null) { IsValid = false; return; };
-            Date = Convert.ToDateTime(date, Globals.DefaultDateFormat);
+            Date = date == "No Disponible" ? default(DateTime) : Convert.ToDateTime(date, Globals.DefaultDateFormat);
             Status = Globals.ClashResultStatus.FirstOrDefault(x => x.Key == status).Value;
 
             // Same location parsing as the first constructor: one ": " separator is required,
@@ -634,9 +634,8 @@ namespace Quavevia.NawisWorks.DB
                     {
                         var id = Convert.ToInt32(Element2.Id);
                         var category = Globals.GetCategoryName(Element2.CategoryName, id);
-                        // Element2 keeps its old category only when the lookup returns an empty
-                        // string.
-                        Element2.CategoryName = category != "" ? category : Element2.CategoryName;
+                        // Element2 keeps its old category when the lookup returns "No Disponible".
+                        Element2.CategoryName = category != "No Disponible" ? category : Element2.CategoryName;
                     }
             
         }
@@ -705,7 +704,7 @@ namespace Quavevia.NawisWorks.DB
                                 if (lc == null) { return 0.0; }
                                 var Point = lc.Origin;
                                 sum += Point.Z;
-                                return sum / 4;
+                                return sum;
                             }
                             catch (Exception ex)
                             {
