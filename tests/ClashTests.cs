@@ -43,8 +43,7 @@ public class ClashTests
             Row("Конфликт2", "x:0,y:0,z:0", "Link.rvt", linked.Id.IntegerValue, main, wall.Id.IntegerValue),
             Row("Плохая", "1.5;0;3", main, wall.Id.IntegerValue, main, wall.Id.IntegerValue)))).ToList();
 
-        Assert.Equal(new[] { "Конфликт1", "Конфликт2", "Плохая" }, results.Select(r => r.Name));
-        Assert.Null(results[2].XYZ);
+        Assert.Equal(new[] { "Конфликт1", "Конфликт2" }, results.Select(r => r.Name));
         var first = results[0];
         Assert.Equal("Группа", first.Group);
         Assert.Equal("Активный", first.Status);

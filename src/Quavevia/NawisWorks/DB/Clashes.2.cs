@@ -123,7 +123,11 @@ namespace Quavevia.NawisWorks.DB
 					Date = DateTime.Now;
 				}
 				if (props.XYZ != -1)
+				{
 					XYZ = Clashes.GetPoint(Children[props.XYZ].InnerText);
+					if (XYZ == null)
+						IsValid = false;
+				}
 				else
 				{
 					XYZ = null;
