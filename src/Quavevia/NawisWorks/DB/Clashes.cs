@@ -20,6 +20,7 @@ using Microsoft.Win32;
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -150,12 +151,12 @@ namespace Quavevia.NawisWorks.DB
 
             // Only the first three parts are read. Fewer than three parts throws
             // ArgumentOutOfRangeException, and a non-numeric part throws FormatException.
-            // double.Parse uses the current culture's number format.
+            // double.Parse uses the invariant culture's number format.
             var result_xyz = new Autodesk.Revit.DB.XYZ
                 (
-                double.Parse(navis_result[0]),
-                double.Parse(navis_result[1]),
-                double.Parse(navis_result[2])
+                double.Parse(navis_result[0], CultureInfo.InvariantCulture),
+                double.Parse(navis_result[1], CultureInfo.InvariantCulture),
+                double.Parse(navis_result[2], CultureInfo.InvariantCulture)
                 );
 
             return result_xyz;
@@ -181,9 +182,9 @@ namespace Quavevia.NawisWorks.DB
 
             var result_xyz = new Autodesk.Revit.DB.XYZ
                 (
-                double.Parse(navis_result[0]),
-                double.Parse(navis_result[1]),
-                double.Parse(navis_result[2])
+                double.Parse(navis_result[0], CultureInfo.InvariantCulture),
+                double.Parse(navis_result[1], CultureInfo.InvariantCulture),
+                double.Parse(navis_result[2], CultureInfo.InvariantCulture)
                 );
 
             return result_xyz;
@@ -266,8 +267,7 @@ namespace Quavevia.NawisWorks.DB
                                         Distance = node.ChildNodes.ElementAtOrDefault(8)?.InnerText.Replace("&nbsp;", "").Replace("\n", "").Replace("\r", "").Replace("\t", " ").Trim(),
                                         GridLocation = node.ChildNodes.ElementAtOrDefault(10)?.InnerText.Replace("&nbsp;", "").Replace("\n", "").Replace("\r", "").Replace("\t", " ").Trim(),
                                         FoundIn = ConvertSet(node.ChildNodes.ElementAtOrDefault(12)?.InnerText.Replace("&nbsp;", "").Replace("\n", "").Replace("\r", "").Replace("\t", " ").Trim()),
-                                        Point = GetPoint(node.ChildNodes.ElementAtOrDefault(12)?.InnerText.Replace("&nbsp;", "").Replace("\n", "").Replace("\r", "").Replace("\t", " ").Trim() + "|" +
-                                               node.ChildNodes.ElementAtOrDefault(14)?.InnerText.Replace("&nbsp;", "").Replace("\n", "").Replace("\r", "").Replace("\t", " ").Trim()),
+                                        Point = GetPoint(node.ChildNodes.ElementAtOrDefault(14)?.InnerText.Replace("&nbsp;", "").Replace("\n", "").Replace("\r", "").Replace("\t", " ").Trim()),
 
                                         Property1 = node.ChildNodes.ElementAtOrDefault(24)?.InnerText.Replace("&nbsp;", "").Replace("\n", "").Replace("\r", "").Replace("\t", " ").Trim(),
                                         Property2 = node.ChildNodes.ElementAtOrDefault(28)?.InnerText.Replace("&nbsp;", "").Replace("\n", "").Replace("\r", "").Replace("\t", " ").Trim(),
