@@ -291,7 +291,12 @@ namespace Quavevia.Revit.DB
                         });
                     }
                 }
-                catch { }
+                catch
+                {
+                    transaction.RollBack();
+                    transactionGroup.RollBack();
+                    throw;
+                }
 
                 try
                 {
@@ -308,7 +313,12 @@ namespace Quavevia.Revit.DB
                     elements2.AddRange(list7);
                     CaltatraUpdateSystem.UpdateParametersState(elements2, builtInCategoriesExcludeSchedules);
                 }
-                catch { }
+                catch
+                {
+                    transaction.RollBack();
+                    transactionGroup.RollBack();
+                    throw;
+                }
 
                 try
                 {
