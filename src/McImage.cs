@@ -154,10 +154,21 @@ namespace Quavevia.Revit.DB
         }
         #endregion
         #region ConvertBitmapToBitmapSource(System.Drawing.Bitmap bmp)
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         public static System.Windows.Media.Imaging.BitmapSource ConvertBitmapToBitmapSource(this System.Drawing.Bitmap bmp)
         {
             //https://stackoverflow.com/questions/22499407/how-to-display-a-bitmap-in-a-wpf-image
-            return (System.Windows.Media.Imaging.BitmapSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
+            IntPtr hBitmap = bmp.GetHbitmap();
+            try
+            {
+                return (System.Windows.Media.Imaging.BitmapSource)System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bmp.Width, bmp.Height));
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
         #endregion
         #endregion
