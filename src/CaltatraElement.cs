@@ -2538,7 +2538,7 @@ namespace Quavevia.Revit.DB
             var trans = new Autodesk.Revit.DB.XYZ(0, 0, distance);
             if (IsUseTransaction)
             {
-                using (Autodesk.Revit.DB.Transaction tr = new Transaction(McDocument.ActiveDocument, "Move element"))
+                using (Autodesk.Revit.DB.Transaction tr = new Transaction(elem.Document, "Move element"))
                 {
                     tr.Start();
                     ElementTransformUtils.MoveElement(elem.Document, elem.Id, trans);
@@ -2555,7 +2555,7 @@ namespace Quavevia.Revit.DB
             var trans = new Autodesk.Revit.DB.XYZ(distance, 0, 0);
             if (IsUseTransaction)
             {
-                using (Autodesk.Revit.DB.Transaction tr = new Transaction(McDocument.ActiveDocument, "Move element"))
+                using (Autodesk.Revit.DB.Transaction tr = new Transaction(elem.Document, "Move element"))
                 {
                     tr.Start();
                     ElementTransformUtils.MoveElement(elem.Document, elem.Id, trans);
@@ -2572,7 +2572,7 @@ namespace Quavevia.Revit.DB
             var trans = new Autodesk.Revit.DB.XYZ(0, distance, 0);
             if (IsUseTransaction)
             {
-                using (Autodesk.Revit.DB.Transaction tr = new Transaction(McDocument.ActiveDocument, "Move element"))
+                using (Autodesk.Revit.DB.Transaction tr = new Transaction(elem.Document, "Move element"))
                 {
                     tr.Start();
                     ElementTransformUtils.MoveElement(elem.Document, elem.Id, trans);
@@ -2588,7 +2588,7 @@ namespace Quavevia.Revit.DB
         {
             if (IsUseTransaction)
             {
-                using (Autodesk.Revit.DB.Transaction tr = new Transaction(McDocument.ActiveDocument, "Move element"))
+                using (Autodesk.Revit.DB.Transaction tr = new Transaction(elem.Document, "Move element"))
                 {
                     tr.Start();
                     ElementTransformUtils.MoveElement(elem.Document, elem.Id, translation);

@@ -40,7 +40,7 @@ namespace Quavevia.Revit.DB
             var pf = CaltatraParameterFilterElement.GetParameterFilterElements(view.Document, FilterName);
             if (IsUseTransaction)
             {
-                using (Transaction t = new Transaction(McDocument.ActiveDocument, "RemoveFilter"))
+                using (Transaction t = new Transaction(view.Document, "RemoveFilter"))
                 {
                     t.Start();
                     foreach (var item in pf)
