@@ -51,6 +51,7 @@ public class ParameterTests
         Assert.Equal(l0.Id, b.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT).AsElementId());
         Assert.Equal("3048", a.get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH).AsValueStringUnitNo().Trim());
         Assert.Equal(l0.Name, b.get_Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT).GetAsValueString());
+        Assert.Contains(a.GetParameters(ParType.InstanceOrType), p => p.Definition.Name == "Type Mark");
     }
 
     // J11 rule: a parameter's GUID is the MD5 of "MIRAcleCad" + name (+ type unless text, + "TYPE" for type parameters).
@@ -92,6 +93,7 @@ public class ParameterTests
         var cats = new List<string>();
         while (it.MoveNext()) if (it.Key.Name == "Zone") cats.AddRange(((InstanceBinding)it.Current).Categories.Cast<Category>().Select(c => c.Name));
         Assert.Equal(2, cats.Count);
+        Assert.Equal("Zone", doc.GetParameterBy(BuiltInCategory.OST_Walls, "Zone", true)?.Name);
         McParameter.Delete(pars, true);
         Assert.Null(wall.get_Parameter(zone._Guid));
         var id = new McParameter("Id", BuiltInCategory.OST_Walls, ParameterType.Text, true, BuiltInParameterGroup.PG_DATA, false);
