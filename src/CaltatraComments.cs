@@ -1,6 +1,6 @@
 /*
  * Maps each comment tag to one of ten coloured 16-pixel icons read from disk, and reports the tag of
- * an element's newest comment. The comments themselves are read and written by CaltatraComments.2.cs
+ * an element's newest comment. The comments themselves are read and written by CaltatraComments.Storage.cs
  * (one comment a line in the shared parameter McCm_Comments); GetLastCommentStatus uses its GetComments.
  * GetBitmap and GetImage both call GetImagesPackIcon and pick an icon by its Id string, so the
  * labels given when loading must match the lookups exactly.
