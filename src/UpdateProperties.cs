@@ -27,36 +27,35 @@ namespace Quavevia.Revit.DB
             {
                 ParameterType parameterType = ParameterType.Text;
                 Document document = data.GetDocument();
-                _ = document.Application;
-                List<Element> elements = CaltatraElement.ToElements(data.GetAddedElementIds().ToList(), document).ToList();
-                if (elements.Count > 0)
+                List<Element> addedElements = CaltatraElement.ToElements(data.GetAddedElementIds().ToList(), document).ToList();
+                if (addedElements.Count > 0)
                 {
                     List<Guid> guidSystemParameters = GetGuidSystemParameters();
-                    Guid guid = guidSystemParameters[0];
-                    Guid guid2 = guidSystemParameters[1];
-                    Guid guid3 = guidSystemParameters[2];
-                    Guid guid4 = McString.GetGuid("ElevationTop", parameterType);
-                    Guid guid5 = McString.GetGuid("ElevationBottom", parameterType);
-                    foreach (Element item in elements)
+                    Guid guidId = guidSystemParameters[0];
+                    Guid guidUniqueId = guidSystemParameters[1];
+                    Guid guidLevel = guidSystemParameters[2];
+                    Guid guidTopElevation = McString.GetGuid("ElevationTop", parameterType);
+                    Guid guidBottomElevation = McString.GetGuid("ElevationBottom", parameterType);
+                    foreach (Element item in addedElements)
                     {
-                        CaltatraUpdateSystem.SetIdUniqueId(item, guid, guid2, guid3, guid4, guid5);
+                        CaltatraUpdateSystem.SetIdUniqueId(item, guidId, guidUniqueId, guidLevel, guidTopElevation, guidBottomElevation);
                     }
                 }
 
-                List<Element> elements2 = CaltatraElement.ToElements(data.GetModifiedElementIds().ToList(), document)
+                List<Element> modifiedElements = CaltatraElement.ToElements(data.GetModifiedElementIds().ToList(), document)
                     .ToList();
-                if (elements2.Count <= 0)
+                if (modifiedElements.Count <= 0)
                 {
                     return;
                 }
 
-                Guid guid6 = McString.GetGuid("Level", parameterType);
-                foreach (Element item2 in elements2)
+                Guid guidLevelName = McString.GetGuid("Level", parameterType);
+                foreach (Element modifiedElement in modifiedElements)
                 {
-                    if (item2.IsValidObject && CaltatraElement.IsEditable(item2))
+                    if (modifiedElement.IsValidObject && CaltatraElement.IsEditable(modifiedElement))
                     {
-                        string levelName = CaltatraElement.GetLevelName(item2);
-                        Parameter parameter = item2.get_Parameter(guid6);
+                        string levelName = CaltatraElement.GetLevelName(modifiedElement);
+                        Parameter parameter = modifiedElement.get_Parameter(guidLevelName);
                         if (parameter != null && !parameter.IsReadOnly &&
                             (!parameter.HasValue || !(parameter.AsString() == levelName)))
                         {
@@ -126,7 +125,7 @@ namespace Quavevia.Revit.DB
                 try
                 {
                     CaltatraUpdateSystem.CreateMcCm_Filters(false);
-                    List<ParameterFilterElement> list = SmartFilterUtils.GetFilters(activeDocument).ToList();
+                    List<ParameterFilterElement> filters = SmartFilterUtils.GetFilters(activeDocument).ToList();
                     IEnumerable<SmartParameterFilter> smartParameterFilters =
                         SmartParameterUtils.GetSmartParameterFilters(activeDocument);
                     if (smartParameterFilters.Count() > 0)
@@ -136,25 +135,25 @@ namespace Quavevia.Revit.DB
                             if (item.Filter == null)
                             {
                                 string formulaCalculateElements = item.FormulaCalculateElements;
-                                List<Element> list2 = CaltatraElement.ToMcList(new SmartParameter(null, formulaCalculateElements)
+                                List<Element> calculatedElements = CaltatraElement.ToMcList(new SmartParameter(null, formulaCalculateElements)
                                         .GetCalculate()
                                         .Value)
                                     .Where((McElement x) => CaltatraElement.IsValid(x))
                                     .Select((McElement x) => x.Element)
                                     .ToList();
-                                GlobalParameter parameter = item.Parameter;
-                                if (parameter != null)
+                                GlobalParameter globalParameter = item.Parameter;
+                                if (globalParameter != null)
                                 {
-                                    SmartParameter smartParameter = SmartParameterUtils.Get(parameter);
+                                    SmartParameter smartParameter = SmartParameterUtils.Get(globalParameter);
                                     if (smartParameter != null)
                                     {
-                                        foreach (Element item2 in list2)
+                                        foreach (Element calculatedElement in calculatedElements)
                                         {
-                                            SmartParameter smartParameter2 =
-                                                new SmartParameter(CaltatraElement.ToMc(item2), smartParameter.Value);
-                                            if (smartParameter2.IsValid)
+                                            SmartParameter elementSmartParameter =
+                                                new SmartParameter(CaltatraElement.ToMc(calculatedElement), smartParameter.Value);
+                                            if (elementSmartParameter.IsValid)
                                             {
-                                                smartParameter2.SetCalculate(smartParameter.ParameterName);
+                                                elementSmartParameter.SetCalculate(smartParameter.ParameterName);
                                             }
                                         }
                                     }
@@ -163,130 +162,129 @@ namespace Quavevia.Revit.DB
                                 continue;
                             }
 
-                            string name = item.Filter.Name;
-                            GlobalParameter parameter2 = item.Parameter;
-                            if (parameter2 == null)
+                            GlobalParameter filterGlobalParameter = item.Parameter;
+                            if (filterGlobalParameter == null)
                             {
                                 continue;
                             }
 
-                            SmartParameter smartParameter3 = SmartParameterUtils.Get(parameter2);
-                            if (smartParameter3 == null)
+                            SmartParameter filterSmartParameter = SmartParameterUtils.Get(filterGlobalParameter);
+                            if (filterSmartParameter == null)
                             {
                                 continue;
                             }
 
                             foreach (Element element in CaltatraUpdateSystem.GetElements(item.Filter))
                             {
-                                SmartParameter smartParameter4 = new SmartParameter(CaltatraElement.ToMc(element),
-                                    smartParameter3.Value);
-                                if (smartParameter4.IsValid)
+                                SmartParameter filterElementSmartParameter = new SmartParameter(CaltatraElement.ToMc(element),
+                                    filterSmartParameter.Value);
+                                if (filterElementSmartParameter.IsValid)
                                 {
-                                    smartParameter4.SetCalculate(smartParameter3.ParameterName);
+                                    filterElementSmartParameter.SetCalculate(filterSmartParameter.ParameterName);
                                 }
                             }
                         }
                     }
 
-                    List<Element> list3 = new List<Element>();
+                    List<Element> elementsWithFilters = new List<Element>();
                     ParameterType parameterType = ParameterType.Text;
-                    Guid guid = McString.GetGuid("McCm_Filters", parameterType);
+                    Guid guidFilters = McString.GetGuid("McCm_Filters", parameterType);
                     ParameterValueProvider parameterValueProvider =
                         new ParameterValueProvider(CaltatraParameter.GetParametersShared(activeDocument)
-                            .FirstOrDefault((SharedParameterElement x) => x.GuidValue.ToString().Equals(guid.ToString()))
+                            .FirstOrDefault((SharedParameterElement x) => x.GuidValue.ToString().Equals(guidFilters.ToString()))
                             .Id);
                     FilterStringGreater evaluator = new FilterStringGreater();
-                    ElementParameterFilter worset = new ElementParameterFilter(
+                    ElementParameterFilter filtersRule = new ElementParameterFilter(
                         new FilterStringRule(parameterValueProvider, evaluator, "", true));
                     FilteredElementCollector filteredElementCollector =
                         new FilteredElementCollector(activeDocument);
-                    if (worset != null)
+                    if (filtersRule != null)
                     {
-                        list3 = filteredElementCollector.WherePasses(worset).WhereElementIsNotElementType()
+                        elementsWithFilters = filteredElementCollector.WherePasses(filtersRule).WhereElementIsNotElementType()
                             .ToElements()
                             .ToList();
                     }
 
-                    if (list.Count > 0)
+                    if (filters.Count > 0)
                     {
-                        List<CaltatraUpdateSystem.ParFilterElement> list4 = (from x in list
+                        List<CaltatraUpdateSystem.ParFilterElement> parFilterElements = (from x in filters
                             select new CaltatraUpdateSystem.ParFilterElement(x)
                             into x
                             orderby x.Elements.Count() descending
                             select x).ToList();
-                        string unique_filter = list4[0].Filter.Name;
-                        List<CaltatraUpdateSystem.GraphElemFilter> list5 =
-                            (from x in list4[0].Elements
+                        string unique_filter = parFilterElements[0].Filter.Name;
+                        List<CaltatraUpdateSystem.GraphElemFilter> graphElemFilters =
+                            (from x in parFilterElements[0].Elements
                                 select new CaltatraUpdateSystem.GraphElemFilter(x, unique_filter)).ToList();
-                        List<int> list6 = (from x in list5
+                        List<int> graphElementIds = (from x in graphElemFilters
                             select x.Element.Id.IntegerValue).ToList();
-                        list4.RemoveAt(0);
-                        foreach (CaltatraUpdateSystem.ParFilterElement item3 in list4)
+                        parFilterElements.RemoveAt(0);
+                        foreach (CaltatraUpdateSystem.ParFilterElement parFilterElement in parFilterElements)
                         {
-                            List<Element> elements = item3.Elements;
-                            string item4 = item3.Filter.Name;
-                            foreach (Element item5 in elements)
+                            List<Element> elements = parFilterElement.Elements;
+                            string filterName = parFilterElement.Filter.Name;
+                            foreach (Element passingElement in elements)
                             {
                                 CaltatraUpdateSystem.GraphElemFilter graphElemFilter = null;
-                                int num = list6.IndexOf(item5.Id.IntegerValue);
-                                if (num != -1)
+                                int index = graphElementIds.IndexOf(passingElement.Id.IntegerValue);
+                                if (index != -1)
                                 {
-                                    graphElemFilter = list5[num];
-                                    graphElemFilter.UniqueFiltersId.Add(item4);
+                                    graphElemFilter = graphElemFilters[index];
+                                    graphElemFilter.UniqueFiltersId.Add(filterName);
                                 }
                                 else
                                 {
-                                    graphElemFilter = new CaltatraUpdateSystem.GraphElemFilter(item5, item4);
-                                    list5.Add(graphElemFilter);
-                                    list6.Add(item5.Id.IntegerValue);
+                                    graphElemFilter = new CaltatraUpdateSystem.GraphElemFilter(passingElement, filterName);
+                                    graphElemFilters.Add(graphElemFilter);
+                                    graphElementIds.Add(passingElement.Id.IntegerValue);
                                 }
                             }
                         }
 
-                        if (list5.Count > 0)
+                        if (graphElemFilters.Count > 0)
                         {
-                            foreach (CaltatraUpdateSystem.GraphElemFilter item6 in list5)
+                            foreach (CaltatraUpdateSystem.GraphElemFilter elemFilter in graphElemFilters)
                             {
-                                if (item6.UniqueFiltersId.Count > 0)
+                                if (elemFilter.UniqueFiltersId.Count > 0)
                                 {
-                                    Parameter parameter3 = item6.Element.get_Parameter(guid);
-                                    string text2 = "|" + string.Join("|", from x in item6.UniqueFiltersId
+                                    Parameter filtersParameter = elemFilter.Element.get_Parameter(guidFilters);
+                                    string filterNames = "|" + string.Join("|", from x in elemFilter.UniqueFiltersId
                                         select x.Replace("quavevia_", "")) + "|";
-                                    if (parameter3.HasValue)
+                                    if (filtersParameter.HasValue)
                                     {
-                                        if (!parameter3.AsString().Equals(text2))
+                                        if (!filtersParameter.AsString().Equals(filterNames))
                                         {
-                                            item6.Element.get_Parameter(guid).Set(text2);
+                                            elemFilter.Element.get_Parameter(guidFilters).Set(filterNames);
                                         }
                                     }
                                     else
                                     {
-                                        item6.Element.get_Parameter(guid).Set(text2);
+                                        elemFilter.Element.get_Parameter(guidFilters).Set(filterNames);
                                     }
                                 }
                                 else
                                 {
-                                    CaltatraParameter.ClearValueX(item6.Element.get_Parameter(guid));
+                                    CaltatraParameter.ClearValueX(elemFilter.Element.get_Parameter(guidFilters));
                                 }
                             }
                         }
 
-                        foreach (Element item7 in list3)
+                        foreach (Element elementWithFilters in elementsWithFilters)
                         {
-                            if (list6.IndexOf(item7.Id.IntegerValue) == -1)
+                            if (graphElementIds.IndexOf(elementWithFilters.Id.IntegerValue) == -1)
                             {
-                                CaltatraParameter.ClearValueX(item7.get_Parameter(guid));
+                                CaltatraParameter.ClearValueX(elementWithFilters.get_Parameter(guidFilters));
                             }
                         }
                     }
                     else
                     {
-                        list3.ForEach(delegate(Element x)
+                        elementsWithFilters.ForEach(delegate(Element x)
                         {
-                            Parameter parameter4 = x.get_Parameter(guid);
-                            if (parameter4.HasValue)
+                            Parameter filtersParameter = x.get_Parameter(guidFilters);
+                            if (filtersParameter.HasValue)
                             {
-                                CaltatraParameter.ClearValueX(parameter4);
+                                CaltatraParameter.ClearValueX(filtersParameter);
                             }
                         });
                     }
@@ -306,12 +304,12 @@ namespace Quavevia.Revit.DB
                         select (CaltatraBuiltInCategory.BuiltCategory(x))).ToList();
                     List<BuiltInCategory> builtInCategoriesExcludeSchedules = new List<BuiltInCategory>();
                     CaltatraUpdateSystem.CreateIdUniqueIdParameters(categories, false);
-                    List<Element> elements2 = CaltatraDocument.GetElementsBy(activeDocument, builtInCategories).ToList();
-                    List<Element> list7 = (from x in CaltatraDocument.GetViewKeySchedules(activeDocument)
+                    List<Element> elements = CaltatraDocument.GetElementsBy(activeDocument, builtInCategories).ToList();
+                    List<Element> keyScheduleElements = (from x in CaltatraDocument.GetViewKeySchedules(activeDocument)
                         from item in CaltatraElement.NestedElements(x)
                         select item).ToList();
-                    elements2.AddRange(list7);
-                    CaltatraUpdateSystem.UpdateParametersState(elements2, builtInCategoriesExcludeSchedules);
+                    elements.AddRange(keyScheduleElements);
+                    CaltatraUpdateSystem.UpdateParametersState(elements, builtInCategoriesExcludeSchedules);
                 }
                 catch
                 {
@@ -333,9 +331,9 @@ namespace Quavevia.Revit.DB
             {
                 try
                 {
-                    using (Transaction transaction2 = new Transaction(activeDocument, "Sync data"))
+                    using (Transaction scheduleTransaction = new Transaction(activeDocument, "Sync data"))
                     {
-                        transaction2.Start();
+                        scheduleTransaction.Start();
                         ViewSchedule viewSchedule = McDocument.ActiveDocument.ActiveView as ViewSchedule;
                         bool showTitle = viewSchedule.Definition.ShowTitle;
                         if (showTitle)
@@ -345,7 +343,7 @@ namespace Quavevia.Revit.DB
 
                         activeDocument.Regenerate();
                         viewSchedule.Definition.ShowTitle = showTitle;
-                        transaction2.Commit();
+                        scheduleTransaction.Commit();
                     }
                 }
                 catch { }
@@ -365,21 +363,21 @@ namespace Quavevia.Revit.DB
                 UpdaterRegistry.RegisterUpdater(filtersUpdater);
             }
 
-            List<ElementFilter> list = CaltatraUpdateSystem.mccm_IdUniqueId(doc);
-            if (list.Count <= 0)
+            List<ElementFilter> filters = CaltatraUpdateSystem.mccm_IdUniqueId(doc);
+            if (filters.Count <= 0)
             {
                 return;
             }
 
-            foreach (ElementFilter item in list)
+            foreach (ElementFilter filter in filters)
             {
-                UpdaterRegistry.AddTrigger(filtersUpdater.GetUpdaterId(), item,
+                UpdaterRegistry.AddTrigger(filtersUpdater.GetUpdaterId(), filter,
                     Element.GetChangeTypeElementAddition());
             }
 
-            foreach (ElementFilter item2 in list)
+            foreach (ElementFilter filter in filters)
             {
-                UpdaterRegistry.AddTrigger(filtersUpdater.GetUpdaterId(), item2, Element.GetChangeTypeAny());
+                UpdaterRegistry.AddTrigger(filtersUpdater.GetUpdaterId(), filter, Element.GetChangeTypeAny());
             }
         }
         /// <summary>
@@ -389,15 +387,14 @@ namespace Quavevia.Revit.DB
         public static List<Guid> GetGuidSystemParameters()
         {
             ParameterType parameterType = ParameterType.Text;
-            List<Guid> list = new List<Guid>();
+            List<Guid> guids = new List<Guid>();
             List<string> nameSystemParameters = GetNameSystemParameters();
-            foreach (string item in nameSystemParameters)
+            foreach (string name in nameSystemParameters)
             {
-                Guid guid = McString.GetGuid(item, parameterType);
-                list.Add(guid);
+                guids.Add(McString.GetGuid(name, parameterType));
             }
 
-            return list;
+            return guids;
         }
         /// <summary>
         /// Get name system paramenters
