@@ -29,11 +29,11 @@ public static class CaltatraDocument
 		}
 		else
 		{
-			foreach (Element item2 in parameterFilterElements)
+			foreach (Element item in parameterFilterElements)
 			{
 				try
 				{
-					doc.Delete(item2.Id);
+					doc.Delete(item.Id);
 				}
 				catch
 				{
@@ -183,12 +183,12 @@ public static class CaltatraDocument
 		{
 			Definition key = definitionBindingMapIterator.Key;
 			ElementBinding elementBinding = (ElementBinding)definitionBindingMapIterator.Current;
-			bool flag = elementBinding.GetType() == typeof(InstanceBinding);
+			bool isBindingKind = elementBinding.GetType() == typeof(InstanceBinding);
 			if (!IsInstance)
 			{
-				flag = elementBinding.GetType() == typeof(TypeBinding);
+				isBindingKind = elementBinding.GetType() == typeof(TypeBinding);
 			}
-			if (name.Equals(key.Name) && flag && elementBinding.Categories.Contains(CaltatraBuiltInCategory.ToCategory(bic)))
+			if (name.Equals(key.Name) && isBindingKind && elementBinding.Categories.Contains(CaltatraBuiltInCategory.ToCategory(bic)))
 			{
 				return key;
 			}
@@ -363,13 +363,13 @@ public static class CaltatraDocument
 
 	public static string UniqueId(this Document document)
 	{
-		int num = Math.Abs(BitConverter.ToInt32(McString.GetGuid(document.PathName).ToByteArray(), 0));
-		string text = McString.PostZero(num.ToString(), 8).Substring(0, 8);
-		num = Math.Abs(BitConverter.ToInt32(McString.GetGuid(document.Title).ToByteArray(), 0));
-		string text2 = McString.PostZero(num.ToString(), 8).Substring(0, 8);
-		num = Math.Abs(BitConverter.ToInt32(McString.GetGuid(document.ProjectInformation.UniqueId).ToByteArray(), 0));
-		string text3 = McString.PostZero(num.ToString(), 8).Substring(0, 8);
-		return text + ":" + text2 + ":" + text3;
+		int hash = Math.Abs(BitConverter.ToInt32(McString.GetGuid(document.PathName).ToByteArray(), 0));
+		string pathPart = McString.PostZero(hash.ToString(), 8).Substring(0, 8);
+		hash = Math.Abs(BitConverter.ToInt32(McString.GetGuid(document.Title).ToByteArray(), 0));
+		string titlePart = McString.PostZero(hash.ToString(), 8).Substring(0, 8);
+		hash = Math.Abs(BitConverter.ToInt32(McString.GetGuid(document.ProjectInformation.UniqueId).ToByteArray(), 0));
+		string projectPart = McString.PostZero(hash.ToString(), 8).Substring(0, 8);
+		return pathPart + ":" + titlePart + ":" + projectPart;
 	}
 
 	public static string UniqueGuid(this Document document)
