@@ -179,7 +179,7 @@ namespace Quavevia.Revit.DB
             var Cl = rebar.GetShapeDrivenAccessor().GetDistributionPath();
             if (rlink != null)
             {
-                Cl = ((Curve)Cl).CreateTransformed(rlink.GetTotalTransform()).ToLine();
+                Cl = Cl.CreateTransformed(rlink.GetTotalTransform()).ToLine();
             }
             var bb = rebar.GetBoundingBoxXYZ(rlink);
             var minZ = bb.Min.Z;
@@ -188,7 +188,7 @@ namespace Quavevia.Revit.DB
             var trf = Transform.CreateTranslation(tp - currentTP);
             try
             {
-                Cl = ((Curve)Cl).CreateTransformed(trf).ToLine();
+                Cl = Cl.CreateTransformed(trf).ToLine();
             }
             catch
             {
@@ -216,7 +216,7 @@ namespace Quavevia.Revit.DB
                 var trf = rlink.GetTotalTransform();
                 try
                 {
-                    Cl = ((Curve)Cl).CreateTransformed(trf).ToLine();
+                    Cl = Cl.CreateTransformed(trf).ToLine();
                 }
                 catch
                 {
