@@ -352,14 +352,9 @@ namespace Quavevia.Revit.DB
                                     var curve = r.ToEdge().AsCurve();
                                     if (elem.Location is LocationCurve)
                                     {
-                                        var ins = CaltatraElement.ToMc(elem).Element as FamilyInstance;
-
                                         curve = curve.CreateTransformed(CaltatraElement.GetTransform(r.ToMc()));
 
-                                        if (ins != null)
-                                            CaltatraElement.SetLocationCurve(ins, curve);
-                                        else
-                                            ((LocationCurve)elem.Location).Curve = curve;
+                                        CaltatraElement.SetLocationCurve(elem, curve);
                                     }
                                 } 
                             }
