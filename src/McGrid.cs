@@ -43,14 +43,7 @@ namespace Quavevia.Revit.DB
         /// <returns></returns>
         public static CurveLoop ToCurveLoop(this Grid grid)
         {
-            var bb = grid.GetExtents();
-
-            XYZ p1 = CaltatraTransform.TransformZ(grid.Curve.GetEndPoint(0), ZType.MoveTo, bb.MinimumPoint.Z);
-            var p2 = CaltatraTransform.TransformZ(grid.Curve.GetEndPoint(0), ZType.MoveTo, bb.MaximumPoint.Z);
-            XYZ p3 = CaltatraTransform.TransformZ(grid.Curve.GetEndPoint(1), ZType.MoveTo, bb.MaximumPoint.Z);
-            var p4 = CaltatraTransform.TransformZ(grid.Curve.GetEndPoint(1), ZType.MoveTo, bb.MinimumPoint.Z);
-
-            return CaltatraXYZ.ToCurveloop(new List<XYZ>() { p1, p2, p3, p4 });
+            return CaltatraGrid.GetCurveLoop(grid);
         }
         /// <summary>
         /// Help to fetch Reference
