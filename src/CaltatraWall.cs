@@ -21,7 +21,7 @@ namespace Quavevia.Revit.DB
                     el = grid.GetPanelIds().ToList().ToElements(wall.Document).ToList();
 
                 if (grid.GetUnlockedPanelIds().Count > 0)
-                    el.AddRange(grid.GetUnlockedPanelIds().Where(id => !grid.GetPanelIds().Contains(id)).ToList().ToElements(wall.Document));
+                    el.AddRange(grid.GetUnlockedPanelIds().Except(grid.GetPanelIds()).ToList().ToElements(wall.Document));
 
                 return el;
             }
@@ -43,7 +43,7 @@ namespace Quavevia.Revit.DB
                     el = grid.GetMullionIds().ToList().ToElements(wall.Document).ToList();
 
                 if (grid.GetUnlockedMullionIds().Count > 0)
-                    el.AddRange(grid.GetUnlockedMullionIds().Where(id => !grid.GetMullionIds().Contains(id)).ToList().ToElements(wall.Document));
+                    el.AddRange(grid.GetUnlockedMullionIds().Except(grid.GetMullionIds()).ToList().ToElements(wall.Document));
 
                 return el;
             }
@@ -64,7 +64,7 @@ namespace Quavevia.Revit.DB
                     el = grid.GetPanelIds().ToList().ToElements(doc).ToList();
 
                 if (grid.GetUnlockedPanelIds().Count > 0)
-                    el.AddRange(grid.GetUnlockedPanelIds().Where(id => !grid.GetPanelIds().Contains(id)).ToList().ToElements(doc));
+                    el.AddRange(grid.GetUnlockedPanelIds().Except(grid.GetPanelIds()).ToList().ToElements(doc));
 
                 return el;
             }
@@ -85,7 +85,7 @@ namespace Quavevia.Revit.DB
                     el = grid.GetMullionIds().ToList().ToElements(doc).ToList();
 
                 if (grid.GetUnlockedMullionIds().Count > 0)
-                    el.AddRange(grid.GetUnlockedMullionIds().Where(id => !grid.GetMullionIds().Contains(id)).ToList().ToElements(doc));
+                    el.AddRange(grid.GetUnlockedMullionIds().Except(grid.GetMullionIds()).ToList().ToElements(doc));
 
                 return el;
             }
