@@ -59,7 +59,7 @@ namespace Quavevia.Revit.DB
 
 	        if (param != null)
 	        {
-		        if (lst_comments.Count > 0)
+		        if (lst_comments.Count > 0 || param.HasValue)
 		        {
 			        param.Set(ToMcCommentsParameter(lst_comments));
 		        }

@@ -1,6 +1,6 @@
 /*
- * Lists the conduit sizes for a conduit or conduit type by passing the routing preference
- * manager's PreferredJunctionType through ById and GetValidSizes(0).
+ * Lists the conduit sizes for a conduit or conduit type: those of the type's size standard in
+ * the document's conduit size settings.
  */
 using Autodesk.Revit.DB.Electrical;
 using QuaveviaProc;
@@ -27,7 +27,7 @@ return GetSizes(conduit.ConduitType);
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<ConduitSize> GetSizes(ConduitType type)
         {
-return type.RoutingPreferenceManager.PreferredJunctionType.ById().GetValidSizes(0).ToList();
+return ConduitSizeSettings.GetConduitSizeSettings(type.Document).Where(x => x.Key == type.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.RBS_CONDUIT_STANDARD_TYPE_PARAM).AsValueString()).SelectMany(x => x.Value).ToList();
         }
     }
 }

@@ -142,7 +142,14 @@ namespace Quavevia.Revit.DB
             foreach (var item in newPrefixes)
             {
                 var checkExist = oldList.IndexOf(item.ID);
-                if (checkExist > -1)
+                if (checkExist > -1 && item.DimensionSegment == null)
+                {
+                    newDimension.Prefix = oldPrefixes[checkExist].Prefix;
+                    newDimension.Suffix = oldPrefixes[checkExist].Suffix;
+                    newDimension.Above = oldPrefixes[checkExist].Above;
+                    newDimension.Below = oldPrefixes[checkExist].Below;
+                }
+                else if (checkExist > -1)
                 {
                     item.DimensionSegment.Prefix = oldPrefixes[checkExist].Prefix;
                     item.DimensionSegment.Suffix = oldPrefixes[checkExist].Suffix;

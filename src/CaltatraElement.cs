@@ -708,7 +708,7 @@ namespace Quavevia.Revit.DB
             curvesVisible = GetCurvesIncludeEdges(e, rlink, view).ToList();
             foreach (var crv in curvesVisible)
             {
-                curvesIncludeNonVisible.Remove(crv);
+                curvesIncludeNonVisible.RemoveAll(x => x.Intersect(crv) == SetComparisonResult.Equal);
             }
             return curvesIncludeNonVisible;
 
@@ -1068,7 +1068,8 @@ namespace Quavevia.Revit.DB
                         }
                     }
                 }
-
+                if (cloop.NumberOfCurves() == 0)
+                    cloop.Append(curve);
             }
             else if (elem is SpatialElement)
             {

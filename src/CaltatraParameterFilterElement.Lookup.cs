@@ -214,6 +214,8 @@ namespace Quavevia.Revit.DB
             List<string> filterNames = new List<string>();
             foreach (Element elem in GetParameterFilterElements(doc, name))
             {
+                if (!currentView.IsFilterApplied(elem.Id))
+                    continue;
                 OverrideGraphicSettings ogs = currentView.GetFilterOverrides(elem.Id);
                 if(ogs.IsSurfaceForegroundPatternVisible == isVisible)
                     filterNames.Add(elem.Name);

@@ -134,7 +134,7 @@ namespace Quavevia.Revit.DB
                     
                     if (upperlevel != null)
                     {
-                        var height = upperlevel.Elevation - elev;
+                        var height = upperlevel.ProjectElevation - elev;
                         if (height < 1.0.ToFt()) height = 1.0.ToFt();
 
 
@@ -526,6 +526,8 @@ namespace Quavevia.Revit.DB
                 return new List<Solid>();
             }).Where(x => x.IsValid()).ToList();
 
+            if (solids.Count == 0)
+                return null;
             var solidFirst = solids.First();
             solids.RemoveAt(0);
 

@@ -26,7 +26,7 @@ namespace Quavevia.Revit.DB
                 foreach (var fi in lst_field)
                 {
                     var name = fi.GetName();
-                    lst_str.Add(ne.LookupParameterTypeOrInst(name).GetAsValueString(""));
+                    lst_str.Add(ne.LookupParameterTypeOrInst(name)?.GetAsValueString("") ?? "");
                 }
                 var mcr = new McRow(lst_str);
                 lst_mcra.Add(mcr);
@@ -80,7 +80,7 @@ namespace Quavevia.Revit.DB
                 try
                 {
                     var merged_cell = tsdh.GetMergedCell(y.RowId, y.ColumnId);
-                    if (merged_cell.Top != merged_cell.Bottom)
+                    if (merged_cell.Top != merged_cell.Bottom || merged_cell.Left != merged_cell.Right)
                         return merged_cell;
                     else
                         return null;
@@ -399,11 +399,13 @@ namespace Quavevia.Revit.DB
             {
                 if (el.Document.GetElement(parId) is SharedParameterElement)
                 {
-                    return el.LookupParameter(((SharedParameterElement)el.Document.GetElement(parId)).Name).StorageType;
+                    var name = ((SharedParameterElement)el.Document.GetElement(parId)).Name;
+                    return (el.LookupParameter(name) ?? el.GetTypeElement()?.LookupParameter(name)).StorageType;
                 }
                 else if (el.Document.GetElement(parId) is ParameterElement)
                 {
-                    return el.LookupParameter(((ParameterElement)el.Document.GetElement(parId)).Name).StorageType;
+                    var name = ((ParameterElement)el.Document.GetElement(parId)).Name;
+                    return (el.LookupParameter(name) ?? el.GetTypeElement()?.LookupParameter(name)).StorageType;
                 }               
             }
             return Autodesk.Revit.DB.StorageType.String;
@@ -470,7 +472,7 @@ namespace Quavevia.Revit.DB
             { grp_nesx1 = nes.GroupBy(x => CaltatraMath.JoinList(x.ValueGroupSort(lst_sort))).Select(x => x.ToList()).ToList(); }
             else { grp_nesx1 = nes.GroupBy(x => x.UniqueId).Select(x => x.ToList()).ToList(); }
 
-            if (lst_sort.Count() == 3)
+            if (lst_sort.Count() >= 3)
             {
                 var fsg1 = lst_sort[0]; var fsg2 = lst_sort[1]; var fsg3 = lst_sort[2];
                 var stt1 = StorageType(nes.First(), lst_sort[0].Field.ParameterId);
@@ -523,6 +525,14 @@ namespace Quavevia.Revit.DB
                     grp_nes = grp_nesx1.OrderByDescending(x => GetParameterBy(x.First(), fsg1.Field.ParameterId, stt1), new IParameterValueComparer())
                        .ThenByDescending(x => GetParameterBy(x.First(), fsg2.Field.ParameterId, stt2), new IParameterValueComparer())
                        .ThenBy(x => GetParameterBy(x.First(), fsg3.Field.ParameterId, stt3), new IParameterValueComparer());
+                }
+                foreach (var fsg in lst_sort.Skip(3))
+                {
+                    var stt = StorageType(nes.First(), fsg.Field.ParameterId);
+                    if (fsg.SortOrder == ScheduleSortOrder.Ascending)
+                        grp_nes = grp_nes.ThenBy(x => GetParameterBy(x.First(), fsg.Field.ParameterId, stt), new IParameterValueComparer());
+                    else
+                        grp_nes = grp_nes.ThenByDescending(x => GetParameterBy(x.First(), fsg.Field.ParameterId, stt), new IParameterValueComparer());
                 }
             }
             else if (lst_sort.Count() == 2)

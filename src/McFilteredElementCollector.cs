@@ -362,13 +362,13 @@ namespace Quavevia.Revit.DB
 
         #region CollectExclude(List<ElementId> ids)
         /// <summary>
-        /// Gathers the element ids of every excluded entry and appends each given id that
-        /// ElementId.Equals does not find among them.
+        /// Gathers the element ids of every excluded entry and adds an excluded entry for each given
+        /// id that ElementId.Equals does not find among them, so GetElements leaves it out.
         /// </summary>
         public void CollectExclude(List<ElementId> ids)
         {
             var excluded = collector.Where(a => a.lst_McMemberType == McMemberTypes.NotIds).SelectMany(b => b.lst_McElement.Select(c => c.elementId)).ToList();
-            excluded.AddRange(from a in ids where !excluded.Any(b => b.Equals(a)) select a);
+            collector.Add(new FilteredElementCollectorUtil().excludeIds((from a in ids where !excluded.Any(b => b.Equals(a)) select a).ToList()).NotIds);
         }
         #endregion
         #region McFilteredElementCollector(bool UseActiveModel, bool UseLinks, BuiltInCategory bic, Solid solid_base)

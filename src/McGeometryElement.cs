@@ -29,8 +29,14 @@ namespace Quavevia.Revit.DB
         {
             Options options = elem.Document.Application.Create.NewGeometryOptions();
             options.ComputeReferences = true;
-            options.DetailLevel = detail_level;
-            options.View = view;
+            if (view != null)
+            {
+                options.View = view;
+            }
+            else
+            {
+                options.DetailLevel = detail_level;
+            }
             return elem.get_Geometry(options);
         }
 
@@ -59,10 +65,13 @@ namespace Quavevia.Revit.DB
             Element elem = mcelem.Element;
             Options options = elem.Document.Application.Create.NewGeometryOptions();
             options.ComputeReferences = true;
-            options.DetailLevel = detail_level;
             if (view != null)
             {
                 options.View = view;
+            }
+            else
+            {
+                options.DetailLevel = detail_level;
             }
             var geo = elem.get_Geometry(options);
             if (mcelem.LinkElement != null)
@@ -99,10 +108,13 @@ namespace Quavevia.Revit.DB
             Options options = elem.Document.Application.Create.NewGeometryOptions();
             options.ComputeReferences = true;
             options.IncludeNonVisibleObjects = IncludeNonVisibleObjects;
-            options.DetailLevel = detail_level;
             if (view != null)
             {
                 options.View = view;
+            }
+            else
+            {
+                options.DetailLevel = detail_level;
             }
             var geo = elem.get_Geometry(options);
             if (mcelem.LinkElement != null)

@@ -236,10 +236,7 @@ namespace Quavevia.Revit.DB
 
             if (mathSymbol == ">")
             {
-                if (sType == StorageType.Double)
-                {
-                    rule = new FilterStringGreater();
-                }
+                rule = new FilterStringGreater();
             }
             else if (mathSymbol == "<")
             {
@@ -617,6 +614,7 @@ namespace Quavevia.Revit.DB
                     collects[i] = null;
                 }
             }
+            collects.RemoveAll(x => x == null);
         }
         public static List<FilteredElementCollectorUtil> OfLevel(this List<FilteredElementCollectorUtil> collects, string LevelName)
         {
@@ -727,7 +725,7 @@ namespace Quavevia.Revit.DB
         private static FilteredElementCollectorUtil CollectParameterNumberRule(FilteredElementCollectorUtil collect, string ParameterName, 
             string mathSymbol, string value, out bool IsValid)
         {
-            FilteredElementCollectorUtil new_collect = new FilteredElementCollectorUtil(collect.collector, collect.rlink);
+            FilteredElementCollectorUtil new_collect = collect == null ? null : new FilteredElementCollectorUtil(collect.collector, collect.rlink);
 
             Parameter _param = null;
             IsValid = true;
@@ -843,7 +841,7 @@ namespace Quavevia.Revit.DB
                                 
                                 if (McDocument.ActiveDocument.DisplayUnitSystem != DisplayUnit.METRIC)
                                 {
-                                    val *= _unitType1.ImperialDutRatio();
+                                    val /= _unitType1.ImperialDutRatio();
                                 }
 
                                 FilterDoubleRule sfr = new FilterDoubleRule((FilterableValueProvider)pvp, rule, val, 0.000001);
@@ -946,6 +944,7 @@ namespace Quavevia.Revit.DB
                 Autodesk.Revit.DB.Element e0 = collect.collector.FirstElement();
 
                 bool isReverseVal = mathSymbol.Contains("!");
+                mathSymbol = mathSymbol.Replace("!", "");
 
                 var rli = collect.rlink;
                 if (rli != null)
@@ -1016,7 +1015,7 @@ namespace Quavevia.Revit.DB
                             if (double.TryParse(value, out val))
                             {
                                 ForgeTypeId _unitType1 = _param.GetUnitTypeId();
-                                val *= _unitType1.ImperialDutRatio();
+                                val /= _unitType1.ImperialDutRatio();
 
                                 FilterDoubleRule sfr = new FilterDoubleRule((FilterableValueProvider)pvp, rule, val, 0.000001);
                                 ElementParameterFilter filter = new ElementParameterFilter(sfr, isReverseVal);
@@ -1219,6 +1218,7 @@ namespace Quavevia.Revit.DB
                     collects[i] = null;
                 }
             }
+            collects.RemoveAll(x => x == null);
         }
         internal static void CollectViewFilter(ref List<FilteredElementCollectorUtil> collects, ElementId viewId)
         {
@@ -1278,6 +1278,7 @@ namespace Quavevia.Revit.DB
                     collects[i] = null;
                 }
             }
+            collects.RemoveAll(x => x == null);
         }
 
         /// <summary>

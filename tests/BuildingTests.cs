@@ -232,7 +232,8 @@ public class BuildingTests
     }
 
     // J26 rules: joining two dimensions that share a wall side gives one chain keeping each segment's texts and
-    // deletes the two; a text wider than its end segment moves out past the chain's end, one that fits stays.
+    // deletes the two; a text wider than its end segment moves out past the chain's end, one that fits stays; two
+    // dimensions on the same sides join into one without segments that keeps the texts.
     [Fact]
     public void JoinedDimensionKeepsTextsAndMovesLeaders()
     {
@@ -253,6 +254,10 @@ public class BuildingTests
         var ends = new[] { 0, 1 }.Select(i => joined.GetCurve().GetEndPoint(i).Y).OrderBy(y => y).ToList();
         Assert.Equal(100 / 304.8, ends[0], 9);
         Assert.Equal(12 - 100 / 304.8, ends[1], 9);
+        var (e1, e2) = Host.Run(doc, () => (CaltatraDimension.Create(line, new List<Face> { Side(w[0], ShellLayerType.Exterior), shared }, view, null),
+            CaltatraDimension.Create(line, new List<Face> { Side(w[0], ShellLayerType.Exterior), shared }, view, null)));
+        Host.Run(doc, () => e1.Prefix = "Q");
+        Assert.Equal("Q", Host.Run(doc, () => new List<Dimension> { e1, e2 }.JoinDimension()).Prefix);
     }
 
     // J26 rules: a middle segment of a vertical chain whose text is too wide moves its text aside, across the chain.

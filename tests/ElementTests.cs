@@ -165,7 +165,7 @@ public class ElementTests
         Assert.Equal(1.234567, 1.234567.rnd_Length());
     }
 
-    // J6: placement in host coordinates, relations and moves.
+    // J6: placement in host coordinates, relations and moves; a wall's base loop is its location line.
     [Fact]
     public void PlacementAndRelations()
     {
@@ -192,6 +192,7 @@ public class ElementTests
         Assert.True(w10.BaseCurve().GetEndPoint(0).IsAlmostEqualTo(new XYZ(3, 20, 0)));
         Host.Run(doc, () => w10.SetLocationCurve(Line.CreateBound(XYZ.Zero, new XYZ(0, 7, 0))));
         Assert.Equal(7, w10.BaseCurve().Length, 6);
+        Assert.Equal(7, w10.BaseCurveLoop().GetExactLength(), 6);
     }
 
     // J6: the same member in every other copy of a group.
@@ -220,7 +221,34 @@ public class ElementTests
         Assert.Equal(new[] { mark }, new McFilteredElementCollector(true, false, new List<BuiltInCategory> { BuiltInCategory.OST_Walls }, cond).GetElements().Select(e => e.Element.Mark()));
     }
 
-    // J3 rule: each comparison symbol on text (marks A1, B2).
+    // J3 rule: in a document shown in imperial units, a length given in its display unit (inches) is compared in feet;
+    // the step on a single source inverts on '!' too.
+    [Fact]
+    public void NumberConditionInDisplayUnit()
+    {
+        doc = new Application().NewProjectDocument(UnitSystem.Imperial);
+        new McConnection(doc).Open(doc);
+        Host.Run(doc, () =>
+        {
+            var units = doc.GetUnits();
+            units.SetFormatOptions(SpecTypeId.Length, new FormatOptions(UnitTypeId.Inches));
+            doc.SetUnits(units);
+            var level = Level.Create(doc, 0);
+            var plane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero));
+            foreach (var (x, mark) in new[] { (10.0, "A1"), (20.0, "B2") })
+            {
+                Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(x, 0, 0)), level.Id, false).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set(mark);
+                doc.Create.NewModelCurve(Line.CreateBound(XYZ.Zero, new XYZ(x, 0, 0)), plane);
+            }
+        });
+        var cond = new List<McParameterValueProvider> { new() { ParameterName = "Length", MathSymbol = "<", Value = "150" } };
+        Assert.Equal(new[] { "A1" }, new McFilteredElementCollector(true, false, new List<BuiltInCategory> { BuiltInCategory.OST_Walls }, cond).GetElements().Select(e => e.Element.Mark()));
+        var lines = new FilteredElementCollectorUtil(new FilteredElementCollector(doc).OfClass(typeof(CurveElement)), null);
+        Assert.True(Mc_Collector.CollectParameterNumberRule(ref lines, "Length", "!=", "120"));
+        Assert.Equal(20, ((CurveElement)lines.collector.Single()).GeometryCurve.Length, 6);
+    }
+
+    // J3 rule: each comparison symbol on text (marks A1, B2), in the parameter step and in the text-rule step.
     [Theory]
     [InlineData("=", "A1", "A1")]
     [InlineData("!=", "A1", "B2")]
@@ -236,6 +264,10 @@ public class ElementTests
         Build();
         var cond = new List<McParameterValueProvider> { new() { ParameterName = "Mark", MathSymbol = symbol, Value = value } };
         Assert.Equal(new[] { mark }, new McFilteredElementCollector(true, false, typeof(Wall), cond).GetElements().Select(e => e.Element.Mark()));
+        if (symbol.Length > 2 || symbol.Contains("!")) return;
+        var walls = new FilteredElementCollectorUtil(new FilteredElementCollector(doc).OfClass(typeof(Wall)), null);
+        Mc_Collector.MathSymbolStringElements(ref walls, "Mark", value, symbol, out _);
+        Assert.Equal(new[] { mark }, walls.collector.Select(e => e.Mark()));
     }
 
     // J3 rule: an id condition on a level parameter keeps the elements of that level; '!' inverts.
@@ -266,12 +298,15 @@ public class ElementTests
         Assert.Equal(new[] { lw }, new McFilteredElementCollector(link).GetElements().Where(e => e.Element is Wall).Select(e => e.Element));
     }
 
-    // J3 rule: a level step drops the sources that lack the level (the link has no second level).
+    // J3 rule: a level step drops the sources that lack the level (the link has no second level), in either form.
     [Fact]
     public void LevelStepSkipsSourcesWithoutTheLevel()
     {
         Build();
         Assert.Equal(new[] { w20 }, doc.GetFilteredElementCollectors(true, true).OfCategory(BuiltInCategory.OST_Walls).OfLevel(l1.Name).CollectToElements().Select(e => e.Element));
+        var walls = doc.GetFilteredElementCollectors(true, true).OfCategory(BuiltInCategory.OST_Walls);
+        Mc_Collector.CollectLevelFilter(ref walls, l1.Name);
+        Assert.Equal(new[] { w20 }, walls.CollectToElements().Select(e => e.Element));
     }
 
     // J3 rule: excluded ids drop out of every later read; they are the host's ids, so the link keeps its elements.

@@ -22,7 +22,8 @@ public class FilterTests
     }
 
     // J14: two filters on Mark rules over walls and doors: listed in the "Prefix=Value" form, found by name, shown
-    // in a view with solid-fill colours, switched so only one is enabled, then hidden and taken off the view.
+    // in a view with solid-fill colours, switched so only one is enabled, then hidden and taken off the view; names by
+    // visibility list only the filters of the view.
     [Fact]
     public void ViewFiltersAreListedShownAndSwitched()
     {
@@ -63,6 +64,7 @@ public class FilterTests
         Host.Run(doc, () => { view.AddFilter(b, DColor.Lime); gb.RemoveInView(); });
         Assert.False(view.IsFilter("Zone=B"));
         Assert.True(view.IsFilter("Zone=A"));
+        Assert.Equal(new[] { "Zone=A" }, CaltatraParameterFilterElement.GetParameterFilterNames(doc, "Zone", true).Concat(CaltatraParameterFilterElement.GetParameterFilterNames(doc, "Zone", false)));
         Host.Run(doc, () => view.RemoveFilter("Zone=A", false));
         Assert.Empty(view.GetFilters());
         Assert.Equal(2, doc.GetParameterFilterElements().Count);

@@ -151,7 +151,8 @@ public class GeometryTests
         Assert.Null(Rect(4, 2).ToCurveloop().Offset(-1.5));
     }
 
-    // J9: a box solid made by extrusion and a wall's solid give faces by side, booleans, edges, transform and scale.
+    // J9: a box solid made by extrusion and a wall's solid give faces by side, booleans, edges, transform, scale and
+    // offset shell (none for a solid of revolved faces only).
     [Fact]
     public void FacesAndSolidsOfABoxAndAWall()
     {
@@ -172,6 +173,8 @@ public class GeometryTests
         Assert.False(box.IsContactFaces(Box(5, 4, 3), 0.01, true));
         Assert.Equal(8 * 48, box.ScaleBy(ScaleType.Centroid, 2).Volume, 6);
         Assert.Equal(2 * 16 + 4 * 12, box.OffsetShell(1).Volume, 6);
+        var ring = new List<XYZ> { new XYZ(5, 0, 0), new XYZ(6, 0, 0), new XYZ(6, 0, 1), new XYZ(5, 0, 1) }.ToCurveloop();
+        Assert.Null(GeometryCreationUtilities.CreateRevolvedGeometry(new Frame(XYZ.Zero, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ), new List<CurveLoop> { ring }, 0, 2 * Math.PI).OffsetShell(1));
         Near(new XYZ(2, 2, 6.5), box.TransformZ(5).ComputeCentroid());
         var top = box.GetFaces(SubfaceType.Top)[0];
         Assert.Equal(16, top.CurveloopBase().Area(), 6);
@@ -191,22 +194,27 @@ public class GeometryTests
         Assert.Equal(ws.Volume, wall.GetSolids().Sum(s => s.Volume), 6);
     }
 
-    // J9: a family instance's geometry instance gives its placed solid and faces; line and arc grids give faces.
+    // J9: a family instance's geometry instance gives its placed solid and faces, in a view too; line and arc grids give faces.
     [Fact]
     public void InstanceGeometryAndGrids()
     {
         var doc = Host.NewDocument();
         var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GeoBlock.rfa");
         System.IO.File.WriteAllLines(path, new[] { "Category: OST_GenericModel", "Box: 2 2 3" });
-        var (fi, g, a) = Host.Run(doc, () =>
+        var (fi, g, a, plan) = Host.Run(doc, () =>
         {
             doc.LoadFamily(path, out Family f);
             var s = (FamilySymbol)doc.GetElement(f.GetFamilySymbolIds().First());
-            return (doc.Create.NewFamilyInstance(new XYZ(5, 0, 0), s, Level.Create(doc, 0), Autodesk.Revit.DB.Structure.StructuralType.NonStructural),
-                Grid.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0))), Grid.Create(doc, Arc.Create(XYZ.Zero, new XYZ(10, 0, 0), new XYZ(5, 5, 0))));
+            var level = Level.Create(doc, 0);
+            return (doc.Create.NewFamilyInstance(new XYZ(5, 0, 0), s, level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural),
+                Grid.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0))), Grid.Create(doc, Arc.Create(XYZ.Zero, new XYZ(10, 0, 0), new XYZ(5, 5, 0))),
+                ViewPlan.Create(doc, new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).First(t => t.Name == "Floor Plan").Id, level.Id));
         });
         var objs = fi.GetGeometryElement().GetGeometryObjects();
         var solid = Assert.IsType<Solid>(Assert.Single(objs));
+        Assert.Single(fi.GetGeometryElement(plan, ViewDetailLevel.Coarse).GetGeometryObjects());
+        Assert.Single(fi.ToMc().GetGeometryElement(plan, ViewDetailLevel.Coarse).GetGeometryObjects());
+        Assert.Single(fi.ToMc().GetGeometryElement(plan, ViewDetailLevel.Coarse, true).GetGeometryObjects());
         Assert.Equal(12, solid.Volume, 6);
         Near(new XYZ(5, 0, 1.5), solid.ComputeCentroid());
         Assert.Equal(6, fi.GetFaces().Count);

@@ -12,7 +12,8 @@ public class ModelFeatureTests
 {
     static Wall NewWall(Document doc) => Host.Run(doc, () => Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), Level.Create(doc, 0).Id, false));
 
-    // J22: comments written to a wall are read back with their status; the newest gives the element's status and its icon.
+    // J22: comments written to a wall are read back with their status; the newest gives the element's status and its icon;
+    // writing no comments clears them.
     [Fact]
     public void CommentsOnAWall()
     {
@@ -27,6 +28,8 @@ public class ModelFeatureTests
         Assert.Equal("Ann", comments[1].UserOrYou);
         Assert.NotEqual(doc.Application.Username, comments[0].UserOrYou);
         Assert.Equal(CommentTagType.Resolved, wall.GetLastCommentStatus());
+        Host.Run(doc, () => wall.ReWriteComments(new List<Comment>()));
+        Assert.Empty(wall.GetComments());
         // The icons lie beside the library, whatever the working directory (the runner's is the build folder, the host's is not).
         var cwd = Directory.GetCurrentDirectory();
         Directory.SetCurrentDirectory(Path.GetTempPath());

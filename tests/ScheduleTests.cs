@@ -61,11 +61,14 @@ public class ScheduleTests
         Assert.Equal(1.0 / 48, rows[3].Cells[1].Height);
     }
 
-    // J16 rule: a descending sort on a parameter of the elements' type (read through the type) orders the rows; GetRows reads it too.
+    // J16 rule: a descending sort on a parameter of the elements' type (read through the type) orders the rows, a shared
+    // type parameter sorts too; GetRows reads them, and a count field as empty.
     [Fact]
     public void DescendingSortOnTypeParameter()
     {
         var doc = Host.NewDocument();
+        var grade = new McParameter("Grade", BuiltInCategory.OST_Walls, ParameterType.Text, false, BuiltInParameterGroup.PG_DATA, true);
+        McParameter.Create(new List<McParameter> { grade }, new List<Category> { Category.GetCategory(doc, BuiltInCategory.OST_Walls) }, true);
         var vs = Host.Run(doc, () =>
         {
             var level = Level.Create(doc, 0);
@@ -79,13 +82,18 @@ public class ScheduleTests
             s.Definition.AddField(ScheduleFieldType.Instance, new ElementId(BuiltInParameter.ALL_MODEL_MARK));
             var tm = s.Definition.AddField(ScheduleFieldType.ElementType, new ElementId(BuiltInParameter.ALL_MODEL_TYPE_MARK));
             s.Definition.AddSortGroupField(new ScheduleSortGroupField(tm.FieldId, ScheduleSortOrder.Descending));
+            t2.LookupParameter("Grade").Set("G2");
+            var g = s.Definition.AddField(ScheduleFieldType.ElementType, SharedParameterElement.Lookup(doc, grade._Guid).Id);
+            s.Definition.AddSortGroupField(new ScheduleSortGroupField(g.FieldId));
+            s.Definition.AddField(ScheduleFieldType.Count);
             return s;
         });
         Assert.Equal(new[] { "W2", "W1", "W3" }, vs.GetRowsElements().Select(Marks));
-        Assert.Equal("W3|T1", string.Join("|", vs.GetRows().Last().Cells.Select(c => c.Value)));
+        Assert.Equal("W2|T2|G2|", string.Join("|", vs.GetRows()[1].Cells.Select(c => c.Value)));
+        Assert.Equal("W3|T1||", string.Join("|", vs.GetRows().Last().Cells.Select(c => c.Value)));
     }
 
-    // J16 rule: in a schedule that is not itemized, a row holds all elements of its group, by sorting and by probing.
+    // J16 rule: in a schedule that is not itemized, a row holds all elements of its group, by sorting (on four fields too) and by probing.
     [Fact]
     public void RowsOfScheduleNotItemizedHoldTheirGroup()
     {
@@ -94,22 +102,29 @@ public class ScheduleTests
         Host.Run(doc, () => vs.Definition.IsItemized = false);
         Assert.Equal(new[] { "W10", "W2,W1" }, vs.GetRowsElements().Select(Marks));
         Assert.Equal(new[] { "", "", "W10", "", "W2,W1" }, CaltatraViewSchedule.GetRowsElements2(vs).Select(Marks));
+        Host.Run(doc, () =>
+        {
+            foreach (var bip in new[] { BuiltInParameter.CURVE_ELEM_LENGTH, BuiltInParameter.WALL_BASE_CONSTRAINT, BuiltInParameter.WALL_BASE_OFFSET })
+                vs.Definition.AddSortGroupField(new ScheduleSortGroupField(vs.Definition.AddField(ScheduleFieldType.Instance, new ElementId(bip)).FieldId));
+        });
+        Assert.Equal(new[] { "W10", "W2,W1" }, vs.GetRowsElements().Select(Marks));
     }
 
-    // J16 rule: merged header cells that span rows are listed once; merges within one row are not.
+    // J16 rule: merged header cells are listed once, those spanning columns (the title) as well as those spanning rows.
     [Fact]
-    public void MergedCellsSpanningRows()
+    public void MergedHeaderCells()
     {
         var doc = Host.NewDocument();
         var vs = WallSchedule(doc, ScheduleSortOrder.Ascending);
+        var t = vs.GetMergedCells().Single();
+        Assert.Equal((0, 0, 0, 1), (t.Top, t.Left, t.Bottom, t.Right));
         Host.Run(doc, () =>
         {
             var hd = vs.GetTableData().GetSectionData(SectionType.Header);
             hd.InsertRow(1);
             hd.MergeCells(new TableMergedCell(0, 0, 1, 0));
         });
-        var m = vs.GetMergedCells().Single();
-        Assert.Equal((0, 0, 1, 0), (m.Top, m.Left, m.Bottom, m.Right));
+        Assert.Contains(vs.GetMergedCells(), m => (m.Top, m.Left, m.Bottom, m.Right) == (0, 0, 1, 0));
     }
 
     // J17: rows exported into a new schedule of text columns McSd_Column_i with hidden headings; the values of

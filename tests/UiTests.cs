@@ -20,7 +20,7 @@ public class UiTests
     static ElementId ViewType(Document doc, ViewFamily family) =>
         new FilteredElementCollector(doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().First(v => v.ViewFamily == family).Id;
 
-    // J27: a view's export gives the lines of the chosen elements only, grouped per element.
+    // J27: a view's export gives the lines of the chosen elements only, grouped per element; a detail line hides none.
     [Fact]
     public void ViewExportGivesOnlyTheChosenElementsLines()
     {
@@ -34,6 +34,7 @@ public class UiTests
         var pieces = arc.GetCurves(plan, DisplayStyle.Wireframe);
         Assert.True(pieces.Count > 2);
         Assert.InRange(pieces.Sum(c => c.Length), 15.5, 5 * Math.PI);
+        Assert.Empty(arc.GetCurves(null, plan, GeometryVisibility.Invisible));
     }
 
     // J27: a crop box leaving pieces shorter than the short-curve tolerance: those pieces are dropped, the rest kept.

@@ -353,7 +353,8 @@ public partial class CurveElement : Element
         e.geometry.Add(c);
         return e;
     }
-    internal override void RefreshComputed() { curve = ((LocationCurve)Location).Curve; geometry.Clear(); geometry.Add(curve); SetComputed(BuiltInParameter.CURVE_ELEM_LENGTH, curve.Length); }
+    // each read gives new geometry objects, as the host's does
+    internal override void RefreshComputed() { curve = ((LocationCurve)Location).Curve; geometry.Clear(); geometry.Add(curve.Clone()); SetComputed(BuiltInParameter.CURVE_ELEM_LENGTH, curve.Length); }
     internal override IEnumerable<GeometryObject> GetGeometryObjects(Options options) { RefreshComputed(); return geometry; }
     internal override bool DependsOn(Element host) => OwnerSketch != null && (host == OwnerSketch || host == OwnerSketch.Owner);
 }

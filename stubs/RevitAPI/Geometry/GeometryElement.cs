@@ -23,8 +23,11 @@ public partial class Options
 {
     public bool ComputeReferences { get; set; }
     public bool IncludeNonVisibleObjects { get; set; }
-    public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Undefined;
-    public View View { get; set; }
+    // as in the host, a view and a detail level exclude each other: the one set second is refused
+    ViewDetailLevel detailLevel = ViewDetailLevel.Undefined;
+    View view;
+    public ViewDetailLevel DetailLevel { get => detailLevel; set => detailLevel = view == null ? value : throw new InvalidOperationException("The view is already set."); }
+    public View View { get => view; set => view = detailLevel == ViewDetailLevel.Undefined ? value : throw new InvalidOperationException("The detail level is already set."); }
 }
 
 public partial class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
