@@ -228,8 +228,6 @@ namespace Quavevia.Revit.DB
                 return;
             }
 
-            StorageType sType = _paramSheet.StorageType;
-
             ParameterValueProvider pvp = new ParameterValueProvider(_paramSheet.Id);
 
             FilterStringRuleEvaluator rule = null;
