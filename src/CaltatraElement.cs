@@ -1473,7 +1473,7 @@ namespace Quavevia.Revit.DB
                     }
                     else
                     {
-                        idselems = grp.GetMemberIds().Where(x => x.ToElement().BuiltCategory() == bic).ToList();
+                        idselems = grp.GetMemberIds().Where(x => x.ToElement(doc).BuiltCategory() == bic).ToList();
                         lst_groups.Add(grp);
                         lst_ids.Add(idselems);
                     }
@@ -1485,9 +1485,9 @@ namespace Quavevia.Revit.DB
                     {
                         foreach (var id in lstCompareElement)
                         {
-                            if ((pntToCompare.DistanceTo(((id.ToElement() as Autodesk.Revit.DB.SpatialElement).Location as Autodesk.Revit.DB.LocationPoint).Point)).IsEquals(dist))
+                            if ((pntToCompare.DistanceTo(((id.ToElement(doc) as Autodesk.Revit.DB.SpatialElement).Location as Autodesk.Revit.DB.LocationPoint).Point)).IsEquals(dist))
                             {
-                                lst_elem.Add(id.ToElement());
+                                lst_elem.Add(id.ToElement(doc));
                                 break;
                             }
                         }
@@ -1496,9 +1496,9 @@ namespace Quavevia.Revit.DB
                     {
                         foreach (var id in lstCompareElement)
                         {
-                            if ((pntToCompare.DistanceTo((id.ToElement().Location as Autodesk.Revit.DB.LocationPoint).Point)).IsEquals(dist))
+                            if ((pntToCompare.DistanceTo((id.ToElement(doc).Location as Autodesk.Revit.DB.LocationPoint).Point)).IsEquals(dist))
                             {
-                                lst_elem.Add(id.ToElement());
+                                lst_elem.Add(id.ToElement(doc));
                                 break;
                             }
                         }
@@ -1507,9 +1507,9 @@ namespace Quavevia.Revit.DB
                     {
                         foreach (var id in lstCompareElement)
                         {
-                            if ((pntToCompare.DistanceTo((id.ToElement().Location as Autodesk.Revit.DB.LocationCurve).Curve.MidPoint())).IsEquals(dist))
+                            if ((pntToCompare.DistanceTo((id.ToElement(doc).Location as Autodesk.Revit.DB.LocationCurve).Curve.MidPoint())).IsEquals(dist))
                             {
-                                lst_elem.Add(id.ToElement());
+                                lst_elem.Add(id.ToElement(doc));
                                 break;
                             }
                         }
@@ -1518,9 +1518,9 @@ namespace Quavevia.Revit.DB
                     {
                         foreach (var id in lstCompareElement)
                         {
-                            if ((pntToCompare.DistanceTo(CaltatraBoundingBox.MidPoint(CaltatraBoundingBox.GetBoundingBoxXYZ(id.ToElement(), null)))).IsEquals(dist))
+                            if ((pntToCompare.DistanceTo(CaltatraBoundingBox.MidPoint(CaltatraBoundingBox.GetBoundingBoxXYZ(id.ToElement(doc), null)))).IsEquals(dist))
                             {
-                                lst_elem.Add(id.ToElement());
+                                lst_elem.Add(id.ToElement(doc));
                                 break;
                             }
                         }
@@ -2487,7 +2487,7 @@ namespace Quavevia.Revit.DB
                     Autodesk.Revit.DB.XYZ p0 = loccrv.Curve.GetEndPoint(0);
                     Autodesk.Revit.DB.XYZ p1 = new Autodesk.Revit.DB.XYZ(p0.X, p0.Y, p0.Z + 10);
                     Autodesk.Revit.DB.Line axis = Autodesk.Revit.DB.Line.CreateBound(p0, p1);
-                    b = loccrv.Rotate(axis, Math.PI / 2);
+                    b = loccrv.Rotate(axis, angle);
                 }
             }
             else

@@ -79,7 +79,7 @@ namespace Quavevia.Revit.DB
             Location = new JsLocation(elem.Location);
             // Solid stays null when the McElement carries no solid, and the JSON then holds null
             // for it.
-            Solid = mcelem.Solid.Solid!=null ? new JsSolid(mcelem.Solid.Solid) : null;
+            Solid = mcelem.Solid.Solid!=null ? new JsSolid(mcelem.Solid.Solid, mcelem) : null;
         }
     }
 }

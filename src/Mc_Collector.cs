@@ -397,6 +397,7 @@ namespace Quavevia.Revit.DB
                 }
                 i++;
             }
+            collects.RemoveAll(x => x.collector == null);
         }
         public static List<FilteredElementCollectorUtil> IntersectWith(this List<FilteredElementCollectorUtil> collects, Element solid)
         {
@@ -422,6 +423,7 @@ namespace Quavevia.Revit.DB
                 }
                 i++;
             }
+            collects.RemoveAll(x => x.collector == null);
 
             return collects;
         }

@@ -77,6 +77,7 @@ public class ElementTests
         Assert.Equal(new[] { lw }, new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls).IntersectWithIterator(box).Select(e => e.Element));
         Assert.Equal(new[] { lw }, new McFilteredElementCollector(true, true, BuiltInCategory.OST_Walls, box).GetElements().Select(e => e.Element));
         Assert.Equal(new[] { lw }, doc.GetFilteredElementCollectors(true, true).OfCategory(BuiltInCategory.OST_Walls).IntersectWith(box).CollectToElements().Select(e => e.Element));
+        Assert.Empty(doc.GetFilteredElementCollectors(true, false).OfCategory(BuiltInCategory.OST_Walls).IntersectWith(doc.ProjectInformation).CollectToElements());
         Assert.Equal(new[] { link }, doc.GetRevitLinkInstances());
         Assert.Contains(doc.GetWallBasicTypes(), t => t.Id == w10.GetTypeId());
         Assert.Equal(new[] { hdoor.Symbol }, doc.GetDoorTypes());
@@ -195,7 +196,7 @@ public class ElementTests
         Assert.Equal(7, w10.BaseCurveLoop().GetExactLength(), 6);
     }
 
-    // J6: the same member in every other copy of a group.
+    // J6: the same member in every other copy of a group, in the model and in a link.
     [Fact]
     public void SimilarElementsInOtherGroupCopies()
     {
@@ -204,6 +205,9 @@ public class ElementTests
         var similar = w20.ToMc().SimilarElementsInGroups().Single().Element;
         Assert.Contains(similar.Id, copy.GetMemberIds());
         Assert.Equal(20, similar.BaseCurve().Length, 6);
+        var ldoc = link.GetLinkDocument();
+        var lcopy = Host.Run(ldoc, () => ldoc.Create.PlaceGroup(new XYZ(0, 100, 0), ldoc.Create.NewGroup(new List<ElementId> { lw.Id }).GroupType));
+        Assert.Equal(lcopy.GetMemberIds(), lw.ToMc(link).SimilarElementsInGroups().Select(e => e.Element.Id));
     }
 
     // J3 rule: each comparison symbol on a number (wall length 10 or 20 ft); '!' inverts.

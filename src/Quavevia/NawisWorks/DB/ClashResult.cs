@@ -45,8 +45,8 @@ namespace Quavevia.NawisWorks.DB
         public XYZ XYZ { get; }
         public ClashResultStatus Status { get; }
         /// <summary>
-        /// Starts true and turns false only at the constructor's final element check; the early
-        /// returns for a missing id or missing cell leave it true with null elements.
+        /// Starts true and turns false at the constructor's final element check, or at the early
+        /// returns for a missing id or missing cell, which leave the elements null.
         /// </summary>
         public bool IsValid { get; } = true;
         #endregion Properties
@@ -74,15 +74,15 @@ namespace Quavevia.NawisWorks.DB
             // indexing throws.
             var e1Id = Elements.ToArray()[0];
             var e2Id = Elements.ToArray()[1];
-            // An empty first id ends construction with both elements null.
-            if (e1Id == "") return;
+            // An empty first id ends construction with both elements null, and the record invalid.
+            if (e1Id == "") { IsValid = false; return; }
             var ele1 = node.Descendants()
                 .FirstOrDefault(x => x.Name == "td"
                     && x.Attributes.FirstOrDefault(a => a.Name == "id"
                         && a.Value.Contains(e1Id + ":00")) != null);
             // The first element's cell is the one whose id contains the element id followed by
             // ":00"; the second element uses ":01" further down.
-            if (ele1 == null) return;
+            if (ele1 == null) { IsValid = false; return; }
             var DocDisciplines = Globals.DocDisciplines[Globals.CurrentDocDiscipline];
             var LinkedModelsPaths = DocDisciplines.LinkedModelsPath.Split(',');
             // Default link path built from the link directory found in the href, or from the whole
@@ -397,12 +397,12 @@ namespace Quavevia.NawisWorks.DB
                            select t.Attributes.FirstOrDefault(a => a.Name == "id").Value.Remove(6, 7);
             var e1Id = Elements.ToArray()[0];
             var e2Id = Elements.ToArray()[1];
-            if (e1Id == "") return;
+            if (e1Id == "") { IsValid = false; return; }
             var ele1 = node.Descendants()
                 .FirstOrDefault(x => x.Name == "td"
                     && x.Attributes.FirstOrDefault(a => a.Name == "id"
                         && a.Value.Contains(e1Id + ":00")) != null);
-            if (ele1 == null) return;
+            if (ele1 == null) { IsValid = false; return; }
             var DocDisciplines = Globals.DocDisciplines[Globals.CurrentDocDiscipline];
             var LinkedModelsPaths = DocDisciplines.LinkedModelsPath.Split(',');
             var LinkedRvtModelPath = LinkedModelsPaths.Select(d => $@"{Globals.CurrentModelPath}\{d}\{DocDisciplines.LinkedModelName}").FirstOrDefault(p => ele1.GetAttributeValue("href", "").ToUpper().Contains(p.ToUpper())) ?? $@"{Globals.CurrentModelPath}\{DocDisciplines.LinkedModelsPath}\{DocDisciplines.LinkedModelName}";
@@ -454,8 +454,8 @@ namespace Quavevia.NawisWorks.DB
                  && x.Attributes.FirstOrDefault(a => a.Name == "id"
                  && a.Value.Contains(e2Id + ":01")) != null);
             // Unlike the first constructor, a missing second cell ends construction with both
-            // elements null and IsValid still true.
-            if (ele2 == null) return;
+            // elements null, and the record invalid.
+            if (ele2 == null) { IsValid = false; return; }
 
             #region Seleccion objetos hosting
             var DocDisciplines2 = Globals.DocDisciplines[Globals.CurrentDocDiscipline];
